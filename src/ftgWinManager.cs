@@ -1,0 +1,163 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.Networking;
+using TMPro;
+using SimpleJSON;
+
+/// <summary>
+/// Polls the server for the round result and hands it to funtargetGreen. It ends through
+/// closeThisGame when retries run out or the reply matches no known case.
+/// </summary>
+public class ftgWinManager : MonoBehaviour
+{
+    [Header("Retry Settings")]
+    public int maxRetryCount = 5;
+    public float retryDelay = 1.0f;
+
+    private int retryCount;
+
+    public funtargetGreen funtargetGreenClass;
+
+    /// <summary>
+    /// The budget is reset every round. A failed request costs two counts and a pending reply one.
+    /// With 5, that gives four re-polls for pending replies but two after network failures.
+    /// </summary>
+    public void AccessWinValue()
+    {
+        retryCount = maxRetryCount;
+        StartCoroutine(GetWinValue());
+    }
+
+    IEnumerator GetWinValue()
+    {
+        WWWForm form = new WWWForm();
+        form.AddField("game_code", gameData.gameCode);
+
+        using (UnityWebRequest request =
+            UnityWebRequest.Post(gameData.takeGameWinURL, form))
+        {
+            // timeout is in seconds. The header name comes from gameData.roomAuth with gameKey as
+            // the bearer token.
+            request.timeout = gameData.requestTimeOut;
+            request.SetRequestHeader(gameData.roomAuth, "Bearer " + gameData.gameKey);
+
+            yield return request.SendWebRequest();
+
+            if (request.result == UnityWebRequest.Result.Success)
+            {
+                Debug.Log("Win Response : " + request.downloadHandler.text);
+                HandleWinResponse(request.downloadHandler.text);
+            }
+            else
+            {
+                Debug.Log("Unknown Request Error");
+                RetryRequest();
+            }
+        }
+    }
+    void HandleWinResponse(string json)
+    {
+        try
+        {
+            // "OnHold" in success, or message "Coupon Time Remains.", polls again after
+            // retryDelay. success true stores the result. "expired" ends the session. Any other
+            // reply or exception closes the game.
+            var result = JSON.Parse(json);
+
+            if (result["success"].Value == "OnHold")
+            {
+                Debug.Log("WIN OnHold");
+                StartCoroutine(RetryAfterDelay());
+            }
+            else if (result["success"].AsBool)
+            {
+                Debug.Log("WIN RECEIVED");
+
+                gameData.winReceived = true;
+
+                gameData.winAmount = result["total_coupon_amount"].AsFloat;
+                gameData.winNumber = result["win_number"].AsInt;
+                gameData.bonus = result["bonus"].AsInt;
+
+                // Both history arrays are replaced on every successful reply.
+                var historyArray = result["history_number"].AsArray;
+                gameData.historyWinNo = new int[historyArray.Count];
+
+                for (int i = 0; i < historyArray.Count; i++)
+                {
+                    gameData.historyWinNo[i] = historyArray[i].AsInt;
+                }
+                var historyArrayB = result["history_bonus"].AsArray;
+                gameData.historyBonus = new int[historyArray.Count];
+                for (int i = 0; i < historyArrayB.Count; i++)
+                {
+                    gameData.historyBonus[i] = historyArrayB[i].AsInt;
+                }
+                // Cleared before rotateWheel, so a later reply in the same round cannot start the
+                // wheel twice.
+                if (gameData.wheelRotationWait == true)
+                {
+                    gameData.wheelRotationWait = false;
+                    funtargetGreenClass.rotateWheel();
+                }
+            }
+            else if (result["message"] == "expired") //session expired
+            {
+                funtargetGreenClass.sessionExpired();
+            }
+            else if (result["message"] == "Coupon Time Remains.")
+            {
+                StartCoroutine(RetryAfterDelay());
+            }
+            else
+            {
+                funtargetGreenClass.closeThisGame();
+            }
+        }
+        catch (System.Exception e)
+        {
+            Debug.Log("JSON Parse Error : " + e.Message);
+            funtargetGreenClass.closeThisGame();
+        }
+    }
+
+    /// <summary>
+    /// Waits retryDelay, then spends one retry. At zero it closes the game instead of polling.
+    /// </summary>
+    IEnumerator RetryAfterDelay()
+    {
+        yield return new WaitForSeconds(retryDelay);
+
+        retryCount--;
+
+        if (retryCount > 0)
+        {
+            Debug.Log("Retry Remaining : " + retryCount);
+            StartCoroutine(GetWinValue());
+        }
+        else
+        {
+            Debug.Log("Retry Limit Finished");
+            funtargetGreenClass.closeThisGame();
+        }
+    }
+
+    /// <summary>
+    /// Runs on network failure. It spends one retry here and another in RetryAfterDelay.
+    /// </summary>
+    void RetryRequest()
+    {
+        retryCount--;
+
+        if (retryCount > 0)
+        {
+            Debug.Log("Request Failed. Retry Remaining : " + retryCount);
+            StartCoroutine(RetryAfterDelay());
+        }
+        else
+        {
+            Debug.Log("Request Failed. No More Retry");
+            funtargetGreenClass.closeThisGame();
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+using pokerRoom;
+
+public class fungreenWinPosHighlight : MonoBehaviour
+{
+    /// <summary>
+    /// The highlight starts hidden until activated, and StopHighlightAnim hides it again.
+    /// </summary>
+    private void Awake()
+    {
+        gameObject.SetActive(false);
+    }
+
+    public void StopHighlightAnim()
+    {
+        gameObject.SetActive(false);
+    }
+}
