@@ -1,0 +1,155 @@
+// Stand-in for the game's server: the take games (load, bet, result, claim, clock), one table row per game.
+using System.Text.Json;
+using static StandInServer.GameServer;
+
+namespace StandInServer;
+
+// Spots: bet spots and numbers 0..Spots-1. Payout: what one unit staked on the drawn spot pays
+// (times the bonus). Bonuses: the bonus draw, each entry equally likely.
+record TakeRule(string Code, int Spots, int Payout, int[] Bonuses);
+
+record Result(int Number, int Bonus);
+
+// One player's bet in one game: the round it is for, the stake per spot, and a win not yet claimed.
+class Seat(int spots)
+{
+    public long Round;
+    public int[] Stakes = new int[spots];
+    public int Win;
+}
+
+// Rounds of `length` seconds count from `start` (round 1 ends at start + length). A round's result
+// is shown from 5 s before its end; it counts as the last result once the round has ended.
+class TakeGame(TakeRule rule, long start, int length, Random rng)
+{
+    public static readonly TakeRule[] Rules =
+    [
+        // Scene GreenFuntarget. The client shows no payout; 9 is what the classic 10-number target pays.
+        new("G-21", 10, 9, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
+    ];
+
+    // Index = round; round 0 is a made-up result shown before the first round ends.
+    readonly List<Result> results = [];
+
+    static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+    long RoundAt(long now) => (now - start) / length + 1;
+    long EndOf(long round) => start + round * length;
+
+    // Results are drawn in round order, so a seed gives the same rounds however they are asked for.
+    Result ResultOf(long round)
+    {
+        while (results.Count <= round)
+            results.Add(new Result(rng.Next(rule.Spots), rule.Bonuses[rng.Next(rule.Bonuses.Length)]));
+        return results[(int)round];
+    }
+
+    // The last 10 results up to `round`, newest first, padded with -1.
+    (int[] Numbers, int[] Bonuses) History(long round)
+    {
+        int[] numbers = [-1, -1, -1, -1, -1, -1, -1, -1, -1, -1], bonuses = [.. numbers];
+        for (int i = 0; i < 10 && round - i >= 1; i++)
+        {
+            var r = ResultOf(round - i);
+            numbers[i] = r.Number;
+            bonuses[i] = r.Bonus;
+        }
+        return (numbers, bonuses);
+    }
+
+    int WinOf(Seat seat, long round)
+    {
+        var r = ResultOf(round);
+        return seat.Stakes[r.Number] * rule.Payout * r.Bonus;
+    }
+
+    // The player's seat, settled once its round has ended: a win waits for the claim with its
+    // stakes, a loss clears them.
+    Seat SeatOf(Player p, long round)
+    {
+        if (!p.Seats.TryGetValue(rule.Code, out var seat))
+            p.Seats[rule.Code] = seat = new Seat(rule.Spots);
+        if (seat.Round < round && seat.Win == 0 && seat.Stakes.Sum() > 0)
+        {
+            seat.Win = WinOf(seat, seat.Round);
+            if (seat.Win == 0)
+                Array.Clear(seat.Stakes);
+        }
+        return seat;
+    }
+
+    public IResult Load(Player p)
+    {
+        long now = Now, round = RoundAt(now);
+        var seat = SeatOf(p, round);
+        var last = ResultOf(round - 1);
+        var (numbers, bonuses) = History(round - 1);
+        return Results.Json(new
+        {
+            success = true, game_code = rule.Code, balance = p.Balance,
+            total_play = seat.Stakes.Sum(), coupon_details = seat.Stakes, win_amount = seat.Win,
+            last_win_number = last.Number, last_bonus = last.Bonus, history_number = numbers, history_bonus = bonuses,
+            play_count = round, game_total_counter = length, game_counter = EndOf(round) - now, // seconds left; the client never reads it
+            currentServerTimeStamp = now, nextDrawTimeStamp = EndOf(round),
+        });
+    }
+
+    // bet_values: the stake per spot as a JSON array; the stakes leave the balance at once.
+    public IResult Bet(Player p, string betValues)
+    {
+        long round = RoundAt(Now);
+        var seat = SeatOf(p, round);
+        var bets = JsonSerializer.Deserialize<int[]>(betValues);
+        if (bets == null || bets.Length != rule.Spots)
+            return Fail("Invalid bet");
+        if (seat.Win > 0)
+            return Fail("Take the winning points first");
+        if (bets.Sum() > p.Balance)
+            return Fail("Insufficient balance");
+        p.Balance -= bets.Sum();
+        for (int i = 0; i < rule.Spots; i++)
+            seat.Stakes[i] += bets[i];
+        seat.Round = round;
+        return Results.Json(new { success = true });
+    }
+
+    public IResult Win(Player p)
+    {
+        long now = Now, round = RoundAt(now);
+        if (EndOf(round) - now > 5)
+            return Results.Json(new { success = "OnHold" });
+        var seat = SeatOf(p, round);
+        var r = ResultOf(round);
+        var (numbers, bonuses) = History(round);
+        return Results.Json(new
+        {
+            success = true, total_coupon_amount = seat.Round == round ? WinOf(seat, round) : 0,
+            win_number = r.Number, bonus = r.Bonus, history_number = numbers, history_bonus = bonuses,
+        });
+    }
+
+    public IResult Claim(Player p)
+    {
+        long now = Now, round = RoundAt(now);
+        var seat = SeatOf(p, round);
+        if (seat.Win > 0)
+        {
+            p.Balance += seat.Win;
+            seat.Win = 0;
+            Array.Clear(seat.Stakes);
+        }
+        var last = ResultOf(round - 1);
+        var (numbers, bonuses) = History(round - 1);
+        return Results.Json(new
+        {
+            success = true, balance = p.Balance, play_count = round,
+            last_win_number = last.Number, last_bonus = last.Bonus, history_number = numbers, history_bonus = bonuses,
+            game_counter = EndOf(round) - now, currentServerTimeStamp = now, nextDrawTimeStamp = EndOf(round),
+        });
+    }
+
+    public IResult Clock()
+    {
+        long now = Now;
+        return Results.Json(new { success = true, currentServerTimeStamp = now, nextDrawTimeStamp = EndOf(RoundAt(now)) });
+    }
+}

@@ -1,0 +1,90 @@
+// One run of the program for a test: the server stand-in on a free loopback port, the host's scenes, the
+// typed commands, and what the program wrote to standard error.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using GameHost;
+using Microsoft.AspNetCore.Builder;
+using StandInServer;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    sealed class Session : IDisposable
+    {
+        static readonly string Prefs = Path.Combine(Path.GetTempPath(), "standin-tests-playerprefs.txt");
+        static readonly TextWriter OriginalError = Console.Error;
+        readonly WebApplication server;
+        readonly StringWriter errors = new StringWriter();
+        public readonly string Url;
+
+        public Session(ServerOptions options = null, string firstScene = "Loading", bool withServer = true)
+        {
+            options ??= new ServerOptions();
+            options.Port = FreePort();
+            Url = $"http://127.0.0.1:{options.Port}";
+            if (withServer) server = GameServer.Start(options);
+            File.Delete(Prefs);
+            PlayerPrefs.FilePath = Prefs;
+            AudioListener.volume = 1;
+            Console.SetError(TextWriter.Synchronized(errors));
+            Player.Boot(Url, firstScene);
+        }
+
+        static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        /// <summary>What the program wrote to standard error so far (logs, sound, vibrate, open).</summary>
+        public string Errors => errors.ToString();
+
+        public string Do(params string[] commands)
+        {
+            string output = "";
+            foreach (var c in commands) output += Player.Execute(c);
+            return output;
+        }
+
+        public string Show() => Player.Show();
+        public void Wait(double seconds) => Player.Wait(seconds);
+
+        /// <summary>Runs the program until `show` contains the text; fails with the last screen otherwise.</summary>
+        public string WaitFor(string text, double seconds = 15)
+        {
+            var clock = Stopwatch.StartNew();
+            string shown;
+            while (!(shown = Show()).Contains(text))
+            {
+                if (clock.Elapsed.TotalSeconds > seconds) Assert.Fail($"'{text}' not shown within {seconds} s:\n{shown}");
+                Player.Wait(0.1);
+            }
+            return shown;
+        }
+
+        /// <summary>The program starts again (PlayerPrefs read back from their file).</summary>
+        public void Restart() => Player.Boot(Url, "Loading");
+
+        public string LogIn(string name, string password)
+        {
+            WaitFor("scene Login");
+            Do($"type playerNameInput {name}", $"type passwordInput {password}", "click loginBtn");
+            return WaitFor("Btn_funtargetGreen");
+        }
+
+        public void Dispose()
+        {
+            server?.StopAsync().Wait();
+            Console.SetError(OriginalError);
+        }
+    }
+}
