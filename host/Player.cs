@@ -60,6 +60,7 @@ namespace GameHost
                 case "type":
                     var input = Find(Arg(1))?.GetComponent<TMP_InputField>();
                     if (input == null) return $"no input field '{Arg(1)}'\n";
+                    input.onSelect.Invoke(input.text);
                     input.text = Arg(2);
                     break;
                 case "click":

@@ -67,8 +67,8 @@ namespace GameHost
             snow.snowflakePrefab = Kit.Add<Image>("snowflake", null, active: false).gameObject;
             l.snowEffect = snow.gameObject;
             Kit.Fill(l, canvas);
-            l.playerNameInput.onValueChanged.AddListener(_ => l.clearMsgTxt());
-            l.passwordInput.onValueChanged.AddListener(_ => l.clearMsgTxt());
+            l.playerNameInput.onSelect.AddListener(_ => l.clearMsgTxt());
+            l.passwordInput.onSelect.AddListener(_ => l.clearMsgTxt());
             Kit.Add<escapePress>("escapePress", canvas);
         }
 
@@ -115,11 +115,69 @@ namespace GameHost
             foreach (var girl in lb.Girls) girl.GetComponent<Image>().sprite = Kit.Sprite(girl.name);
             lb.goldFlow = Kit.UI("goldFlow", canvas, active: false);
             lb.responseMsgTxt = Kit.Text("responseMsgTxt", canvas);
+            var lobbyScroll = scroll.gameObject.AddComponent<LobbyScroll>();
+            lobbyScroll.scrollRect = scroll;
+            var left = Kit.Button("leftArrow", scroll.transform, lobbyScroll.ScrollLeft);
+            left.gameObject.AddComponent<LobbyArrowAnimation>().isRightArrow = false;
+            var right = Kit.Button("rightArrow", scroll.transform, lobbyScroll.ScrollRight);
+            right.gameObject.AddComponent<LobbyArrowAnimation1>().isRightArrow = true;
+            lobbyScroll.leftArrow = left.gameObject;
+            lobbyScroll.rightArrow = right.gameObject;
+            var layout = scroll.gameObject.AddComponent<LobbyLayout>();
+            layout.scrollLobbyManager = lobbyScroll;
+            layout.layoutGroup = scroll.content.GetComponent<HorizontalLayoutGroup>();
+            layout.content = scroll.content;
+
+            var models = Kit.Add<modelsChange>("modelsChange", canvas);
+            models.Models = lb.Girls;
+            Kit.Button("changeModelBtn", canvas, models.changeModels);
+            Kit.Add<escapePress>("escapePress", canvas);
+            LobbyMenu(canvas);
+
             lb.takegameloader = Kit.Add<TakeGameLoaderClass>("takegameloader", canvas);
             lb.smartgameloader = Kit.Add<SmartGameLoaderClass>("smartgameloader", canvas);
             lb.takegameloader.responseTxt = lb.smartgameloader.responseTxt = lb.responseMsgTxt;
             lb.takegameloader.lobbyClass = lb.smartgameloader.lobbyClass = lb;
             Kit.Fill(lb, canvas);
+        }
+    
+        /// <summary>The lobby's side menu: password change, logout, exit, sound and vibration.</summary>
+        static void LobbyMenu(Transform canvas)
+        {
+            var menu = Kit.Add<lobbySubmenu>("lobbySubmenu", canvas);
+            var passwords = Kit.Add<passwordChanger>("passwordChanger", canvas);
+            var exit = Kit.Add<logout>("logout", canvas);
+            var quit = Kit.Add<quitApp>("quitApp", canvas);
+            Kit.Button("menuBtn", canvas, menu.showLobbySubMenu);
+            menu.subMenuBlocker = Kit.Button("subMenuBlocker", canvas, menu.hideLobbySubMenu, active: false).gameObject;
+            menu.subMenu = Kit.UI("subMenu", canvas, 400, 800);
+            menu.subMenuTransform = (RectTransform)menu.subMenu.transform;
+            menu.subMenuTransform.anchoredPosition = new Vector2(760, 0);
+            Kit.Button("passwordBtn", menu.subMenu.transform, passwords.showPasswordWindow);
+            Kit.Button("logoutBtn", menu.subMenu.transform, exit.PlayerLogout);
+            Kit.Button("exitBtn", menu.subMenu.transform, quit.PlayerLogout);
+            var sound = Kit.Add<SoundToggler>("soundToggle", menu.subMenu.transform);
+            sound.soundToggle = sound.gameObject.AddComponent<Toggle>();
+            sound.soundToggle.onValueChanged.AddListener(_ => sound.ToggleAudio());
+            var vibration = Kit.Add<VibrationToggler>("vibrationToggle", menu.subMenu.transform);
+            vibration.vibrationToggle = vibration.gameObject.AddComponent<Toggle>();
+            vibration.vibrationToggle.onValueChanged.AddListener(_ => vibration.ToggleVibration());
+
+            passwords.passwordWindow = menu.passwordWindow = Kit.UI("passwordWindow", canvas, active: false);
+            menu.passwordChangerClass = passwords;
+            var window = passwords.passwordWindow.transform;
+            passwords.changeBtn = Kit.Button("changeBtn", window, passwords.passwordChangeFunction);
+            Kit.Button("cancelBtn", window, passwords.ClosePasswordWindow);
+            passwords.loadingAnim = Kit.UI("loadingAnim", window, active: false);
+            passwords.subMenuBlocker = exit.subMenuBlocker = quit.subMenuBlocker = menu.subMenuBlocker;
+            passwords.subMenu = exit.submenu = quit.submenu = menu.subMenu;
+            Kit.Fill(passwords, window);
+            foreach (var field in new[] { passwords.oldPasswordTxt, passwords.newPasswordTxt, passwords.confirmPasswordTxt })
+                field.onSelect.AddListener(_ => passwords.clearMessageText());
+
+            exit.logoutMsgPanel = quit.logoutMsgPanel = Kit.UI("logoutMsgPanel", canvas, active: false);
+            exit.msgTxt = quit.msgTxt = Kit.Text("msgTxt", exit.logoutMsgPanel.transform);
+            exit.loadingAnim = quit.loadingAnim = Kit.UI("loadingAnim", exit.logoutMsgPanel.transform);
         }
     }
 }

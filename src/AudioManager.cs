@@ -141,7 +141,7 @@ public class AudioManager : MonoBehaviour
     {
         if (gameData.VibrationOn)
         {
-
+            Handheld.Vibrate();
         }
     }
 

@@ -32,6 +32,7 @@ namespace Tests
             File.Delete(Prefs);
             PlayerPrefs.FilePath = Prefs;
             AudioListener.volume = 1;
+            gameData.SoundOn = gameData.VibrationOn = true;
             Console.SetError(TextWriter.Synchronized(errors));
             Player.Boot(Url, firstScene);
         }
@@ -79,6 +80,15 @@ namespace Tests
             WaitFor("scene Login");
             Do($"type playerNameInput {name}", $"type passwordInput {password}", "click loginBtn");
             return WaitFor("Btn_funtargetGreen");
+        }
+
+        /// <summary>A request to the server stand-in as the program makes it, with the given key.</summary>
+        public string Post(string path, string key)
+        {
+            using var client = new System.Net.Http.HttpClient();
+            var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, Url + path) { Content = new System.Net.Http.FormUrlEncodedContent(new System.Collections.Generic.Dictionary<string, string>()) };
+            request.Headers.Add("Authorization", "Bearer " + key);
+            return client.Send(request).Content.ReadAsStringAsync().Result;
         }
 
         public void Dispose()
