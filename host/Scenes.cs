@@ -19,6 +19,7 @@ namespace GameHost
             Runtime.AddScene("Loading", Loading);
             Runtime.AddScene("Login", Login);
             Runtime.AddScene("Lobby", Lobby);
+            RegisterFunTarget();
         }
 
         static void Intro()

@@ -1,5 +1,4 @@
 using UnityEngine;
-using pokerRoom;
 using UnityEngine.UI;
 
 public class funGreenBonusAnim : MonoBehaviour

@@ -1,5 +1,4 @@
 using UnityEngine;
-using pokerRoom;
 
 public class funGreenCoinAnim : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using pokerRoom;
 using UnityEngine.UI;
 using TMPro;
 

@@ -1,0 +1,100 @@
+// The Fun Target scenes as Unity held them (notes/funtarget.md, section D).
+using System.Linq;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+namespace GameHost
+{
+    static partial class Scenes
+    {
+        static void RegisterFunTarget()
+        {
+            Runtime.AddScene("GreenFuntarget", GreenFuntarget);
+        }
+
+        /// <summary>Numbered sprites as named blank placeholders: name0, name1, ...</summary>
+        static Sprite[] Sprites(string name, int count) => Enumerable.Range(0, count).Select(i => Kit.Sprite(name + i)).ToArray();
+
+        static void GreenFuntarget()
+        {
+            var canvas = Kit.Canvas().transform;
+            var game = Kit.Add<funtargetGreen>("funtargetGreen", canvas);
+
+            var popper = Kit.Add<popperEffect>("popper", canvas);
+            popper.canvas = canvas.GetComponent<Canvas>();
+            game.bonusPopup = Kit.Add<BonusPopupAnimator>("bonusPopup", canvas);
+            game.bonusPopup.popper = popper;
+            game.bonusPopup.popup = (RectTransform)Kit.UI("popup", game.bonusPopup.transform).transform;
+            game.bonusPopup.explosion = Kit.Add<stopBonusExplosion>("explosion", game.bonusPopup.popup).gameObject;
+            Kit.Fill(game.bonusPopup, game.bonusPopup.popup);
+
+            game.BetPosButtons = new Button[10];
+            for (int i = 0; i < 10; i++)
+            {
+                var spot = game.BetPosButtons[i] = Kit.Button("Bet" + i, canvas);
+                var pos = spot.gameObject.AddComponent<funGreenBetPosNo>();
+                pos.manager = game;
+                pos.highlight = Kit.Add<fungreenWinPosHighlight>("highlight", spot.transform).gameObject;
+                pos.highlight.AddComponent<Image>().sprite = Kit.Sprite("highlight");
+                Kit.Fill(pos);
+            }
+
+            int[] chipValues = { 1, 5, 10, 50, 100, 500, 1000, 0 };
+            game.Chips = chipValues.Select(v =>
+            {
+                var image = Kit.Add<Image>("Chip" + v, canvas);
+                image.sprite = Kit.Sprite("Chip" + v);
+                var chip = image.gameObject.AddComponent<Chip>();
+                chip.chipVal = v;
+                chip.manager = game;
+                chip.coinImg = image;
+                chip.glowImg = Kit.Add<Image>("chipGlow", image.transform);
+                chip.glowImg.sprite = Kit.Sprite("chipGlow");
+                chip.chipGlow = chip.glowImg.gameObject;
+                return image;
+            }).ToArray();
+
+            var board = Kit.Add<winNumberboxController>("winNumberBoard", canvas);
+            board.board = board.gameObject.AddComponent<Image>();
+            board.sprites = Sprites("winNumber", 10);
+            game.winNumberboxControllerClass = board;
+            var bonus = game.funGreenBonusAnimClass = Kit.Add<funGreenBonusAnim>("bonusAnim", canvas);
+            bonus.bonusImgs = new[] { Kit.Sprite("bonus1x"), Kit.Sprite("bonus2x"), Kit.Sprite("bonus4x") };
+            bonus.bonusAnimImg = Kit.Add<Image>("bonusAnimImg", bonus.transform).gameObject;
+            bonus.bonusAnimImg.GetComponent<Image>().sprite = Kit.Sprite("bonusAnimImg");
+            bonus.bonusAnimator = bonus.bonusAnimImg.AddComponent<Animator>();
+            Kit.Fill(bonus);
+            var coins = game.funGreenCoinAnimClass = Kit.Add<funGreenCoinAnim>("coinAnim", canvas);
+            coins.coinAnimImg = Kit.Add<Image>("coinAnimImg", coins.transform).gameObject;
+            coins.coinAnimImg.GetComponent<Image>().sprite = Kit.Sprite("coinAnimImg");
+            coins.coinAnimator = coins.coinAnimImg.AddComponent<Animator>();
+            game.wheelSpinner = Kit.Add<WheelSpinner>("wheel", canvas);
+            game.wheelSpinner.winNumberboxControllerClass = board;
+            game.wheelSpinner.funGreenBonusAnimClass = bonus;
+            game.wheelSpinner.funtargetGreenClass = game;
+            Kit.Add<ftgWinManager>("ftgWinManager", canvas).funtargetGreenClass = game;
+            Kit.Add<escapeFunGreen>("escapeFunGreen", canvas).funtargetGreenClass = game;
+
+            game.HistoryBox = Enumerable.Range(0, 10).Select(i =>
+            {
+                var box = Kit.Add<funGreenHistoryBox>("History" + i, canvas);
+                Kit.Fill(box);
+                return box.gameObject;
+            }).ToArray();
+
+            game.BetButton = Kit.Button("BetButton", canvas, game.BetButtonClick);
+            game.PrevButton = Kit.Button("PrevButton", canvas, game.PrevButtonClick);
+            game.TakeButton = Kit.Button("TakeButton", canvas, game.takeButtonClicked);
+            game.ClearButton = Kit.Button("ClearButton", canvas, game.clearAllBetPos_Clicked);
+            game.DblButton = Kit.Button("DblButton", canvas, game.DoubleButtonClick);
+            Kit.Button("exitBtn", canvas, game.closeThisGame);
+            game.BetButtonAnim = Kit.UI("BetButtonAnim", game.BetButton.transform);
+            game.PrevBtnAnim = Kit.UI("PrevBtnAnim", game.PrevButton.transform);
+            game.TakeButtonAnim = Kit.UI("TakeButtonAnim", game.TakeButton.transform);
+            game.clockBaseBlink = Kit.Add<Image>("clockBaseBlink", canvas).gameObject;
+            game.clockBaseBlink.GetComponent<Image>().sprite = Kit.Sprite("clockBaseBlink");
+            Kit.Fill(game, canvas);
+        }
+    }
+}
