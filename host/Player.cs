@@ -51,6 +51,12 @@ namespace GameHost
         /// <summary>Carries out one typed command; returns what it prints (show, or a complaint).</summary>
         public static string Execute(string line)
         {
+            try { return Run(line); }
+            catch (Exception e) { UnityEngine.Debug.LogException(e); return ""; } // as Unity's event system logs a handler's exception
+        }
+
+        static string Run(string line)
+        {
             var words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) return "";
             string Arg(int i) => words.Length > i ? words[i] : "";

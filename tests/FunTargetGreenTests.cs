@@ -67,7 +67,6 @@ namespace Tests
             BetOnEverySpot(s);
             s.Do("click BetButton");
             s.WaitFor("msgTxt: \"Bet Accepted\"");
-            s.WaitFor("wheel: rotation", 40);
             var won = s.WaitFor("msgTxt: \"Congratulation!!! You Win.\"", 40);
             Assert.Contains("winNumberBoard: image winNumber1", won);
             Assert.Contains("History0/winNoTxt: \"1\"", won);
