@@ -28,7 +28,6 @@ namespace UnityEngine.StandIn
         {
             var copy = new GameObject(source.name) { active = false };
             copy.components.Clear();
-            copy.tag = source.tag;
             map[source] = copy;
             foreach (var c in source.components)
             {

@@ -139,36 +139,18 @@ namespace UnityEngine
         public static float volume { get; set; } = 1f;
     }
 
+    /// <summary>No device: a sound is one line on standard error, none while the listener is muted.</summary>
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
-        public float volume = 1f;
-        public bool loop, mute;
-        public bool isPlaying { get; private set; }
-
-        static void Sound(AudioClip c)
+        public void PlayOneShot(AudioClip clip)
         {
-            if (c != null && AudioListener.volume > 0) Console.Error.WriteLine("sound: " + c.name);
+            if (clip != null && AudioListener.volume > 0) Console.Error.WriteLine("sound: " + clip.name);
         }
-        public void PlayOneShot(AudioClip c) { if (!mute) Sound(c); }
-        public void PlayOneShot(AudioClip c, float volumeScale) { if (!mute) Sound(c); }
-        public void Play() { isPlaying = true; if (!mute) Sound(clip); }
-        public void Stop() => isPlaying = false;
+        public void Stop() { }
     }
 
-    /// <summary>Keeps the flags scripts set; no clip plays.</summary>
-    public class Animator : Behaviour
-    {
-        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-        public float speed = 1f;
-        public void SetTrigger(string name) => parameters[name] = true;
-        public void ResetTrigger(string name) => parameters.Remove(name);
-        public void SetBool(string name, bool value) => parameters[name] = value;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
-        public void SetInteger(string name, int value) => parameters[name] = value;
-        public void SetFloat(string name, float value) => parameters[name] = value;
-        public void Play(string stateName) => parameters["state"] = stateName;
-    }
+    /// <summary>Keeps its enabled flag; no clip plays.</summary>
+    public class Animator : Behaviour { }
 
     public class Camera : Behaviour { }
 
@@ -180,7 +162,6 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
-        public bool interactable = true, blocksRaycasts = true;
     }
 
     public enum TextureFormat { RGBA32 = 4 }
@@ -196,8 +177,6 @@ namespace UnityEngine
             this.width = width; this.height = height; pixels = new Color[width * height];
         }
         public void SetPixels(Color[] colors) => pixels = (Color[])colors.Clone();
-        public void SetPixel(int x, int y, Color c) => pixels[y * width + x] = c;
-        public Color GetPixel(int x, int y) => pixels[y * width + x];
         public void Apply() { }
     }
 
@@ -205,18 +184,14 @@ namespace UnityEngine
     {
         public Texture2D texture;
         public Rect rect;
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, name = "sprite" };
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => Create(texture, rect, pivot);
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => new Sprite { texture = texture, rect = rect, name = "sprite" };
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class MinAttribute : Attribute { public MinAttribute(float min) { } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
     [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute

@@ -84,15 +84,12 @@ namespace UnityEngine.UI
         public Sprite sprite;
         public Type type;
         public float fillAmount = 1f;
-        public bool preserveAspect;
         public float alphaHitTestMinimumThreshold;
     }
 
     public class Selectable : UIBehaviour
     {
         public bool interactable = true;
-        public Graphic targetGraphic;
-        public Image image => targetGraphic as Image;
         protected bool Usable => interactable && isActiveAndEnabled;
     }
 
@@ -123,7 +120,6 @@ namespace UnityEngine.UI
             get => on;
             set { if (on == value) return; on = value; onValueChanged.Invoke(value); }
         }
-        public void SetIsOnWithoutNotify(bool value) => on = value;
 
         public void OnPointerClick(PointerEventData eventData)
         {
@@ -149,7 +145,6 @@ namespace UnityEngine.UI
         public class ScrollRectEvent : UnityEvent<Vector2> { }
         public RectTransform content;
         public RectTransform viewport;
-        public bool horizontal = true, vertical = true;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 
         RectTransform View => viewport != null ? viewport : transform as RectTransform;
@@ -182,8 +177,6 @@ namespace UnityEngine.UI
     public class RectOffset
     {
         public int left, right, top, bottom;
-        public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
     }
 
     public abstract class LayoutGroup : UIBehaviour

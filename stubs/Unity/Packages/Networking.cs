@@ -43,7 +43,6 @@ namespace UnityEngine.Networking
         public int timeout;
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
-        public long responseCode { get; private set; }
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
 
         UnityWebRequest(string method, string url, WWWForm form) { this.method = method; this.url = url; this.form = form; }
@@ -70,10 +69,9 @@ namespace UnityEngine.Networking
                     if (form != null) message.Content = new FormUrlEncodedContent(form.fields);
                     foreach (var (name, value) in headers) message.Headers.TryAddWithoutValidation(name, value);
                     using var response = await client.SendAsync(message, cancel.Token);
-                    responseCode = (long)response.StatusCode;
                     downloadHandler.text = await response.Content.ReadAsStringAsync(cancel.Token);
                     if (response.IsSuccessStatusCode) result = Result.Success;
-                    else { result = Result.ProtocolError; error = $"HTTP/1.1 {responseCode} {response.ReasonPhrase}"; }
+                    else { result = Result.ProtocolError; error = $"HTTP/1.1 {(int)response.StatusCode} {response.ReasonPhrase}"; }
                 }
                 catch (OperationCanceledException) { result = Result.ConnectionError; error = "Request timeout"; }
                 catch (Exception e) { result = Result.ConnectionError; error = e is HttpRequestException ? "Cannot connect to destination host" : e.Message; }
