@@ -95,6 +95,7 @@ namespace GameHost
             scroll.viewport = (RectTransform)Kit.UI("Viewport", scroll.transform, 1600, 400).transform;
             scroll.content = (RectTransform)Kit.UI("Content", scroll.viewport, 1600, 400).transform;
             scroll.content.anchorMin = scroll.content.anchorMax = scroll.content.pivot = new Vector2(0, 0.5f);
+            scroll.content.anchoredPosition = Vector2.zero;
             scroll.content.gameObject.AddComponent<HorizontalLayoutGroup>().spacing = 20;
             foreach (var (name, code) in GameButtons)
             {

@@ -99,7 +99,9 @@ namespace Tests
         public void TheArrowsScrollTheGameRowAndHideAtItsEnds()
         {
             using var s = new Session();
-            var lobby = s.LogIn("player3", "pass3");
+            s.LogIn("player3", "pass3");
+            s.Wait(0.3);
+            var lobby = s.Show();
             Assert.Contains("rightArrow", lobby);
             Assert.DoesNotContain("leftArrow", lobby);
             s.Do("click rightArrow");
