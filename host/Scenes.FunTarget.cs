@@ -35,22 +35,20 @@ namespace GameHost
                 var spot = game.BetPosButtons[i] = Kit.Button("Bet" + i, canvas);
                 var pos = spot.gameObject.AddComponent<funGreenBetPosNo>();
                 pos.manager = game;
-                pos.highlight = Kit.Add<fungreenWinPosHighlight>("highlight", spot.transform).gameObject;
-                pos.highlight.AddComponent<Image>().sprite = Kit.Sprite("highlight");
+                pos.highlight = Kit.Image("highlight", spot.transform).gameObject;
+                pos.highlight.AddComponent<fungreenWinPosHighlight>();
                 Kit.Fill(pos);
             }
 
             int[] chipValues = { 1, 5, 10, 50, 100, 500, 1000, 0 };
             game.Chips = chipValues.Select(v =>
             {
-                var image = Kit.Add<Image>("Chip" + v, canvas);
-                image.sprite = Kit.Sprite("Chip" + v);
+                var image = Kit.Image("Chip" + v, canvas);
                 var chip = image.gameObject.AddComponent<Chip>();
                 chip.chipVal = v;
                 chip.manager = game;
                 chip.coinImg = image;
-                chip.glowImg = Kit.Add<Image>("chipGlow", image.transform);
-                chip.glowImg.sprite = Kit.Sprite("chipGlow");
+                chip.glowImg = Kit.Image("chipGlow", image.transform);
                 chip.chipGlow = chip.glowImg.gameObject;
                 return image;
             }).ToArray();
@@ -61,13 +59,11 @@ namespace GameHost
             game.winNumberboxControllerClass = board;
             var bonus = game.funGreenBonusAnimClass = Kit.Add<funGreenBonusAnim>("bonusAnim", canvas);
             bonus.bonusImgs = new[] { Kit.Sprite("bonus1x"), Kit.Sprite("bonus2x"), Kit.Sprite("bonus4x") };
-            bonus.bonusAnimImg = Kit.Add<Image>("bonusAnimImg", bonus.transform).gameObject;
-            bonus.bonusAnimImg.GetComponent<Image>().sprite = Kit.Sprite("bonusAnimImg");
+            bonus.bonusAnimImg = Kit.Image("bonusAnimImg", bonus.transform).gameObject;
             bonus.bonusAnimator = bonus.bonusAnimImg.AddComponent<Animator>();
             Kit.Fill(bonus);
             var coins = game.funGreenCoinAnimClass = Kit.Add<funGreenCoinAnim>("coinAnim", canvas);
-            coins.coinAnimImg = Kit.Add<Image>("coinAnimImg", coins.transform).gameObject;
-            coins.coinAnimImg.GetComponent<Image>().sprite = Kit.Sprite("coinAnimImg");
+            coins.coinAnimImg = Kit.Image("coinAnimImg", coins.transform).gameObject;
             coins.coinAnimator = coins.coinAnimImg.AddComponent<Animator>();
             game.wheelSpinner = Kit.Add<WheelSpinner>("wheel", canvas);
             game.wheelSpinner.winNumberboxControllerClass = board;
@@ -92,8 +88,7 @@ namespace GameHost
             game.BetButtonAnim = Kit.UI("BetButtonAnim", game.BetButton.transform);
             game.PrevBtnAnim = Kit.UI("PrevBtnAnim", game.PrevButton.transform);
             game.TakeButtonAnim = Kit.UI("TakeButtonAnim", game.TakeButton.transform);
-            game.clockBaseBlink = Kit.Add<Image>("clockBaseBlink", canvas).gameObject;
-            game.clockBaseBlink.GetComponent<Image>().sprite = Kit.Sprite("clockBaseBlink");
+            game.clockBaseBlink = Kit.Image("clockBaseBlink", canvas).gameObject;
             Kit.Fill(game, canvas);
         }
     }

@@ -45,8 +45,7 @@ namespace GameHost
             fake.percentageText = Kit.Text("percentageText", fake.progressBar.transform);
             var loader = Kit.Add<xmlLoader>("xmlLoader", canvas);
             Kit.Set(loader, "xmlUrl", ServerUrl + "/settings.xml");
-            loader.errorPanel = Kit.Add<Image>("errorPanel", canvas, active: false).gameObject;
-            loader.errorPanel.GetComponent<Image>().sprite = Kit.Sprite("errorPanel");
+            loader.errorPanel = Kit.Image("errorPanel", canvas, active: false).gameObject;
             Kit.Fill(loader, canvas);
 
             var audio = new GameObject("AudioManager").AddComponent<AudioManager>();
@@ -113,8 +112,7 @@ namespace GameHost
             lb.adminMessageBoard = lb.bulletinboardPanel.AddComponent<bulletinBoard>();
             Kit.Set(lb.adminMessageBoard, "bulletinText", Kit.Text("bulletinText", lb.bulletinboardPanel.transform));
             lb.ModelContainer = Kit.UI("ModelContainer", canvas, active: false);
-            lb.Girls = Enumerable.Range(0, 7).Select(i => Kit.Add<Image>("Girl" + i, lb.ModelContainer.transform, active: false).gameObject).ToArray();
-            foreach (var girl in lb.Girls) girl.GetComponent<Image>().sprite = Kit.Sprite(girl.name);
+            lb.Girls = Enumerable.Range(0, 7).Select(i => Kit.Image("Girl" + i, lb.ModelContainer.transform, active: false).gameObject).ToArray();
             lb.goldFlow = Kit.UI("goldFlow", canvas, active: false);
             lb.responseMsgTxt = Kit.Text("responseMsgTxt", canvas);
             var lobbyScroll = scroll.gameObject.AddComponent<LobbyScroll>();
