@@ -13,6 +13,9 @@ namespace GameHost
         /// <summary>The game server's address, as the inspector held it in xmlLoader and the socket controllers.</summary>
         public static string ServerUrl = "http://127.0.0.1:5080";
 
+        /// <summary>The server setting's host, for the socket controllers' serverIP.</summary>
+        static string ServerHost => new System.Uri(ServerUrl).Host;
+
         public static void Register()
         {
             Runtime.AddScene("Intro", Intro);
@@ -20,6 +23,7 @@ namespace GameHost
             Runtime.AddScene("Login", Login);
             Runtime.AddScene("Lobby", Lobby);
             RegisterFunTarget();
+            RegisterS2WTimer();
         }
 
         static void Intro()

@@ -1,4 +1,5 @@
-// Stand-in for the game's server: the settings file, login, the lobby's account calls and the take-game routes.
+// Stand-in for the game's server: the settings file, login, the lobby's account calls, the take-game routes and the
+// timer games' websocket ports.
 namespace StandInServer;
 
 public class ServerOptions
@@ -30,17 +31,18 @@ public static class GameServer
 {
     public static WebApplication Start(ServerOptions o)
     {
+        var s = new ServerState();
         var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
         var baseUrl = $"http://127.0.0.1:{o.Port}";
-        builder.WebHost.UseUrls(baseUrl);
+        var timers = TimerGame.Rules.Select(rule => new TimerGame(rule, s, o.Round, o.Seed is int seed ? new Random(seed) : new Random())).ToList();
+        builder.WebHost.UseUrls([baseUrl, .. timers.Select(t => $"http://127.0.0.1:{t.Port}")]);
         var app = builder.Build();
 
         var dir = AppContext.BaseDirectory;
         var settings = File.ReadAllText(Path.Combine(dir, "settings.xml"))
             .Replace("{base}", baseUrl).Replace("{version}", o.Version);
 
-        var s = new ServerState();
         foreach (var line in File.ReadAllLines(Path.Combine(dir, "players.csv")).Skip(1)) // line 1 is a comment
         {
             var c = line.Split(',');
@@ -49,6 +51,16 @@ public static class GameServer
         long start = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         foreach (var rule in TakeGame.Rules)
             s.Games[rule.Code] = new TakeGame(rule, start, o.Round, o.Seed is int seed ? new Random(seed) : new Random());
+
+        var stop = app.Lifetime.ApplicationStopping;
+        foreach (var t in timers) _ = t.Run(stop);
+        app.UseWebSockets();
+        app.Use(async (ctx, next) =>
+        {
+            var timer = timers.Find(t => t.Port == ctx.Connection.LocalPort);
+            if (timer == null) await next();
+            else if (ctx.WebSockets.IsWebSocketRequest) await timer.Serve(await ctx.WebSockets.AcceptWebSocketAsync(), s.Keys, stop);
+        });
 
         app.MapGet("/settings.xml", () => Results.Text(settings, "application/xml"));
 

@@ -170,6 +170,9 @@ namespace UnityEngine.UI
             }
         }
 
+        /// <summary>1 at the top; kept as set (the info pages only scroll back to the top).</summary>
+        public float verticalNormalizedPosition { get; set; } = 1;
+
         // The content's left edge in the view's space (the content is a child of the view).
         float ContentMinX => content.localPosition.x + content.rect.xMin;
     }

@@ -1,0 +1,181 @@
+// Stand-in for the game's server: the websocket timer games, one listener port and one table row per game.
+using System.Net.WebSockets;
+using System.Text;
+using System.Text.Json;
+
+namespace StandInServer;
+
+// Port: the websocket port the scene names. Outcomes: numbers drawn, 0..Outcomes-1 ("numb"). Payout: what one
+// unit staked on the drawn spot pays (times the bonus) where the client sends no win_values; where it does, the
+// win is win_values[numb] times the bonus. History: entries sent in "history"/"bonusHistory". WinAt: seconds from
+// the draw to win_generated (negative: before it). Gap: seconds from the draw to the next start_timer. Bonuses: the
+// bonus draw, each entry equally likely. Extra: more fields for the messages that carry the history, from the
+// results, newest first.
+record TimerRule(string Name, int Port, int Outcomes, int Payout, bool WinValues, int History, int WinAt, int Gap,
+    int[] Bonuses, Func<List<Result>, Dictionary<string, object>>? Extra = null);
+
+// One connected client: the player its initial_start named (null for an unknown key).
+class Connection(WebSocket socket)
+{
+    public Player? Player;
+    readonly SemaphoreSlim sending = new(1);
+
+    public async Task Send(Dictionary<string, object> message)
+    {
+        var bytes = JsonSerializer.SerializeToUtf8Bytes(message);
+        await sending.WaitAsync();
+        try { await socket.SendAsync(bytes, WebSocketMessageType.Text, true, CancellationToken.None); }
+        catch (WebSocketException) { } // gone; its receive loop ends it
+        finally { sending.Release(); }
+    }
+}
+
+// A player's bet in the running round.
+class TimerBet(int outcomes)
+{
+    public int Total;
+    public int[] Stakes = [];
+    public double[] WinValues = new double[outcomes];
+}
+
+// Rounds: start_timer, betting for `length` seconds up to the draw, the result (win_generated) at draw + WinAt,
+// the next start_timer at draw + Gap. Round 1 starts with the server. State is used under lock (state).
+class TimerGame(TimerRule rule, object state, int length, Random rng)
+{
+    public static readonly TimerRule[] Rules =
+    [
+        // Scene Spin2WinTimer: a 10-number wheel, like Spin2Win Pro; the spin waits 5.5 s for the result and lands
+        // 9 s after the draw, the balance refresh follows 2.5 s later.
+        new("Spin2WinTimer", 25007, 10, 9, false, 10, 2, 15, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
+    ];
+
+    public int Port => rule.Port;
+
+    readonly List<Connection> connections = [];
+    readonly List<Result> results = []; // newest first
+    Dictionary<Player, TimerBet> bets = [];
+    long draw; // the running round's draw, Unix seconds
+    bool open; // bets accepted
+
+    static long NowMs => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+
+    public async Task Run(CancellationToken stop)
+    {
+        long start = NowMs / 1000;
+        while (!stop.IsCancellationRequested)
+        {
+            List<Result> history;
+            lock (state)
+            {
+                draw = start + length;
+                bets = [];
+                open = true;
+                history = results.ToList();
+            }
+            await Broadcast(_ => Message("start_timer", history, ("last_win_no", history.Count > 0 ? history[0].Number : -1),
+                ("currentServerTimeStamp", start), ("nextDrawTimeStamp", draw)));
+            await Until((draw + rule.WinAt) * 1000, stop);
+
+            var r = new Result(rng.Next(rule.Outcomes), rule.Bonuses[rng.Next(rule.Bonuses.Length)]);
+            Dictionary<Player, double> wins = [];
+            lock (state)
+            {
+                open = false;
+                results.Insert(0, r);
+                history = results.ToList();
+                foreach (var (player, bet) in bets)
+                {
+                    wins[player] = (rule.WinValues ? bet.WinValues[r.Number] : bet.Stakes[r.Number] * rule.Payout) * r.Bonus;
+                    player.Balance += wins[player];
+                }
+            }
+            await Broadcast(c => Message("win_generated", history, ("numb", r.Number), ("bonus", r.Bonus),
+                ("win_amount", c.Player != null && wins.TryGetValue(c.Player, out var w) ? w : 0),
+                ("total_bet", c.Player != null && bets.TryGetValue(c.Player, out var b) ? b.Total : 0)));
+
+            start = draw + rule.Gap;
+            await Until(start * 1000, stop);
+        }
+    }
+
+    static async Task Until(long unixMs, CancellationToken stop)
+    {
+        long wait = unixMs - NowMs;
+        if (wait > 0) await Task.Delay(TimeSpan.FromMilliseconds(wait), stop);
+    }
+
+    Dictionary<string, object> Message(string type, List<Result> history, params (string key, object value)[] fields)
+    {
+        var m = new Dictionary<string, object> { ["messsage"] = type }; // spelled as every client reads it
+        foreach (var (key, value) in fields) m[key] = value;
+        var shown = Enumerable.Range(0, rule.History).Select(i => i < history.Count ? history[i] : new Result(-1, -1)).ToList();
+        m["history"] = shown.Select(h => h.Number).ToArray();
+        m["bonusHistory"] = shown.Select(h => h.Bonus).ToArray();
+        foreach (var (key, value) in rule.Extra?.Invoke(history) ?? []) m[key] = value;
+        return m;
+    }
+
+    async Task Broadcast(Func<Connection, Dictionary<string, object>> message)
+    {
+        List<Connection> all;
+        lock (state) all = connections.ToList();
+        foreach (var c in all) await c.Send(message(c));
+    }
+
+    /// <summary>One client's socket, until it closes or the server stops.</summary>
+    public async Task Serve(WebSocket socket, Dictionary<string, Player> keys, CancellationToken stop)
+    {
+        var c = new Connection(socket);
+        lock (state) connections.Add(c);
+        try
+        {
+            var buffer = new byte[1 << 16];
+            while (true)
+            {
+                int count = 0;
+                WebSocketReceiveResult r;
+                do
+                {
+                    r = await socket.ReceiveAsync(new ArraySegment<byte>(buffer, count, buffer.Length - count), stop);
+                    count += r.Count;
+                } while (!r.EndOfMessage && count < buffer.Length);
+                if (r.MessageType == WebSocketMessageType.Close) break;
+                var reply = Handle(c, JsonDocument.Parse(Encoding.UTF8.GetString(buffer, 0, count)).RootElement, keys);
+                if (reply != null) await c.Send(reply);
+            }
+            await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
+        }
+        catch (Exception e) when (e is WebSocketException or OperationCanceledException or JsonException) { }
+        finally { lock (state) connections.Remove(c); }
+    }
+
+    Dictionary<string, object>? Handle(Connection c, JsonElement m, Dictionary<string, Player> keys)
+    {
+        lock (state)
+            switch (m.GetProperty("purpose").GetString())
+            {
+                case "initial_start":
+                    c.Player = m.TryGetProperty("game_key", out var key) && key.ValueKind == JsonValueKind.String && keys.TryGetValue(key.GetString()!, out var p) ? p : null;
+                    var history = results.ToList();
+                    return Message("initial_start", history, ("win_no", history.Count > 0 ? history[0].Number : -1),
+                        ("currentServerTimeStamp", NowMs / 1000), ("nextDrawTimeStamp", draw));
+                case "values":
+                    var stakes = m.GetProperty("bet_values").EnumerateArray().Select(v => v.GetInt32()).ToArray();
+                    if (c.Player == null || !open || stakes.Sum() <= 0 || stakes.Sum() > c.Player.Balance)
+                        return null; // the client has no message for a refused bet
+                    if (!bets.TryGetValue(c.Player, out var bet))
+                        bets[c.Player] = bet = new TimerBet(rule.Outcomes) { Stakes = new int[stakes.Length] };
+                    c.Player.Balance -= stakes.Sum();
+                    bet.Total += stakes.Sum();
+                    for (int i = 0; i < stakes.Length; i++) bet.Stakes[i] += stakes[i];
+                    if (rule.WinValues)
+                    {
+                        var values = m.GetProperty("win_values").EnumerateArray().Select(v => v.GetDouble()).ToArray();
+                        for (int i = 0; i < rule.Outcomes; i++) bet.WinValues[i] += values[i];
+                    }
+                    return new() { ["messsage"] = "bet_placed" };
+                default:
+                    return null;
+            }
+    }
+}
