@@ -51,7 +51,7 @@ namespace GameHost
         /// <summary>Carries out one typed command; returns what it prints (show, or a complaint).</summary>
         public static string Execute(string line)
         {
-            try { return Run(line); }
+            try { string printed = ""; Runtime.OnMainThread(() => printed = Run(line)); return printed; }
             catch (Exception e) { UnityEngine.Debug.LogException(e); return ""; } // as Unity's event system logs a handler's exception
         }
 

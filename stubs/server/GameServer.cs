@@ -53,7 +53,7 @@ public static class GameServer
             s.Games[rule.Code] = new TakeGame(rule, start, o.Round, o.Seed is int seed ? new Random(seed) : new Random());
 
         var stop = app.Lifetime.ApplicationStopping;
-        foreach (var t in timers) _ = t.Run(stop);
+        foreach (var t in timers) _ = Task.Run(() => t.Run(stop));
         app.UseWebSockets();
         app.Use(async (ctx, next) =>
         {
