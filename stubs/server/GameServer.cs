@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the settings file, login, the lobby's account calls and the take-game routes.
+// Stand-in for the game's server: the settings file, login, the lobby's account calls and the take- and smart-game routes.
 namespace StandInServer;
 
 public class ServerOptions
@@ -24,6 +24,7 @@ class ServerState
     public Dictionary<string, Player> Players = [];
     public Dictionary<string, Player> Keys = []; // entry key -> player
     public Dictionary<string, TakeGame> Games = [];
+    public Dictionary<string, SmartGame> SmartGames = [];
 }
 
 public static class GameServer
@@ -49,6 +50,8 @@ public static class GameServer
         long start = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         foreach (var rule in TakeGame.Rules)
             s.Games[rule.Code] = new TakeGame(rule, start, o.Round, o.Seed is int seed ? new Random(seed) : new Random());
+        foreach (var rule in SmartGame.Rules)
+            s.SmartGames[rule.Code] = new SmartGame(rule, o.Seed is int seed ? new Random(seed) : new Random());
 
         app.MapGet("/settings.xml", () => Results.Text(settings, "application/xml"));
 
@@ -94,6 +97,8 @@ public static class GameServer
         MapAuth(app, s, "/take_win", (f, p, key) => Game(s, f, g => g.Win(p)));
         MapAuth(app, s, "/take_prize_take", (f, p, key) => Game(s, f, g => g.Claim(p)));
         MapAuth(app, s, "/time_adj", (f, p, key) => Game(s, f, g => g.Clock()));
+        MapAuth(app, s, "/smart_init", (f, p, key) => Smart(s, f, g => g.Load(p)));
+        MapAuth(app, s, "/smart_buy", (f, p, key) => Smart(s, f, g => g.Bet(p, f["bet_values"].ToString(), f["win_values"].ToString())));
 
         app.StartAsync().Wait();
         return app;
@@ -117,4 +122,7 @@ public static class GameServer
 
     static IResult Game(ServerState s, IFormCollection f, Func<TakeGame, IResult> call) =>
         s.Games.TryGetValue(f["game_code"].ToString(), out var g) ? call(g) : Fail("Game not available");
+
+    static IResult Smart(ServerState s, IFormCollection f, Func<SmartGame, IResult> call) =>
+        s.SmartGames.TryGetValue(f["game_code"].ToString(), out var g) ? call(g) : Fail("Game not available");
 }

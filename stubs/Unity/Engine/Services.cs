@@ -149,8 +149,15 @@ namespace UnityEngine
         public void Stop() { }
     }
 
-    /// <summary>Keeps its enabled flag; no clip plays.</summary>
-    public class Animator : Behaviour { }
+    /// <summary>
+    /// Keeps its enabled flag; no clip plays. An Animation Event of its clip, where the scene sets one:
+    /// eventFunction is called on the object's scripts eventTime seconds after the object becomes active.
+    /// </summary>
+    public class Animator : Behaviour
+    {
+        public string eventFunction;
+        public float eventTime;
+    }
 
     public class Camera : Behaviour { }
 
