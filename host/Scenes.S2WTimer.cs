@@ -75,36 +75,12 @@ namespace GameHost
             Kit.Fill(info, info.HistoryPage.transform);
 
             game.CoinFlow = CoinFlow(canvas);
-            var win = game.WinPopupClass = Kit.Add<S2WProWinPopup>("WinPopup", canvas);
-            win.popup = (RectTransform)Kit.Image("popup", win.transform).transform;
-            win.winTxt = Kit.Text("winTxt", win.popup);
-            var popup = game.Popupmsg = Kit.Add<S2WPopupMessage>("Popupmsg", canvas);
-            popup.message = Kit.Image("message", popup.transform).gameObject;
-            popup.images = new[] { "placebet", "betok", "lastcall", "nomorebet", "topup", "wait" }.Select(Kit.Sprite).ToArray();
+            game.WinPopupClass = S2WWinPopup(canvas);
+            game.Popupmsg = S2WPopupMessages(canvas);
             game.networkErrorMsg = Kit.Image("networkErrorMsg", canvas).gameObject;
             game.s2wloadingBg = Kit.Image("s2wloadingBg", canvas).gameObject;
             Kit.Add<escapetolobby>("escapetolobby", canvas);
             Kit.Fill(game, canvas);
         }
-
-        // TEMPORARY until issue 13 lands: its helpers.
-        static GameObject CoinFlow(Transform canvas)
-        {
-            var flow = Kit.Image("CoinFlow", canvas);
-            flow.gameObject.AddComponent<CoinFlowAnim>();
-            return flow.gameObject;
-        }
-
-        static S2WProCoin[] S2WProChips(S2WProCoinSelectionManager manager, Transform parent, params int[] values) =>
-            values.Select(v =>
-            {
-                var button = Kit.Button("Chip" + v, parent);
-                var coin = button.gameObject.AddComponent<S2WProCoin>();
-                coin.coinValue = v;
-                coin.coinButton = button;
-                coin.glowImage = Kit.Image("glow", button.transform);
-                button.onClick.AddListener(() => manager.SelectCoin(coin));
-                return coin;
-            }).ToArray();
     }
 }

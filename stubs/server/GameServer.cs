@@ -1,5 +1,5 @@
-// Stand-in for the game's server: the settings file, login, the lobby's account calls, the take-game routes and the
-// timer games' websocket ports.
+// Stand-in for the game's server: the settings file, login, the lobby's account calls, the take- and smart-game
+// routes and the timer games' websocket ports.
 namespace StandInServer;
 
 public class ServerOptions
@@ -17,6 +17,7 @@ class Player(string name, string password, double balance)
     public string Password = password;
     public double Balance = balance;
     public Dictionary<string, Seat> Seats = []; // by game code
+    public Dictionary<string, int> Plays = []; // timer-game rounds played, by game code
 }
 
 // Everything one started server keeps; handlers use it under lock (state).
@@ -25,6 +26,7 @@ class ServerState
     public Dictionary<string, Player> Players = [];
     public Dictionary<string, Player> Keys = []; // entry key -> player
     public Dictionary<string, TakeGame> Games = [];
+    public Dictionary<string, SmartGame> SmartGames = [];
 }
 
 public static class GameServer
@@ -51,6 +53,8 @@ public static class GameServer
         long start = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         foreach (var rule in TakeGame.Rules)
             s.Games[rule.Code] = new TakeGame(rule, start, o.Round, o.Seed is int seed ? new Random(seed) : new Random());
+        foreach (var rule in SmartGame.Rules)
+            s.SmartGames[rule.Code] = new SmartGame(rule, o.Seed is int seed ? new Random(seed) : new Random());
 
         var stop = app.Lifetime.ApplicationStopping;
         foreach (var t in timers) _ = Task.Run(() => t.Run(stop));
@@ -106,6 +110,9 @@ public static class GameServer
         MapAuth(app, s, "/take_win", (f, p, key) => Game(s, f, g => g.Win(p)));
         MapAuth(app, s, "/take_prize_take", (f, p, key) => Game(s, f, g => g.Claim(p)));
         MapAuth(app, s, "/time_adj", (f, p, key) => Game(s, f, g => g.Clock()));
+        MapAuth(app, s, "/smart_init", (f, p, key) => timers.Find(t => t.Code == f["game_code"].ToString()) is { } timer
+            ? timer.Load(p) : Smart(s, f, g => g.Load(p)));
+        MapAuth(app, s, "/smart_buy", (f, p, key) => Smart(s, f, g => g.Bet(p, f["bet_values"].ToString(), f["win_values"].ToString())));
 
         app.StartAsync().Wait();
         return app;
@@ -129,4 +136,7 @@ public static class GameServer
 
     static IResult Game(ServerState s, IFormCollection f, Func<TakeGame, IResult> call) =>
         s.Games.TryGetValue(f["game_code"].ToString(), out var g) ? call(g) : Fail("Game not available");
+
+    static IResult Smart(ServerState s, IFormCollection f, Func<SmartGame, IResult> call) =>
+        s.SmartGames.TryGetValue(f["game_code"].ToString(), out var g) ? call(g) : Fail("Game not available");
 }

@@ -5,13 +5,13 @@ using System.Text.Json;
 
 namespace StandInServer;
 
-// Port: the websocket port the scene names. Outcomes: numbers drawn, 0..Outcomes-1 ("numb"). Payout: what one
+// Code: the game code of its smart_init load (shared by several scenes). Port: the websocket port the scene names. Outcomes: numbers drawn, 0..Outcomes-1 ("numb"). Payout: what one
 // unit staked on the drawn spot pays (times the bonus) where the client sends no win_values; where it does, the
 // win is win_values[numb] times the bonus. History: entries sent in "history"/"bonusHistory". WinAt: seconds from
 // the draw to win_generated (negative: before it). Gap: seconds from the draw to the next start_timer. Bonuses: the
 // bonus draw, each entry equally likely. Extra: more fields for the messages that carry the history, from the
 // results, newest first.
-record TimerRule(string Name, int Port, int Outcomes, int Payout, bool WinValues, int History, int WinAt, int Gap,
+record TimerRule(string Code, int Port, int Outcomes, int Payout, bool WinValues, int History, int WinAt, int Gap,
     int[] Bonuses, Func<List<Result>, Dictionary<string, object>>? Extra = null);
 
 // One connected client: the player its initial_start named (null for an unknown key).
@@ -46,10 +46,11 @@ class TimerGame(TimerRule rule, object state, int length, Random rng)
     [
         // Scene Spin2WinTimer: a 10-number wheel, like Spin2Win Pro; the spin waits 5.5 s for the result and lands
         // 9 s after the draw, the balance refresh follows 2.5 s later.
-        new("Spin2WinTimer", 25007, 10, 9, false, 10, 2, 15, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
+        new("G-24", 25007, 10, 9, false, 10, 2, 15, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
     ];
 
     public int Port => rule.Port;
+    public string Code => rule.Code;
 
     readonly List<Connection> connections = [];
     readonly List<Result> results = []; // newest first
@@ -87,6 +88,7 @@ class TimerGame(TimerRule rule, object state, int length, Random rng)
                 {
                     wins[player] = (rule.WinValues ? bet.WinValues[r.Number] : bet.Stakes[r.Number] * rule.Payout) * r.Bonus;
                     player.Balance += wins[player];
+                    player.Plays[rule.Code] = player.Plays.GetValueOrDefault(rule.Code) + 1;
                 }
             }
             await Broadcast(c => Message("win_generated", history, ("numb", r.Number), ("bonus", r.Bonus),
@@ -97,6 +99,10 @@ class TimerGame(TimerRule rule, object state, int length, Random rng)
             await Until(start * 1000, stop);
         }
     }
+
+    // smart_init: the balance, and the number of the player's next round in this game code.
+    public IResult Load(Player p) =>
+        Results.Json(new { success = true, game_code = rule.Code, balance = p.Balance, play_count = p.Plays.GetValueOrDefault(rule.Code) + 1 });
 
     static async Task Until(long unixMs, CancellationToken stop)
     {
