@@ -25,16 +25,16 @@ class Connection(WebSocket socket)
         var bytes = JsonSerializer.SerializeToUtf8Bytes(message);
         await sending.WaitAsync();
         try { await socket.SendAsync(bytes, WebSocketMessageType.Text, true, CancellationToken.None); }
-        catch (WebSocketException) { } // gone; its receive loop ends it
+        catch (Exception) { } // the client went away mid-send; its receive loop ends it
         finally { sending.Release(); }
     }
 }
 
-// A player's bet in the running round.
-class TimerBet(int outcomes)
+// A player's bet in the running round: bet_values (one entry a spot) and, where sent, win_values (one an outcome).
+class TimerBet(int spots, int outcomes)
 {
     public int Total;
-    public int[] Stakes = [];
+    public int[] Stakes = new int[spots];
     public double[] WinValues = new double[outcomes];
 }
 
@@ -170,7 +170,7 @@ class TimerGame(TimerRule rule, object state, int length, Random rng)
                     if (c.Player == null || !open || stakes.Sum() <= 0 || stakes.Sum() > c.Player.Balance)
                         return null; // the client has no message for a refused bet
                     if (!bets.TryGetValue(c.Player, out var bet))
-                        bets[c.Player] = bet = new TimerBet(rule.Outcomes) { Stakes = new int[stakes.Length] };
+                        bets[c.Player] = bet = new TimerBet(stakes.Length, rule.Outcomes);
                     c.Player.Balance -= stakes.Sum();
                     bet.Total += stakes.Sum();
                     for (int i = 0; i < stakes.Length; i++) bet.Stakes[i] += stakes[i];
