@@ -21,13 +21,7 @@ namespace GameHost
             var canvas = Kit.Canvas().transform;
             var game = Kit.Add<funtargetGreen>("funtargetGreen", canvas);
 
-            var popper = Kit.Add<popperEffect>("popper", canvas);
-            popper.canvas = canvas.GetComponent<Canvas>();
-            game.bonusPopup = Kit.Add<BonusPopupAnimator>("bonusPopup", canvas);
-            game.bonusPopup.popper = popper;
-            game.bonusPopup.popup = (RectTransform)Kit.UI("popup", game.bonusPopup.transform).transform;
-            game.bonusPopup.explosion = Kit.Add<stopBonusExplosion>("explosion", game.bonusPopup.popup).gameObject;
-            Kit.Fill(game.bonusPopup, game.bonusPopup.popup);
+            game.bonusPopup = Kit.BonusPopup(canvas);
 
             game.BetPosButtons = new Button[10];
             for (int i = 0; i < 10; i++)

@@ -26,6 +26,8 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
     [
         // Scene GreenFuntarget. The client shows no payout; 9 is what the classic 10-number target pays.
         new("G-21", 10, 9, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
+        // Scene YellowFuntarget: the same target; the client shows bonuses up to 15 (coin animation, history, popup).
+        new("G-18", 10, 9, [1, 1, 1, 1, 1, 1, 2, 2, 4, 10]),
     ];
 
     // Index = round; round 0 is a made-up result shown before the first round ends.
