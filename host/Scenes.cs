@@ -21,6 +21,7 @@ namespace GameHost
             Runtime.AddScene("Lobby", Lobby);
             RegisterFunTarget();
             RegisterYellowFuntarget();
+            RegisterS2WPro();
         }
 
         static void Intro()
