@@ -23,6 +23,7 @@ namespace GameHost
             Runtime.AddScene("Login", Login);
             Runtime.AddScene("Lobby", Lobby);
             RegisterFunTarget();
+            RegisterYellowFuntarget();
             RegisterS2WPro();
             RegisterS2WTimer();
         }
