@@ -32,7 +32,7 @@ public class TimeManager : MonoBehaviour
         }
     }
 
-    public void SyncClock(long serverUnixTime, long nextDrawUnixTime, float networkDelay)
+    public void SyncClock(long serverUnixTime, long nextDrawUnixTime, float networkDelay = 0)
     {
         // Delay is floored to whole seconds to match second timestamps: 0.8 s adds 0, 1.6 s adds
         // 1.

@@ -8,7 +8,6 @@ using TMPro;
 using SimpleJSON;
 using UnityEngine.Networking;
 using DG.Tweening;
-using Colyseus;
 
 /// <summary>
 /// Screen controller for one roulette round. Round state lives in the static gameData, and this

@@ -4,17 +4,23 @@ using static StandInServer.GameServer;
 
 namespace StandInServer;
 
-// Spots: bet spots and numbers 0..Spots-1. Payout: what one unit staked on the drawn spot pays
-// (times the bonus). Bonuses: the bonus draw, each entry equally likely.
-record TakeRule(string Code, int Spots, int Payout, int[] Bonuses);
+// Spots: bet spots, and the numbers drawn 0..Spots-1 unless Numbers is given. Payout: what one unit
+// staked on the drawn spot pays (times the bonus); 0 where the client sends win_values, what each
+// number pays. Bonuses: the bonus draw, each entry equally likely.
+record TakeRule(string Code, int Spots, int Payout, int[] Bonuses, int Numbers = 0)
+{
+    public int Draws => Numbers > 0 ? Numbers : Spots;
+}
 
 record Result(int Number, int Bonus);
 
-// One player's bet in one game: the round it is for, the stake per spot, and a win not yet claimed.
-class Seat(int spots)
+// One player's bet in one game: the round it is for, the stake per spot, what each number pays
+// (win_values), and a win not yet claimed.
+class Seat(TakeRule rule)
 {
     public long Round;
-    public int[] Stakes = new int[spots];
+    public int[] Stakes = new int[rule.Spots];
+    public int[] WinValues = new int[rule.Draws];
     public int Win;
 }
 
@@ -26,6 +32,8 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
     [
         // Scene GreenFuntarget. The client shows no payout; 9 is what the classic 10-number target pays.
         new("G-21", 10, 9, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
+        // Scene FunRouletteEuropean: the 156 spots of a single-zero table, numbers 0..36; bonuses as the popup shows them.
+        new("G-20", 156, 0, [1, 1, 1, 1, 1, 1, 1, 1, 2, 3], 37),
     ];
 
     // Index = round; round 0 is a made-up result shown before the first round ends.
@@ -39,7 +47,7 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
     Result ResultOf(long round)
     {
         while (results.Count <= round)
-            results.Add(new Result(rng.Next(rule.Spots), rule.Bonuses[rng.Next(rule.Bonuses.Length)]));
+            results.Add(new Result(rng.Next(rule.Draws), rule.Bonuses[rng.Next(rule.Bonuses.Length)]));
         return results[(int)round];
     }
 
@@ -59,7 +67,7 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
     int WinOf(Seat seat, long round)
     {
         var r = ResultOf(round);
-        return seat.Stakes[r.Number] * rule.Payout * r.Bonus;
+        return (rule.Payout > 0 ? seat.Stakes[r.Number] * rule.Payout : seat.WinValues[r.Number]) * r.Bonus;
     }
 
     // The player's seat, settled once its round has ended: a win waits for the claim with its
@@ -67,12 +75,12 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
     Seat SeatOf(Player p, long round)
     {
         if (!p.Seats.TryGetValue(rule.Code, out var seat))
-            p.Seats[rule.Code] = seat = new Seat(rule.Spots);
+            p.Seats[rule.Code] = seat = new Seat(rule);
         if (seat.Round < round && seat.Win == 0 && seat.Stakes.Sum() > 0)
         {
             seat.Win = WinOf(seat, seat.Round);
             if (seat.Win == 0)
-                Array.Clear(seat.Stakes);
+                Clear(seat);
         }
         return seat;
     }
@@ -93,13 +101,21 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
         });
     }
 
+    static void Clear(Seat seat)
+    {
+        Array.Clear(seat.Stakes);
+        Array.Clear(seat.WinValues);
+    }
+
     // bet_values: the stake per spot as a JSON array; the stakes leave the balance at once.
-    public IResult Bet(Player p, string betValues)
+    // win_values (games without a payout): what each number pays, as a JSON array.
+    public IResult Bet(Player p, string betValues, string winValues)
     {
         long round = RoundAt(Now);
         var seat = SeatOf(p, round);
         var bets = JsonSerializer.Deserialize<int[]>(betValues);
-        if (bets == null || bets.Length != rule.Spots)
+        var wins = rule.Payout > 0 ? new int[rule.Draws] : JsonSerializer.Deserialize<int[]>(winValues);
+        if (bets == null || bets.Length != rule.Spots || wins == null || wins.Length != rule.Draws)
             return Fail("Invalid bet");
         if (seat.Win > 0)
             return Fail("Take the winning points first");
@@ -108,6 +124,8 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
         p.Balance -= bets.Sum();
         for (int i = 0; i < rule.Spots; i++)
             seat.Stakes[i] += bets[i];
+        for (int i = 0; i < rule.Draws; i++)
+            seat.WinValues[i] += wins[i];
         seat.Round = round;
         return Results.Json(new { success = true });
     }
@@ -135,7 +153,7 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
         {
             p.Balance += seat.Win;
             seat.Win = 0;
-            Array.Clear(seat.Stakes);
+            Clear(seat);
         }
         var last = ResultOf(round - 1);
         var (numbers, bonuses) = History(round - 1);
