@@ -94,25 +94,13 @@ namespace GameHost
             return (spots.Select(s => s.GetComponent<Button>()).ToArray(), numbers);
         }
 
-        static BonusPopupAnimator RouletteBonusPopup(Transform canvas)
-        {
-            var popper = Kit.Add<popperEffect>("popper", canvas);
-            popper.canvas = canvas.GetComponent<Canvas>();
-            var bonusPopup = Kit.Add<BonusPopupAnimator>("bonusPopup", canvas);
-            bonusPopup.popper = popper;
-            bonusPopup.popup = (RectTransform)Kit.UI("popup", bonusPopup.transform).transform;
-            bonusPopup.explosion = Kit.Add<stopBonusExplosion>("explosion", bonusPopup.popup).gameObject;
-            Kit.Fill(bonusPopup, bonusPopup.popup);
-            return bonusPopup;
-        }
-
         static readonly int[] RouletteChips = { 1, 5, 10, 50, 100, 500, 1000, 0 };
 
         static void FunRouletteEuropean()
         {
             var canvas = Kit.Canvas().transform;
             var game = Kit.Add<funrouletteEu>("funrouletteEu", canvas);
-            game.bonusPopup = RouletteBonusPopup(canvas);
+            game.bonusPopup = Kit.BonusPopup(canvas);
 
             var table = Kit.UI("table", canvas);
             game.tableZoomClass = table.AddComponent<BettingTableZoom>();
@@ -120,7 +108,12 @@ namespace GameHost
             (game.BetPosButtons, game.TablePositions) = RouletteTable<funrouletteEuBetPos>(table.transform, false, pos =>
             {
                 pos.manager = game;
-                pos.winMarker?.AddComponent<funrouletteEuWinMarker>();
+                if (pos.winMarker == null) return;
+                pos.winMarker.AddComponent<funrouletteEuWinMarker>();
+                // The marker's clip hides it when it has played (its Animation Event).
+                var clip = pos.winMarker.AddComponent<Animator>();
+                clip.eventFunction = nameof(funrouletteEuWinMarker.StopHighlightAnim);
+                clip.eventTime = 5f;
             });
 
             var chooser = game.coinSelectionManagerClass = Kit.Add<funrouletteEuCoinSelectionManager>("coinSelectionManager", canvas);

@@ -32,6 +32,8 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
     [
         // Scene GreenFuntarget. The client shows no payout; 9 is what the classic 10-number target pays.
         new("G-21", 10, 9, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
+        // Scene YellowFuntarget: the same target; the client shows bonuses up to 15 (coin animation, history, popup).
+        new("G-18", 10, 9, [1, 1, 1, 1, 1, 1, 2, 2, 4, 10]),
         // Scene FunRouletteEuropean: the 156 spots of a single-zero table, numbers 0..36; bonuses as the popup shows them.
         new("G-20", 156, 0, [1, 1, 1, 1, 1, 1, 1, 1, 2, 3], 37),
     ];
