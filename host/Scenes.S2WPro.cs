@@ -27,14 +27,17 @@ namespace GameHost
         }
 
         /// <summary>The coin shower that CoinFlowAnim hides at start and its clip's event hides after it played.</summary>
-        static GameObject CoinFlow(Transform canvas)
+        static GameObject CoinFlow(Transform canvas) =>
+            Animated<CoinFlowAnim>(Kit.Image("CoinFlow", canvas).gameObject, nameof(CoinFlowAnim.StopCoinFlowAnim), 2f);
+
+        /// <summary>An object that plays a clip whose event calls `function` of its script T after `seconds`.</summary>
+        static GameObject Animated<T>(GameObject go, string function, float seconds) where T : Component
         {
-            var flow = Kit.Image("CoinFlow", canvas);
-            flow.gameObject.AddComponent<CoinFlowAnim>();
-            var clip = flow.gameObject.AddComponent<Animator>();
-            clip.eventFunction = nameof(CoinFlowAnim.StopCoinFlowAnim);
-            clip.eventTime = 2f;
-            return flow.gameObject;
+            go.AddComponent<T>();
+            var clip = go.AddComponent<Animator>();
+            clip.eventFunction = function;
+            clip.eventTime = seconds;
+            return go;
         }
 
         /// <summary>Chips Chip&lt;value&gt; with their glow, onClick to the manager's SelectCoin.</summary>

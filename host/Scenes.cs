@@ -21,6 +21,7 @@ namespace GameHost
             Runtime.AddScene("Lobby", Lobby);
             RegisterFunTarget();
             RegisterS2WPro();
+            RegisterBrownRoulette();
         }
 
         static void Intro()

@@ -17,6 +17,8 @@ class SmartGame(SmartRule rule, Random rng)
         // Scene Spin2WinPro: wheel 0-9. The client shows no payout; 9 as on the 10-number target. Bonuses up
         // to 10 show as an image on the wheel, higher ones in the bonus popup.
         new("G-13", 10, 10, 9, [1, 1, 1, 1, 1, 1, 1, 1, 2, 2, 3, 5, 10, 20, 50]),
+        // Scene BrownRoulette: a single-zero table of 156 spots; the client sends win_values.
+        new("G-25", 156, 37, 0, [1, 1, 1, 1, 1, 1, 2, 3, 5]),
     ];
 
     // Each player's spins in this game, newest last.
