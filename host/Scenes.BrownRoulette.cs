@@ -21,7 +21,7 @@ namespace GameHost
         {
             var canvas = Kit.Canvas().transform;
             var game = Kit.Add<BrownRoulette>("BrownRoulette", canvas);
-            game.bonusPopup = BonusPopup(canvas);
+            game.bonusPopup = Kit.BonusPopup(canvas);
 
             var table = Kit.UI("table", canvas).transform;
             (game.BetPosButtons, game.TablePositions) = RouletteTable<RouletteBetPos>(table, false, pos =>

@@ -13,19 +13,6 @@ namespace GameHost
             Runtime.AddScene("Spin2WinPro", Spin2WinPro);
         }
 
-        /// <summary>The bonus popup with its confetti popper, as the games that show one hold it.</summary>
-        static BonusPopupAnimator BonusPopup(Transform canvas)
-        {
-            var popper = Kit.Add<popperEffect>("popper", canvas);
-            popper.canvas = canvas.GetComponent<Canvas>();
-            var bonusPopup = Kit.Add<BonusPopupAnimator>("bonusPopup", canvas);
-            bonusPopup.popper = popper;
-            bonusPopup.popup = (RectTransform)Kit.UI("popup", bonusPopup.transform).transform;
-            bonusPopup.explosion = Kit.Add<stopBonusExplosion>("explosion", bonusPopup.popup).gameObject;
-            Kit.Fill(bonusPopup, bonusPopup.popup);
-            return bonusPopup;
-        }
-
         /// <summary>The coin shower that CoinFlowAnim hides at start and its clip's event hides after it played.</summary>
         static GameObject CoinFlow(Transform canvas) =>
             Animated<CoinFlowAnim>(Kit.Image("CoinFlow", canvas).gameObject, nameof(CoinFlowAnim.StopCoinFlowAnim), 2f);
@@ -57,7 +44,7 @@ namespace GameHost
         {
             var canvas = Kit.Canvas().transform;
             var game = Kit.Add<S2WPro>("S2WPro", canvas);
-            game.bonusPopup = BonusPopup(canvas);
+            game.bonusPopup = Kit.BonusPopup(canvas);
 
             game.BetPosButtons = new Button[10];
             for (int i = 0; i < 10; i++)
