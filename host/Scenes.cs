@@ -22,6 +22,7 @@ namespace GameHost
             RegisterFunTarget();
             RegisterYellowFuntarget();
             RegisterS2WPro();
+            RegisterRoulette();
             RegisterBrownRoulette();
         }
 
