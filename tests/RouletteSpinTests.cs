@@ -65,6 +65,7 @@ namespace Tests
             var won = s.WaitFor("finalWinNoTxt: \"30\"", 10);
             Assert.Contains("Bet30/winMarker: image winMarker", won);
             Assert.Contains("history/Red0: \"30\"", won);
+            Assert.Equal(UnityEngine.Color.red, Player.Find("finalWinNoTxt").GetComponent<TMPro.TMP_Text>().color);
             Assert.Contains("totalWinTxt: \"You Won 1800.00\"", won);
             // Pocket 15 of the wheel's 37: the side wheel turns to it, the ball lies in it.
             Assert.Equal(15 * 360.0 / 37, Rotation("sideWheel"), 0.5);

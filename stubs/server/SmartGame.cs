@@ -50,9 +50,9 @@ class SmartGame(SmartRule rule, Random rng)
     {
         var bets = JsonSerializer.Deserialize<int[]>(betValues);
         var wins = winValues == "" ? null : JsonSerializer.Deserialize<double[]>(winValues);
-        if (bets == null || bets.Length != rule.Spots || bets.Any(b => b < 0) || wins != null && wins.Length != rule.Numbers)
+        if (bets == null || bets.Length != rule.Spots || wins != null && wins.Length != rule.Numbers)
             return Fail("Invalid bet");
-        if (bets.Sum() == 0 || bets.Sum() > p.Balance)
+        if (bets.Sum() > p.Balance)
             return Fail("Insufficient balance");
         var r = new Result(rng.Next(rule.Numbers), rule.Bonuses[rng.Next(rule.Bonuses.Length)]);
         double win = (wins != null ? wins[r.Number] : bets[r.Number] * rule.Payout) * r.Bonus;
