@@ -27,6 +27,7 @@ namespace GameHost
             RegisterS2WPro();
             RegisterS2WTimer();
             RegisterRoulette();
+            RegisterBrownRoulette();
         }
 
         static void Intro()
