@@ -14,6 +14,7 @@ namespace GameHost
         static void RegisterRoulette()
         {
             Runtime.AddScene("FunRouletteEuropean", FunRouletteEuropean);
+            Runtime.AddScene("AmericanFunRlt", AmericanFunRlt);
         }
 
         /// <summary>A bet spot of a roulette table: its name, its Type (which sets its payout) and the numbers it pays on.</summary>
@@ -155,6 +156,77 @@ namespace GameHost
             game.TakeButtonAnim = Kit.UI("TakeButtonAnim", game.TakeButton.transform);
             game.CancelBetButtonAnim = Kit.UI("CancelBetButtonAnim", game.CancelBetButton.transform);
             game.clockBaseBlink = Kit.Image("clockBaseBlink", canvas).gameObject;
+            Kit.Add<escapetolobby>("escapetolobby", canvas);
+            Kit.Fill(game, canvas);
+        }
+
+        static void AmericanFunRlt()
+        {
+            var canvas = Kit.Canvas().transform;
+            var game = Kit.Add<AmericanFunRlt>("AmericanFunRlt", canvas);
+            game.bonusPopup = Kit.BonusPopup(canvas);
+            var layout = game.BetLayoutControllerClass = Kit.Add<BetLayoutController>("BetLayoutController", canvas);
+
+            var table = Kit.UI("table", canvas);
+            layout.table = (RectTransform)table.transform;
+            (game.BetPosButtons, game.TablePositions) = RouletteTable<AmericanFunRltBetPos>(table.transform, true, pos => pos.manager = game);
+
+            var chooser = game.coinSelectionManagerClass = Kit.Add<AmericanFunRltCoinSelectionManager>("coinSelectionManager", canvas);
+            game.Coins = chooser.coins = RouletteChips.Select((v, i) =>
+            {
+                var button = Kit.Button("Chip" + v, canvas);
+                var chip = button.gameObject.AddComponent<AmericanFunRltCoinButton>();
+                chip.coinValue = v;
+                chip.coinButton = button;
+                chip.buttonImage = button.GetComponent<Image>();
+                chip.normalSprite = chip.buttonImage.sprite;
+                chip.selectedSprite = Kit.Sprite("Chip" + v + "Selected");
+                button.onClick.AddListener(() => chooser.SelectCoin(chip));
+                Kit.Set(layout, "chip" + (i + 1), button.transform);
+                return chip;
+            }).ToArray();
+
+            var wheel = game.wheelSpinner = Kit.Add<RouletteControllerAmerican>("wheelSpinner", canvas);
+            layout.wheel = (RectTransform)wheel.transform;
+            wheel.wheel = Kit.Image("wheel", wheel.transform).rectTransform;
+            wheel.ballPivot = (RectTransform)Kit.UI("ballPivot", wheel.transform).transform;
+            wheel.ball = Kit.Image("ball", wheel.ballPivot).rectTransform;
+            wheel.AmericanFunRltClass = game;
+            wheel.diamondAnimClass = Kit.Add<AmericanFnrltDiamondAnim>("diamondAnim", wheel.transform);
+            wheel.diamondAnimClass.diamond = Kit.Image("diamond", wheel.diamondAnimClass.transform).gameObject;
+            wheel.diamondAnimClass.diamondAnim = Kit.Image("diamondAnim", wheel.diamondAnimClass.transform).gameObject;
+            game.WinManagerClass = Kit.Add<AmericanFunRltWinManager>("winManager", canvas);
+            game.WinManagerClass.AmericanFunRltClass = game;
+
+            game.HistoryBox = Enumerable.Range(0, 10).Select(i =>
+            {
+                var box = Kit.Add<AmericanFunRltHistoryBox>("History" + i, canvas);
+                Kit.Fill(box);
+                return box.gameObject;
+            }).ToArray();
+
+            game.BetButton = Kit.Button("BetButton", canvas, game.BetButtonClick);
+            game.PrevButton = Kit.Button("PrevButton", canvas, game.PrevButtonClick);
+            game.TakeButton = Kit.Button("TakeButton", canvas, game.takeButtonClicked);
+            game.CancelBetButton = Kit.Button("CancelBetButton", canvas, game.clearAllBetPos_Clicked);
+            game.CancelSpecificBetButton = Kit.Button("CancelSpecificBetButton", canvas, game.cancelSpecificBetButton_Clicked);
+            game.ZoomButton = Kit.Button("ZoomButton", canvas, game.zoomButtonClicked);
+            Kit.Text("zoomTxt", game.ZoomButton.transform, "Wheel Zoom: ON");
+            Kit.Button("exitBtn", canvas, game.exitButton_clicked);
+            game.BetButtonAnim = Kit.UI("BetButtonAnim", game.BetButton.transform);
+            game.PrevBtnAnim = Kit.UI("PrevBtnAnim", game.PrevButton.transform);
+            game.TakeButtonAnim = Kit.UI("TakeButtonAnim", game.TakeButton.transform);
+            game.CancelBetButtonAnim = Kit.UI("CancelBetButtonAnim", game.CancelBetButton.transform);
+            game.CancelSpecificBetButtonAnim = Kit.UI("CancelSpecificBetButtonAnim", game.CancelSpecificBetButton.transform);
+            game.clockBaseBlink = Kit.Image("clockBaseBlink", canvas).gameObject;
+            layout.zoomButton = (RectTransform)game.ZoomButton.transform;
+            layout.cancelButton = (RectTransform)game.CancelBetButton.transform;
+            layout.cancelSpecificButton = (RectTransform)game.CancelSpecificBetButton.transform;
+            layout.takeButton = (RectTransform)game.TakeButton.transform;
+            layout.betButton = (RectTransform)game.BetButton.transform;
+            layout.rebetButton = (RectTransform)game.PrevButton.transform;
+            layout.BlackImage = Kit.Image("BlackImage", canvas).gameObject;
+            Kit.Fill(layout, Kit.UI("zoomedLayout", canvas).transform);
             Kit.Add<escapetolobby>("escapetolobby", canvas);
             Kit.Fill(game, canvas);
         }

@@ -36,6 +36,8 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
         new("G-18", 10, 9, [1, 1, 1, 1, 1, 1, 2, 2, 4, 10]),
         // Scene FunRouletteEuropean: the 156 spots of a single-zero table, numbers 0..36; bonuses as the popup shows them.
         new("G-20", 156, 0, [1, 1, 1, 1, 1, 1, 1, 1, 2, 3], 37),
+        // Scene AmericanFunRlt: the 160 spots of a double-zero table, numbers 0..37 (37 = "00").
+        new("G-19", 160, 0, [1, 1, 1, 1, 1, 1, 1, 1, 2, 3], 38),
     ];
 
     // Index = round; round 0 is a made-up result shown before the first round ends.
