@@ -13,28 +13,18 @@ namespace GameHost
             Runtime.AddScene("Spin2WinPro", Spin2WinPro);
         }
 
-        /// <summary>The bonus popup with its confetti popper, as the games that show one hold it.</summary>
-        static BonusPopupAnimator BonusPopup(Transform canvas)
-        {
-            var popper = Kit.Add<popperEffect>("popper", canvas);
-            popper.canvas = canvas.GetComponent<Canvas>();
-            var bonusPopup = Kit.Add<BonusPopupAnimator>("bonusPopup", canvas);
-            bonusPopup.popper = popper;
-            bonusPopup.popup = (RectTransform)Kit.UI("popup", bonusPopup.transform).transform;
-            bonusPopup.explosion = Kit.Add<stopBonusExplosion>("explosion", bonusPopup.popup).gameObject;
-            Kit.Fill(bonusPopup, bonusPopup.popup);
-            return bonusPopup;
-        }
-
         /// <summary>The coin shower that CoinFlowAnim hides at start and its clip's event hides after it played.</summary>
-        static GameObject CoinFlow(Transform canvas)
+        static GameObject CoinFlow(Transform canvas) =>
+            Animated<CoinFlowAnim>(Kit.Image("CoinFlow", canvas).gameObject, nameof(CoinFlowAnim.StopCoinFlowAnim), 2f);
+
+        /// <summary>An object that plays a clip whose event calls `function` of its script T after `seconds`.</summary>
+        static GameObject Animated<T>(GameObject go, string function, float seconds) where T : Component
         {
-            var flow = Kit.Image("CoinFlow", canvas);
-            flow.gameObject.AddComponent<CoinFlowAnim>();
-            var clip = flow.gameObject.AddComponent<Animator>();
-            clip.eventFunction = nameof(CoinFlowAnim.StopCoinFlowAnim);
-            clip.eventTime = 2f;
-            return flow.gameObject;
+            go.AddComponent<T>();
+            var clip = go.AddComponent<Animator>();
+            clip.eventFunction = function;
+            clip.eventTime = seconds;
+            return go;
         }
 
         /// <summary>Chips Chip&lt;value&gt; with their glow, onClick to the manager's SelectCoin.</summary>
@@ -54,7 +44,7 @@ namespace GameHost
         {
             var canvas = Kit.Canvas().transform;
             var game = Kit.Add<S2WPro>("S2WPro", canvas);
-            game.bonusPopup = BonusPopup(canvas);
+            game.bonusPopup = Kit.BonusPopup(canvas);
 
             game.BetPosButtons = new Button[10];
             for (int i = 0; i < 10; i++)

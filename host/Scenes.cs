@@ -23,6 +23,7 @@ namespace GameHost
             RegisterYellowFuntarget();
             RegisterS2WPro();
             RegisterRoulette();
+            RegisterBrownRoulette();
         }
 
         static void Intro()
