@@ -5,12 +5,13 @@ using System.Text.Json;
 
 namespace StandInServer;
 
-// Code: the game code of its smart_init load (shared by several scenes). Port: the websocket port the scene names. Outcomes: numbers drawn, 0..Outcomes-1 ("numb"). Payout: what one
-// unit staked on the drawn spot pays (times the bonus) where the client sends no win_values; where it does, the
-// win is win_values[numb] times the bonus. History: entries sent in "history"/"bonusHistory". WinAt: seconds from
-// the draw to win_generated (negative: before it). Gap: seconds from the draw to the next start_timer. Bonuses: the
-// bonus draw, each entry equally likely. Extra: more fields for the messages that carry the history, from the
-// results, newest first.
+// Code: the game code its smart_init load names (several scenes share G-24: the first row with it answers). Port:
+// the websocket port the scene names. Outcomes: numbers drawn, 0..Outcomes-1 ("numb"). Payout: what one unit staked
+// on the drawn spot pays (times the bonus) where the client sends no win_values; where it does, the win is
+// win_values[numb] times the bonus. History: entries sent in "history"/"bonusHistory". WinAt: seconds from the draw
+// to win_generated (negative: before it). Gap: seconds from the draw to the next start_timer. Bonuses: the bonus
+// draw, each entry equally likely. Extra: more fields for the messages that carry the history, from the results,
+// newest first.
 record TimerRule(string Code, int Port, int Outcomes, int Payout, bool WinValues, int History, int WinAt, int Gap,
     int[] Bonuses, Func<List<Result>, Dictionary<string, object>>? Extra = null);
 
@@ -44,8 +45,8 @@ class TimerGame(TimerRule rule, object state, int length, Random rng)
 {
     public static readonly TimerRule[] Rules =
     [
-        // Scene Spin2WinTimer: a 10-number wheel, like Spin2Win Pro; the spin waits 5.5 s for the result and lands
-        // 9 s after the draw, the balance refresh follows 2.5 s later.
+        // Scene Spin2WinTimer: a 10-number wheel, like Spin2Win Pro. The spin starts at the client's tick 0 (up to 1 s
+        // late: timestamps are whole seconds) and waits 5.5 s for the result; it lands 9 s after, the refresh 2.5 s later.
         new("G-24", 25007, 10, 9, false, 10, 2, 15, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
     ];
 
