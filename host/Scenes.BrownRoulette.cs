@@ -1,4 +1,5 @@
-// The BrownRoulette scene ("Roulette Spin") as Unity held it (notes/roulette2.md, section D).
+// The BrownRoulette scene ("Roulette Spin") as Unity held it (notes/roulette2.md, section D), and the parts that
+// the other roulettes of that group share with it: racetrack, chips, history strip and status message.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -17,6 +18,54 @@ namespace GameHost
         /// <summary>The single-zero wheel's pockets in order, as SpinRoulette turns them.</summary>
         static readonly int[] WheelOrder = { 0, 32, 15, 19, 4, 21, 2, 25, 17, 34, 6, 27, 13, 36, 11, 30, 8, 23, 10, 5, 24, 16, 33, 1, 20, 14, 31, 9, 22, 18, 29, 7, 28, 12, 35, 3, 26 };
 
+        /// <summary>The racetrack: each number with its two neighbours on either side of the wheel; T the game's neighbour-spot component.</summary>
+        static Button[] Racetrack<T>(Transform canvas, Button[] numbers, Action<T> setUp) where T : Component
+        {
+            var track = Kit.UI("racetrack", canvas).transform;
+            return WheelOrder.Select((n, i) =>
+            {
+                var pos = Kit.Button("Neighbour" + n, track).gameObject.AddComponent<T>();
+                Kit.Set(pos, "glow", Array.Empty<Image>());
+                Kit.Set(pos, "members", Enumerable.Range(i - 2, 5).Select(j => numbers[WheelOrder[(j + 37) % 37]]).ToArray());
+                setUp(pos);
+                return pos.GetComponent<Button>();
+            }).ToArray();
+        }
+
+        /// <summary>The roulette chips Chip&lt;value&gt;, the 2 chip first and the 0 (eraser) chip last, onClick to SelectCoin.</summary>
+        static RouletteCoin[] RouletteCoins(Transform canvas, out RouletteCoinSelectionManager chips)
+        {
+            var manager = chips = Kit.Add<RouletteCoinSelectionManager>("coinSelectionManager", canvas);
+            return chips.coins = new[] { 2, 5, 10, 20, 50, 100, 500, 1000, 0 }.Select(v =>
+            {
+                var coin = Kit.Button("Chip" + v, canvas).gameObject.AddComponent<RouletteCoin>();
+                coin.coinValue = v;
+                coin.coinButton = coin.GetComponent<Button>();
+                coin.glowImage = Kit.Image("glow", coin.transform);
+                coin.coinButton.onClick.AddListener(() => manager.SelectCoin(coin));
+                return coin;
+            }).ToArray();
+        }
+
+        /// <summary>The history strip: 12 slots for each colour.</summary>
+        static RouletteHistoryManager RouletteHistory(Transform canvas)
+        {
+            var history = Kit.Add<RouletteHistoryManager>("history", canvas);
+            history.GreenHistory = Enumerable.Range(0, 12).Select(i => Kit.Text("Green" + i, history.transform)).ToArray();
+            history.BlackHistory = Enumerable.Range(0, 12).Select(i => Kit.Text("Black" + i, history.transform)).ToArray();
+            history.RedHistory = Enumerable.Range(0, 12).Select(i => Kit.Text("Red" + i, history.transform)).ToArray();
+            return history;
+        }
+
+        /// <summary>The status message with its six sprites, in the order showMessage indexes them.</summary>
+        static popupMessage RoulettePopup(Transform canvas)
+        {
+            var popup = Kit.Add<popupMessage>("Popupmsg", canvas);
+            popup.message = Kit.Image("message", popup.transform).gameObject;
+            popup.images = new[] { "placebet", "betok", "lastcall", "nomorebet", "wait", "minimum10" }.Select(Kit.Sprite).ToArray();
+            return popup;
+        }
+
         static void BrownRoulette()
         {
             var canvas = Kit.Canvas().transform;
@@ -30,27 +79,8 @@ namespace GameHost
                 pos.dispCoin = Sprites("coin", 7);
                 if (pos.winMarker) Animated<RouletteWinMarker>(pos.winMarker, nameof(RouletteWinMarker.StopHighlightAnim), 2f);
             });
-            // The racetrack: each number with its two neighbours on either side of the wheel.
-            var track = Kit.UI("racetrack", canvas).transform;
-            game.NeighbourPositions = WheelOrder.Select((n, i) =>
-            {
-                var pos = Kit.Button("Neighbour" + n, track).gameObject.AddComponent<NeighbourBetPos>();
-                pos.manager = game;
-                pos.glow = Array.Empty<Image>();
-                pos.members = Enumerable.Range(i - 2, 5).Select(j => game.TablePositions[WheelOrder[(j + 37) % 37]]).ToArray();
-                return pos.GetComponent<Button>();
-            }).ToArray();
-
-            var chips = game.coinSelectionManagerClass = Kit.Add<RouletteCoinSelectionManager>("coinSelectionManager", canvas);
-            game.Coins = chips.coins = new[] { 2, 5, 10, 20, 50, 100, 500, 1000, 0 }.Select(v =>
-            {
-                var coin = Kit.Button("Chip" + v, canvas).gameObject.AddComponent<RouletteCoin>();
-                coin.coinValue = v;
-                coin.coinButton = coin.GetComponent<Button>();
-                coin.glowImage = Kit.Image("glow", coin.transform);
-                coin.coinButton.onClick.AddListener(() => chips.SelectCoin(coin));
-                return coin;
-            }).ToArray();
+            game.NeighbourPositions = Racetrack<NeighbourBetPos>(canvas, game.TablePositions, pos => pos.manager = game);
+            game.Coins = RouletteCoins(canvas, out game.coinSelectionManagerClass);
             game.RemoveButton = game.Coins[8].coinButton;
 
             var wheel = game.wheelSpinner = Kit.Add<SpinRoulette>("wheelSpinner", canvas);
@@ -63,13 +93,8 @@ namespace GameHost
             side.winBall = Kit.Image("winBall", side.transform).gameObject;
             side.mainRoulette = wheel;
 
-            var history = game.Historymanager = Kit.Add<RouletteHistoryManager>("history", canvas);
-            history.GreenHistory = Enumerable.Range(0, 12).Select(i => Kit.Text("Green" + i, history.transform)).ToArray();
-            history.BlackHistory = Enumerable.Range(0, 12).Select(i => Kit.Text("Black" + i, history.transform)).ToArray();
-            history.RedHistory = Enumerable.Range(0, 12).Select(i => Kit.Text("Red" + i, history.transform)).ToArray();
-            var popup = game.Popupmsg = Kit.Add<popupMessage>("Popupmsg", canvas);
-            popup.message = Kit.Image("message", popup.transform).gameObject;
-            popup.images = new[] { "placebet", "betok", "lastcall", "nomorebet", "wait", "minimum10" }.Select(Kit.Sprite).ToArray();
+            game.Historymanager = RouletteHistory(canvas);
+            game.Popupmsg = RoulettePopup(canvas);
 
             game.DoubleButton = Kit.Button("DoubleButton", canvas, game.DoubleButtonClick);
             game.RepeatButton = Kit.Button("RepeatButton", canvas, game.PrevButtonClick);

@@ -28,6 +28,7 @@ namespace GameHost
             RegisterS2WTimer();
             RegisterRoulette();
             RegisterBrownRoulette();
+            RegisterBlueRoulette();
         }
 
         static void Intro()

@@ -110,8 +110,8 @@ public static class GameServer
         MapAuth(app, s, "/take_win", (f, p, key) => Game(s, f, g => g.Win(p)));
         MapAuth(app, s, "/take_prize_take", (f, p, key) => Game(s, f, g => g.Claim(p)));
         MapAuth(app, s, "/time_adj", (f, p, key) => Game(s, f, g => g.Clock()));
-        MapAuth(app, s, "/smart_init", (f, p, key) => timers.Find(t => t.Code == f["game_code"].ToString()) is { } timer
-            ? timer.Load(p) : Smart(s, f, g => g.Load(p)));
+        MapAuth(app, s, "/smart_init", (f, p, key) => timers.Find(t => t.Loads(f["game_code"].ToString())) is { } timer
+            ? timer.Load(p, f["game_code"].ToString()) : Smart(s, f, g => g.Load(p)));
         MapAuth(app, s, "/smart_buy", (f, p, key) => Smart(s, f, g => g.Bet(p, f["bet_values"].ToString(), f["win_values"].ToString())));
 
         app.StartAsync().Wait();

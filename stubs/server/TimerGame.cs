@@ -11,9 +11,9 @@ namespace StandInServer;
 // win_values[numb] times the bonus. History: entries sent in "history"/"bonusHistory". WinAt: seconds from the draw
 // to win_generated (negative: before it). Gap: seconds from the draw to the next start_timer. Bonuses: the bonus
 // draw, each entry equally likely. Extra: more fields for the messages that carry the history, from the results,
-// newest first.
+// newest first. Also: a second game code whose scene plays the same rounds on the same port.
 record TimerRule(string Code, int Port, int Outcomes, int Payout, bool WinValues, int History, int WinAt, int Gap,
-    int[] Bonuses, Func<List<Result>, Dictionary<string, object>>? Extra = null);
+    int[] Bonuses, Func<List<Result>, Dictionary<string, object>>? Extra = null, string? Also = null);
 
 // One connected client: the player its initial_start named (null for an unknown key).
 class Connection(WebSocket socket)
@@ -48,10 +48,14 @@ class TimerGame(TimerRule rule, object state, int length, Random rng)
         // Scene Spin2WinTimer: a 10-number wheel, like Spin2Win Pro. The spin starts at the client's tick 0 (up to 1 s
         // late: timestamps are whole seconds) and waits 5.5 s for the result; it lands 9 s after, the refresh 2.5 s later.
         new("G-24", 25007, 10, 9, false, 10, 2, 15, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
+        // Scenes BlueRoulette (G-16) and GreenRoulette (G-15): a single-zero table of 156 spots, the client sends
+        // win_values. The result comes at 5 s left (bets go at 10 s); the wheel turns 8 s from the draw, the balance
+        // refresh follows 3.5 s later.
+        new("G-16", 25009, 37, 0, true, 12, -5, 15, [1, 1, 1, 1, 1, 1, 2, 3, 5], Also: "G-15"),
     ];
 
     public int Port => rule.Port;
-    public string Code => rule.Code;
+    public bool Loads(string code) => code == rule.Code || code == rule.Also;
 
     readonly List<Connection> connections = [];
     readonly List<Result> results = []; // newest first
@@ -102,8 +106,8 @@ class TimerGame(TimerRule rule, object state, int length, Random rng)
     }
 
     // smart_init: the balance, and the number of the player's next round in this game code.
-    public IResult Load(Player p) =>
-        Results.Json(new { success = true, game_code = rule.Code, balance = p.Balance, play_count = p.Plays.GetValueOrDefault(rule.Code) + 1 });
+    public IResult Load(Player p, string code) =>
+        Results.Json(new { success = true, game_code = code, balance = p.Balance, play_count = p.Plays.GetValueOrDefault(rule.Code) + 1 });
 
     static async Task Until(long unixMs, CancellationToken stop)
     {
