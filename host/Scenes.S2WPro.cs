@@ -50,6 +50,24 @@ namespace GameHost
                 return coin;
             }).ToArray();
 
+        /// <summary>The win popup: its panel and amount.</summary>
+        static S2WProWinPopup S2WWinPopup(Transform canvas)
+        {
+            var win = Kit.Add<S2WProWinPopup>("WinPopup", canvas);
+            win.popup = (RectTransform)Kit.Image("popup", win.transform).transform;
+            win.winTxt = Kit.Text("winTxt", win.popup);
+            return win;
+        }
+
+        /// <summary>The status message with its six sprites, in the order showMessage indexes them.</summary>
+        static S2WPopupMessage S2WPopupMessages(Transform canvas)
+        {
+            var popup = Kit.Add<S2WPopupMessage>("Popupmsg", canvas);
+            popup.message = Kit.Image("message", popup.transform).gameObject;
+            popup.images = new[] { "placebet", "betok", "lastcall", "nomorebet", "topup", "wait" }.Select(Kit.Sprite).ToArray();
+            return popup;
+        }
+
         static void Spin2WinPro()
         {
             var canvas = Kit.Canvas().transform;
@@ -102,12 +120,8 @@ namespace GameHost
             game.wheelRingLight = Kit.Image("wheelRingLight", canvas).gameObject;
             game.wheelCenterRingLight = Kit.Image("wheelCenterRingLight", canvas).gameObject;
             game.CoinFlow = CoinFlow(canvas);
-            var win = game.WinPopupClass = Kit.Add<S2WProWinPopup>("WinPopup", canvas);
-            win.popup = (RectTransform)Kit.Image("popup", win.transform).transform;
-            win.winTxt = Kit.Text("winTxt", win.popup);
-            var popup = game.Popupmsg = Kit.Add<S2WPopupMessage>("Popupmsg", canvas);
-            popup.message = Kit.Image("message", popup.transform).gameObject;
-            popup.images = new[] { "placebet", "betok", "lastcall", "nomorebet", "topup", "wait" }.Select(Kit.Sprite).ToArray();
+            game.WinPopupClass = S2WWinPopup(canvas);
+            game.Popupmsg = S2WPopupMessages(canvas);
             Kit.Add<escapetolobby>("escapetolobby", canvas);
             Kit.Fill(game, canvas);
         }
