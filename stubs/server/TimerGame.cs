@@ -47,7 +47,31 @@ class TimerGame(TimerRule rule, object state, int length, Random rng)
         // Scene Spin2WinTimer: a 10-number wheel, like Spin2Win Pro; the spin waits 5.5 s for the result and lands
         // 9 s after the draw, the balance refresh follows 2.5 s later.
         new("G-24", 25007, 10, 9, false, 10, 2, 15, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
+        // Scene AndarBahar: 104 outcomes, the order of the client's win_values (see AndarBahar below); the deal
+        // starts at the draw and takes at most 9 s with the win popup, the balance refresh follows 1 s later.
+        new("G-14", 3005, 104, 0, true, 5, 0, 12, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4], AndarBahar),
     ];
+
+    // Andar Bahar: outcome o is the house card o % 52 + 1 (rank: id % 13) won by side o / 52 (0 Andar, 1 Bahar). The
+    // deal goes Bahar first, so the first card of the house card's rank lands at an even place for Bahar, an odd one
+    // for Andar; at most 8 cards, so the show ends within the gap.
+    static Dictionary<string, object> AndarBahar(List<Result> history)
+    {
+        var shown = Enumerable.Range(0, 5).Select(i => i < history.Count ? history[i].Number : -1).ToArray();
+        var fields = new Dictionary<string, object>
+        {
+            ["history"] = shown.Select(o => o < 0 ? -1 : o % 52 + 1).ToArray(),
+            ["sideHistory"] = shown.Select(o => o < 0 ? -1 : o / 52).ToArray(),
+        };
+        if (history.Count == 0) return fields;
+        int outcome = history[0].Number, card = outcome % 52 + 1;
+        var rng = new Random(history.Count * 104 + outcome); // the round's deal, the same in each of its messages
+        int before = 2 * rng.Next(4) + 1 - outcome / 52;
+        var deck = Enumerable.Range(1, 52).Where(c => c != card).OrderBy(_ => rng.Next()).ToList();
+        fields["distributing_cards"] = deck.Where(c => c % 13 != card % 13).Take(before).Append(deck.First(c => c % 13 == card % 13)).ToArray();
+        fields["numb"] = fields["win_no"] = fields["last_win_no"] = card;
+        return fields;
+    }
 
     public int Port => rule.Port;
     public string Code => rule.Code;
