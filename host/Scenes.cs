@@ -26,6 +26,8 @@ namespace GameHost
             RegisterYellowFuntarget();
             RegisterS2WPro();
             RegisterS2WTimer();
+            RegisterRoulette();
+            RegisterBrownRoulette();
             RegisterAndarBahar();
         }
 
