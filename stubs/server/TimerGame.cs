@@ -47,6 +47,9 @@ class TimerGame(TimerRule rule, object state, int length, Random rng)
         // Scene Spin2WinTimer: a 10-number wheel, like Spin2Win Pro; the spin waits 5.5 s for the result and lands
         // 9 s after the draw, the balance refresh follows 2.5 s later.
         new("G-24", 25007, 10, 9, false, 10, 2, 15, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
+        // Scene DoubleChance: numbers 00-99 (Bahar tens, Andar units) paid by win_values; the client spins at the draw
+        // if the result is in, else gives it 2 s more; the panel is back 14 s after the draw.
+        new("G-23", 25005, 100, 0, true, 7, 0, 15, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
     ];
 
     public int Port => rule.Port;

@@ -215,6 +215,9 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup
     {
+        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
+        public Constraint constraint;
+        public int constraintCount = 2;
         public Vector2 cellSize = new Vector2(100, 100);
         public Vector2 spacing;
         internal override void Layout() { }
