@@ -20,7 +20,7 @@ namespace Tests
 {
     sealed class Session : IDisposable
     {
-        static readonly string Prefs = Path.Combine(Path.GetTempPath(), "standin-tests-playerprefs.txt");
+        static readonly string Prefs = Path.Combine(Path.GetTempPath(), $"standin-tests-playerprefs-{Environment.ProcessId}.txt");
         static readonly TextWriter OriginalError = Console.Error;
         readonly WebApplication server;
         readonly StringWriter errors = new StringWriter();
