@@ -90,7 +90,7 @@ public static class GameServer
         });
 
         MapAuth(app, s, "/take_start", (f, p, key) => Game(s, f, g => g.Load(p)));
-        MapAuth(app, s, "/take_buy_coupon", (f, p, key) => Game(s, f, g => g.Bet(p, f["bet_values"].ToString())));
+        MapAuth(app, s, "/take_buy_coupon", (f, p, key) => Game(s, f, g => g.Bet(p, f)));
         MapAuth(app, s, "/take_win", (f, p, key) => Game(s, f, g => g.Win(p)));
         MapAuth(app, s, "/take_prize_take", (f, p, key) => Game(s, f, g => g.Claim(p)));
         MapAuth(app, s, "/time_adj", (f, p, key) => Game(s, f, g => g.Clock()));

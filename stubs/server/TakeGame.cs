@@ -5,8 +5,10 @@ using static StandInServer.GameServer;
 namespace StandInServer;
 
 // Spots: bet spots and numbers 0..Spots-1. Payout: what one unit staked on the drawn spot pays
-// (times the bonus). Bonuses: the bonus draw, each entry equally likely.
-record TakeRule(string Code, int Spots, int Payout, int[] Bonuses);
+// (times the bonus). Bonuses: the bonus draw, each entry equally likely. Parts: for a game whose bet comes
+// in several arrays (form field <Name>_bet, coupon_details.<Name>), each one's length and what one unit on
+// its drawn entry (the number modulo the length) pays; the stakes are kept one array after another.
+record TakeRule(string Code, int Spots, int Payout, int[] Bonuses, (string Name, int Length, int Payout)[] Parts = null);
 
 record Result(int Number, int Bonus);
 
@@ -26,6 +28,9 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
     [
         // Scene GreenFuntarget. The client shows no payout; 9 is what the classic 10-number target pays.
         new("G-21", 10, 9, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
+        // Scene TripleFun, numbers 000-999. The client shows no payout; as the target's 9 for 10 numbers, the
+        // last digit pays 9, the last two 90, the whole number 900.
+        new("G-22", 1000, 0, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4], [("single", 10, 9), ("double", 100, 90), ("triple", 1000, 900)]),
     ];
 
     // Index = round; round 0 is a made-up result shown before the first round ends.
@@ -59,7 +64,15 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
     int WinOf(Seat seat, long round)
     {
         var r = ResultOf(round);
-        return seat.Stakes[r.Number] * rule.Payout * r.Bonus;
+        if (rule.Parts == null)
+            return seat.Stakes[r.Number] * rule.Payout * r.Bonus;
+        int win = 0, at = 0;
+        foreach (var (_, length, payout) in rule.Parts)
+        {
+            win += seat.Stakes[at + r.Number % length] * payout;
+            at += length;
+        }
+        return win * r.Bonus;
     }
 
     // The player's seat, settled once its round has ended: a win waits for the claim with its
@@ -67,7 +80,7 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
     Seat SeatOf(Player p, long round)
     {
         if (!p.Seats.TryGetValue(rule.Code, out var seat))
-            p.Seats[rule.Code] = seat = new Seat(rule.Spots);
+            p.Seats[rule.Code] = seat = new Seat(rule.Parts?.Sum(x => x.Length) ?? rule.Spots);
         if (seat.Round < round && seat.Win == 0 && seat.Stakes.Sum() > 0)
         {
             seat.Win = WinOf(seat, seat.Round);
@@ -86,27 +99,35 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
         return Results.Json(new
         {
             success = true, game_code = rule.Code, balance = p.Balance,
-            total_play = seat.Stakes.Sum(), coupon_details = seat.Stakes, win_amount = seat.Win,
+            total_play = seat.Stakes.Sum(), coupon_details = rule.Parts == null ? (object)seat.Stakes : ByPart(seat.Stakes), win_amount = seat.Win,
             last_win_number = last.Number, last_bonus = last.Bonus, history_number = numbers, history_bonus = bonuses,
             play_count = round, game_total_counter = length, game_counter = EndOf(round) - now, // seconds left; the client never reads it
             currentServerTimeStamp = now, nextDrawTimeStamp = EndOf(round),
         });
     }
 
-    // bet_values: the stake per spot as a JSON array; the stakes leave the balance at once.
-    public IResult Bet(Player p, string betValues)
+    // The stakes of a game with Parts, one array per part by its name.
+    Dictionary<string, int[]> ByPart(int[] stakes)
+    {
+        int at = 0;
+        return rule.Parts.ToDictionary(x => x.Name, x => stakes[at..(at += x.Length)]);
+    }
+
+    // bet_values (or each part's <Name>_bet): the stake per spot as a JSON array; the stakes leave the balance at once.
+    public IResult Bet(Player p, IFormCollection form)
     {
         long round = RoundAt(Now);
         var seat = SeatOf(p, round);
-        var bets = JsonSerializer.Deserialize<int[]>(betValues);
-        if (bets == null || bets.Length != rule.Spots)
+        string[] fields = rule.Parts?.Select(x => x.Name + "_bet").ToArray() ?? ["bet_values"];
+        var bets = fields.SelectMany(f => JsonSerializer.Deserialize<int[]>(form[f].ToString()) ?? []).ToArray();
+        if (bets.Length != seat.Stakes.Length)
             return Fail("Invalid bet");
         if (seat.Win > 0)
             return Fail("Take the winning points first");
         if (bets.Sum() > p.Balance)
             return Fail("Insufficient balance");
         p.Balance -= bets.Sum();
-        for (int i = 0; i < rule.Spots; i++)
+        for (int i = 0; i < bets.Length; i++)
             seat.Stakes[i] += bets[i];
         seat.Round = round;
         return Results.Json(new { success = true });
