@@ -199,7 +199,7 @@ public class TplFun : MonoBehaviour
                 break;
         }
 
-        if (remainingTime != 30 || remainingTime != 80)
+        if (remainingTime != 30 && remainingTime != 60)
             gameData.gameCounterUpdated = false;
 
         // The clock base blinks for seconds 15 down to 11, the last five seconds before betting
