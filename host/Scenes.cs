@@ -21,6 +21,8 @@ namespace GameHost
             Runtime.AddScene("Lobby", Lobby);
             RegisterFunTarget();
             RegisterTripleFun();
+            RegisterYellowFuntarget();
+            RegisterS2WPro();
         }
 
         static void Intro()

@@ -31,6 +31,8 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
         // Scene TripleFun, numbers 000-999. The client shows no payout; as the target's 9 for 10 numbers, the
         // last digit pays 9, the last two 90, the whole number 900.
         new("G-22", 1000, 0, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4], [("single", 10, 9), ("double", 100, 90), ("triple", 1000, 900)]),
+        // Scene YellowFuntarget: the same target; the client shows bonuses up to 15 (coin animation, history, popup).
+        new("G-18", 10, 9, [1, 1, 1, 1, 1, 1, 2, 2, 4, 10]),
     ];
 
     // Index = round; round 0 is a made-up result shown before the first round ends.
