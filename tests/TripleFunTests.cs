@@ -120,6 +120,7 @@ namespace Tests
             s.WaitFor("bonusPopup/popup/bonusTxt: \"4X\"");
 
             s.Do("click TakeButton");
+            s.WaitFor("PrevButton: image PrevButton");
             s.WaitFor("balanceTxt: \"24430.00\"");
             s.Do("click PrevButton");
             var again = s.Show();
