@@ -23,6 +23,8 @@ namespace GameHost
             RegisterTripleFun();
             RegisterYellowFuntarget();
             RegisterS2WPro();
+            RegisterRoulette();
+            RegisterBrownRoulette();
         }
 
         static void Intro()

@@ -4,19 +4,25 @@ using static StandInServer.GameServer;
 
 namespace StandInServer;
 
-// Spots: bet spots and numbers 0..Spots-1. Payout: what one unit staked on the drawn spot pays
-// (times the bonus). Bonuses: the bonus draw, each entry equally likely. Parts: for a game whose bet comes
-// in several arrays (form field <Name>_bet, coupon_details.<Name>), each one's length and what one unit on
-// its drawn entry (the number modulo the length) pays; the stakes are kept one array after another.
-record TakeRule(string Code, int Spots, int Payout, int[] Bonuses, (string Name, int Length, int Payout)[] Parts = null);
+// Spots: bet spots, and the numbers drawn 0..Spots-1 unless Numbers is given. Payout: what one unit
+// staked on the drawn spot pays (times the bonus); 0 where the client sends win_values, what each
+// number pays. Bonuses: the bonus draw, each entry equally likely. Parts: for a game whose bet comes in
+// several arrays (form field <Name>_bet, coupon_details.<Name>), each one's length and what one unit on its
+// drawn entry (the number modulo the length) pays; the stakes are kept one array after another.
+record TakeRule(string Code, int Spots, int Payout, int[] Bonuses, int Numbers = 0, (string Name, int Length, int Payout)[] Parts = null)
+{
+    public int Draws => Numbers > 0 ? Numbers : Spots;
+}
 
 record Result(int Number, int Bonus);
 
-// One player's bet in one game: the round it is for, the stake per spot, and a win not yet claimed.
-class Seat(int spots)
+// One player's bet in one game: the round it is for, the stake per spot, what each number pays
+// (win_values), and a win not yet claimed.
+class Seat(TakeRule rule)
 {
     public long Round;
-    public int[] Stakes = new int[spots];
+    public int[] Stakes = new int[rule.Spots];
+    public int[] WinValues = new int[rule.Draws];
     public int Win;
 }
 
@@ -28,11 +34,15 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
     [
         // Scene GreenFuntarget. The client shows no payout; 9 is what the classic 10-number target pays.
         new("G-21", 10, 9, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
-        // Scene TripleFun, numbers 000-999. The client shows no payout; as the target's 9 for 10 numbers, the
-        // last digit pays 9, the last two 90, the whole number 900.
-        new("G-22", 1000, 0, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4], [("single", 10, 9), ("double", 100, 90), ("triple", 1000, 900)]),
         // Scene YellowFuntarget: the same target; the client shows bonuses up to 15 (coin animation, history, popup).
         new("G-18", 10, 9, [1, 1, 1, 1, 1, 1, 2, 2, 4, 10]),
+        // Scene TripleFun, numbers 000-999, stakes on the last digit, the last two and the whole number. The client
+        // shows no payout; as the target's 9 for 10 numbers, they pay 9, 90 and 900.
+        new("G-22", 1110, 9, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4], 1000, [("single", 10, 9), ("double", 100, 90), ("triple", 1000, 900)]),
+        // Scene FunRouletteEuropean: the 156 spots of a single-zero table, numbers 0..36; bonuses as the popup shows them.
+        new("G-20", 156, 0, [1, 1, 1, 1, 1, 1, 1, 1, 2, 3], 37),
+        // Scene AmericanFunRlt: the 160 spots of a double-zero table, numbers 0..37 (37 = "00").
+        new("G-19", 160, 0, [1, 1, 1, 1, 1, 1, 1, 1, 2, 3], 38),
     ];
 
     // Index = round; round 0 is a made-up result shown before the first round ends.
@@ -46,7 +56,7 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
     Result ResultOf(long round)
     {
         while (results.Count <= round)
-            results.Add(new Result(rng.Next(rule.Spots), rule.Bonuses[rng.Next(rule.Bonuses.Length)]));
+            results.Add(new Result(rng.Next(rule.Draws), rule.Bonuses[rng.Next(rule.Bonuses.Length)]));
         return results[(int)round];
     }
 
@@ -66,15 +76,17 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
     int WinOf(Seat seat, long round)
     {
         var r = ResultOf(round);
-        if (rule.Parts == null)
-            return seat.Stakes[r.Number] * rule.Payout * r.Bonus;
-        int win = 0, at = 0;
-        foreach (var (_, length, payout) in rule.Parts)
+        if (rule.Parts != null)
         {
-            win += seat.Stakes[at + r.Number % length] * payout;
-            at += length;
+            int win = 0, at = 0;
+            foreach (var (_, length, payout) in rule.Parts)
+            {
+                win += seat.Stakes[at + r.Number % length] * payout;
+                at += length;
+            }
+            return win * r.Bonus;
         }
-        return win * r.Bonus;
+        return (rule.Payout > 0 ? seat.Stakes[r.Number] * rule.Payout : seat.WinValues[r.Number]) * r.Bonus;
     }
 
     // The player's seat, settled once its round has ended: a win waits for the claim with its
@@ -82,12 +94,12 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
     Seat SeatOf(Player p, long round)
     {
         if (!p.Seats.TryGetValue(rule.Code, out var seat))
-            p.Seats[rule.Code] = seat = new Seat(rule.Parts?.Sum(x => x.Length) ?? rule.Spots);
+            p.Seats[rule.Code] = seat = new Seat(rule);
         if (seat.Round < round && seat.Win == 0 && seat.Stakes.Sum() > 0)
         {
             seat.Win = WinOf(seat, seat.Round);
             if (seat.Win == 0)
-                Array.Clear(seat.Stakes);
+                Clear(seat);
         }
         return seat;
     }
@@ -108,6 +120,12 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
         });
     }
 
+    static void Clear(Seat seat)
+    {
+        Array.Clear(seat.Stakes);
+        Array.Clear(seat.WinValues);
+    }
+
     // The stakes of a game with Parts, one array per part by its name.
     Dictionary<string, int[]> ByPart(int[] stakes)
     {
@@ -116,21 +134,25 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
     }
 
     // bet_values (or each part's <Name>_bet): the stake per spot as a JSON array; the stakes leave the balance at once.
+    // win_values (games without a payout): what each number pays, as a JSON array.
     public IResult Bet(Player p, IFormCollection form)
     {
         long round = RoundAt(Now);
         var seat = SeatOf(p, round);
         string[] fields = rule.Parts?.Select(x => x.Name + "_bet").ToArray() ?? ["bet_values"];
         var bets = fields.SelectMany(f => JsonSerializer.Deserialize<int[]>(form[f].ToString()) ?? []).ToArray();
-        if (bets.Length != seat.Stakes.Length)
+        var wins = rule.Payout > 0 ? new int[rule.Draws] : JsonSerializer.Deserialize<int[]>(form["win_values"].ToString());
+        if (bets.Length != rule.Spots || wins == null || wins.Length != rule.Draws)
             return Fail("Invalid bet");
         if (seat.Win > 0)
             return Fail("Take the winning points first");
         if (bets.Sum() > p.Balance)
             return Fail("Insufficient balance");
         p.Balance -= bets.Sum();
-        for (int i = 0; i < bets.Length; i++)
+        for (int i = 0; i < rule.Spots; i++)
             seat.Stakes[i] += bets[i];
+        for (int i = 0; i < rule.Draws; i++)
+            seat.WinValues[i] += wins[i];
         seat.Round = round;
         return Results.Json(new { success = true });
     }
@@ -158,7 +180,7 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
         {
             p.Balance += seat.Win;
             seat.Win = 0;
-            Array.Clear(seat.Stakes);
+            Clear(seat);
         }
         var last = ResultOf(round - 1);
         var (numbers, bonuses) = History(round - 1);
