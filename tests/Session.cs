@@ -3,12 +3,15 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using GameHost;
 using Microsoft.AspNetCore.Builder;
 using StandInServer;
 using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -17,7 +20,7 @@ namespace Tests
 {
     sealed class Session : IDisposable
     {
-        static readonly string Prefs = Path.Combine(Path.GetTempPath(), "standin-tests-playerprefs.txt");
+        static readonly string Prefs = Path.Combine(Path.GetTempPath(), $"standin-tests-playerprefs-{Environment.ProcessId}.txt");
         static readonly TextWriter OriginalError = Console.Error;
         readonly WebApplication server;
         readonly StringWriter errors = new StringWriter();
@@ -82,6 +85,14 @@ namespace Tests
             return WaitFor("Btn_funtargetGreen");
         }
 
+        /// <summary>Taps a lobby button that lobby.cs's own list hides: its onClick listener, as lobby.cs added it.</summary>
+        public void OpenHidden(string button)
+        {
+            var b = Runtime.Objects.First(o => o.name == button).GetComponent<Button>();
+            Runtime.OnMainThread(b.onClick.Invoke);
+            Player.Frame();
+        }
+
         /// <summary>A request to the server stand-in as the program makes it, with the given key.</summary>
         public string Post(string path, string key)
         {
@@ -90,6 +101,9 @@ namespace Tests
             request.Headers.Add("Authorization", "Bearer " + key);
             return client.Send(request).Content.ReadAsStringAsync().Result;
         }
+
+        /// <summary>The server stand-in goes away (its sockets drop).</summary>
+        public void StopServer() => server.StopAsync().Wait();
 
         public void Dispose()
         {
