@@ -23,6 +23,7 @@ namespace GameHost
             Runtime.AddScene("Login", Login);
             Runtime.AddScene("Lobby", Lobby);
             RegisterFunTarget();
+            RegisterTripleFun();
             RegisterYellowFuntarget();
             RegisterS2WPro();
             RegisterS2WTimer();
