@@ -23,12 +23,15 @@ namespace GameHost
             Runtime.AddScene("Login", Login);
             Runtime.AddScene("Lobby", Lobby);
             RegisterFunTarget();
+            RegisterTripleFun();
             RegisterYellowFuntarget();
             RegisterS2WPro();
             RegisterS2WTimer();
+            RegisterDoubleChance();
             RegisterRoulette();
             RegisterBrownRoulette();
             RegisterBlueRoulette();
+            RegisterAndarBahar();
         }
 
         static void Intro()

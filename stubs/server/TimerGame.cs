@@ -52,7 +52,34 @@ class TimerGame(TimerRule rule, object state, int length, Random rng)
         // win_values. The result comes at 5 s left (bets go at 10 s); the wheel turns 8 s from the draw, the balance
         // refresh follows 3.5 s later.
         new("G-16", 25009, 37, 0, true, 12, -5, 15, [1, 1, 1, 1, 1, 1, 2, 3, 5], Also: "G-15"),
+        // Scene DoubleChance: numbers 00-99 (Bahar tens, Andar units) paid by win_values; the client spins at the draw
+        // if the result is in, else gives it 2 s more; the panel is back 14 s after the draw.
+        new("G-23", 25005, 100, 0, true, 7, 0, 15, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
+        // Scene AndarBahar: 104 outcomes, the order of the client's win_values (see AndarBahar below); the deal
+        // starts at the draw and takes at most 9 s with the win popup, the balance refresh follows 1 s later.
+        new("G-14", 3005, 104, 0, true, 5, 0, 12, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4], AndarBahar),
     ];
+
+    // Andar Bahar: outcome o is the house card o % 52 + 1 (rank: id % 13) won by side o / 52 (0 Andar, 1 Bahar). The
+    // deal goes Bahar first, so the first card of the house card's rank lands at an even place for Bahar, an odd one
+    // for Andar; at most 8 cards, so the show ends within the gap.
+    static Dictionary<string, object> AndarBahar(List<Result> history)
+    {
+        var shown = Enumerable.Range(0, 5).Select(i => i < history.Count ? history[i].Number : -1).ToArray();
+        var fields = new Dictionary<string, object>
+        {
+            ["history"] = shown.Select(o => o < 0 ? -1 : o % 52 + 1).ToArray(),
+            ["sideHistory"] = shown.Select(o => o < 0 ? -1 : o / 52).ToArray(),
+        };
+        if (history.Count == 0) return fields;
+        int outcome = history[0].Number, card = outcome % 52 + 1;
+        var rng = new Random(history.Count * 104 + outcome); // the round's deal, the same in each of its messages
+        int before = 2 * rng.Next(4) + 1 - outcome / 52;
+        var deck = Enumerable.Range(1, 52).Where(c => c != card).OrderBy(_ => rng.Next()).ToList();
+        fields["distributing_cards"] = deck.Where(c => c % 13 != card % 13).Take(before).Append(deck.First(c => c % 13 == card % 13)).ToArray();
+        fields["numb"] = fields["win_no"] = fields["last_win_no"] = card;
+        return fields;
+    }
 
     public int Port => rule.Port;
     public bool Loads(string code) => code == rule.Code || code == rule.Also;
