@@ -20,6 +20,7 @@ namespace GameHost
             Runtime.AddScene("Login", Login);
             Runtime.AddScene("Lobby", Lobby);
             RegisterFunTarget();
+            RegisterTitli();
         }
 
         static void Intro()

@@ -3,12 +3,14 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using GameHost;
 using Microsoft.AspNetCore.Builder;
 using StandInServer;
 using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -54,6 +56,13 @@ namespace Tests
             string output = "";
             foreach (var c in commands) output += Player.Execute(c);
             return output;
+        }
+
+        /// <summary>Invokes the onClick of a button its scene keeps hidden (a lobby game that lobby.cs's list leaves out).</summary>
+        public void ClickHidden(string name)
+        {
+            Runtime.Objects.First(o => o.name == name).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Player.Frame();
         }
 
         public string Show() => Player.Show();

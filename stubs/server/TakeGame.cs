@@ -26,6 +26,8 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
     [
         // Scene GreenFuntarget. The client shows no payout; 9 is what the classic 10-number target pays.
         new("G-21", 10, 9, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
+        // Scene TitliSorat: Green's board with pictures for numbers; its coin fall also plays for bonus 2 and 4.
+        new("G-10", 10, 9, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
     ];
 
     // Index = round; round 0 is a made-up result shown before the first round ends.
