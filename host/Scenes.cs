@@ -20,6 +20,8 @@ namespace GameHost
             Runtime.AddScene("Login", Login);
             Runtime.AddScene("Lobby", Lobby);
             RegisterFunTarget();
+            RegisterYellowFuntarget();
+            RegisterS2WPro();
             RegisterTitli();
         }
 
