@@ -22,6 +22,8 @@ namespace GameHost
             RegisterFunTarget();
             RegisterYellowFuntarget();
             RegisterS2WPro();
+            RegisterRoulette();
+            RegisterBrownRoulette();
             RegisterTitli();
         }
 
