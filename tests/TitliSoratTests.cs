@@ -12,7 +12,7 @@ namespace Tests
         {
             var s = new Session(options);
             s.LogIn(player, "pass" + player[^1]);
-            s.ClickHidden("Btn_titlisorat");
+            s.OpenHidden("Btn_titlisorat");
             s.WaitFor("msgTxt: \"MINIMUM BET IS 2\"");
             return s;
         }
@@ -48,11 +48,11 @@ namespace Tests
 
             s.Do("click exitBtn");
             s.WaitFor("scene Lobby");
-            s.ClickHidden("Btn_titlisorat");
+            s.OpenHidden("Btn_titlisorat");
             s.WaitFor("scene TitliSorat");
             s.Do("key escape");
             s.WaitFor("scene Lobby");
-            s.ClickHidden("Btn_titlisorat");
+            s.OpenHidden("Btn_titlisorat");
             s.WaitFor("msgTxt: \"MINIMUM BET IS 2\"");
             s.Post("/player_out", gameData.gameKey);
             s.Do("click Bet0", "click BetButton");
@@ -69,7 +69,7 @@ namespace Tests
             s.WaitFor("msgTxt: \"BET ACCEPTED\"");
             s.Do("click exitBtn");
             s.WaitFor("scene Lobby");
-            s.ClickHidden("Btn_titlisorat");
+            s.OpenHidden("Btn_titlisorat");
             var back = s.WaitFor("msgTxt: \"BET ACCEPTED\"");
             Assert.Contains("Bet0/valTxt: \"10\"", back);
             s.WaitFor("msgTxt: \"NO MORE BET\"", 30);
