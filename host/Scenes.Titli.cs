@@ -1,5 +1,5 @@
-// The Titli Sorat scene as Unity held it (notes/funtarget.md, D3). Its twin Duskadam has its own classes
-// with the same fields and handlers by name, so one builder makes both, through dynamic.
+// The Titli Sorat and Duskadam scenes as Unity held them (notes/funtarget.md, D3 and D4). The twins have their
+// own classes with the same fields and handlers by name, so one builder makes both, through dynamic.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -12,6 +12,19 @@ namespace GameHost
         static void RegisterTitli()
         {
             Runtime.AddScene("TitliSorat", () => Twin<titliSoratBetPos, TitliCoinButton, TitliHistoryItem, titliSoratBonusAnim, escapeTitliSorat>(Kit.Add<titliSorat>("titliSorat", Kit.Canvas().transform), 10));
+            Runtime.AddScene("Duskadam", Duskadam);
+        }
+
+        static void Duskadam()
+        {
+            var canvas = Kit.Canvas().transform;
+            var game = Kit.Add<duskadam>("duskadam", canvas);
+            game.clockBaseBlink = Kit.Image("clockBaseBlink", canvas).gameObject;
+            game.popper = Kit.Add<popperEffect>("popper", canvas);
+            game.popper.canvas = canvas.GetComponent<Canvas>();
+            game.winAnimationController = Kit.Add<duskadamWinAnimationManager>("winAnimationController", canvas);
+            game.winAnimationController.bonusVFX = Kit.Image("bonusVFX", game.winAnimationController.transform).gameObject;
+            Twin<duskadamBetPos, duskadamCoinButton, duskadamHistoryItem, duskadamBonusAnim, escapeDuskadam>(game, 12);
         }
 
         /// <summary>
@@ -65,7 +78,7 @@ namespace GameHost
             game.TakeButtonAnim = Kit.UI("TakeButtonAnim", game.TakeButton.transform);
             Kit.Add<TEscape>("escape", canvas);
 
-            // The texts, and one object for each helper: coin selection, win manager, win animation, clock.
+            // The texts, and one object for each helper not set yet: coin selection, win manager, win animation, clock.
             Kit.Fill(game, canvas);
             game.coinSelectionManagerClass.coins = coins;
             foreach (var coin in coins)

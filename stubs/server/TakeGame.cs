@@ -40,6 +40,8 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
         new("G-19", 160, 0, [1, 1, 1, 1, 1, 1, 1, 1, 2, 3], 38),
         // Scene TitliSorat: Green's board with pictures for numbers; its coin fall also plays for bonus 2 and 4.
         new("G-10", 10, 9, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
+        // Scene Duskadam, Titli's 12-picture twin. The client shows no payout; 10 is a guess.
+        new("G-9", 12, 10, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
     ];
 
     // Index = round; round 0 is a made-up result shown before the first round ends.

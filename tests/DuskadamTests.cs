@@ -1,0 +1,111 @@
+// Duskadam (scene Duskadam, G-9) through the host and the server stand-in's take-game rounds, entered through
+// the lobby button that lobby.cs's list hides. Seed 6: round 1 draws 11 with bonus 2, round 2 draws 10.
+using GameHost;
+using StandInServer;
+using Xunit;
+
+namespace Tests
+{
+    public class DuskadamTests
+    {
+        static Session Enter(ServerOptions options, string player)
+        {
+            var s = new Session(options);
+            s.LogIn(player, "pass" + player[^1]);
+            s.OpenHidden("Btn_duskadam");
+            s.WaitFor("msgTxt: \"MINIMUM BET IS 2\"");
+            return s;
+        }
+
+        [Fact]
+        public void ChipsSpotsClearDoubleAndHoldFollowTheTableRulesExitAndBackKeyLeaveAndAnExpiredKeyGoesToLogin()
+        {
+            using var s = Enter(new ServerOptions(), "player1");
+            var shown = s.Show();
+            Assert.Contains("playerNameTxt: \"player1\"", shown);
+            Assert.Contains("timerTxt: \"00:", shown);
+            Assert.Contains("Chip2/glow", shown);
+            s.Do("click Chip10", "click Bet11", "click Bet11", "click Bet11 right");
+            shown = s.Show();
+            Assert.Contains("Chip10/glow", shown);
+            Assert.Contains("Bet11/valTxt: \"10\"", shown);
+            Assert.Contains("balanceTxt: \"9990\"", shown);
+            s.Do("hold Bet4 1");
+            int held = int.Parse(Player.Find("Bet4/valTxt").GetComponent<TMPro.TMP_Text>().text);
+            Assert.InRange(held, 30, 80);
+            s.Do("click DblButton");
+            shown = s.Show();
+            Assert.Contains("Bet11/valTxt: \"20\"", shown);
+            Assert.Contains($"Bet4/valTxt: \"{2 * held}\"", shown);
+            s.Do("click Chip0", "click Bet11");
+            Assert.DoesNotContain("Bet11/valTxt", s.Show());
+            s.Do("click ClearButton");
+            shown = s.Show();
+            Assert.DoesNotContain("valTxt", shown);
+            Assert.Contains("balanceTxt: \"10000\"", shown);
+            Assert.Contains("Chip2/glow", shown);
+            s.Do("click Chip1000", "hold Bet5 1.5", "click Bet5");
+            Assert.Contains("Bet5/valTxt: \"5000\"", s.Show());
+
+            s.Do("click exitBtn");
+            s.WaitFor("scene Lobby");
+            s.OpenHidden("Btn_duskadam");
+            s.WaitFor("scene Duskadam");
+            s.Do("key escape");
+            s.WaitFor("scene Lobby");
+            s.OpenHidden("Btn_duskadam");
+            s.WaitFor("msgTxt: \"MINIMUM BET IS 2\"");
+            s.Post("/player_out", gameData.gameKey);
+            s.Do("click Bet0", "click BetButton");
+            s.WaitFor("scene Login");
+        }
+
+        [Fact]
+        public void AWonRoundSweepsToThePicturePaysTheBonusWithConfettiAndTakesThenAnUnsentBetGoesOutAtTenLosesAndRepeats()
+        {
+            using var s = Enter(new ServerOptions { Round = 30, Seed = 6 }, "player2");
+            s.Do("click Chip10");
+            for (int i = 0; i < 12; i++) s.Do("click Bet" + i);
+            s.Do("click BetButton");
+            s.WaitFor("msgTxt: \"BET ACCEPTED\"");
+            s.Do("click exitBtn");
+            s.WaitFor("scene Lobby");
+            s.OpenHidden("Btn_duskadam");
+            var back = s.WaitFor("msgTxt: \"BET ACCEPTED\"");
+            Assert.Contains("Bet11/valTxt: \"10\"", back);
+            s.WaitFor("clockBaseBlink: image clockBaseBlink", 30);
+            s.WaitFor("msgTxt: \"NO MORE BET\"", 10);
+            s.WaitFor("bonusVFX: image bonusVFX", 15);
+            s.WaitFor("Bet5/glow: image glow", 10);
+            var won = s.WaitFor("msgTxt: \"CONGRATULATIONS!!! YOU WIN.\"", 15);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(won, "Bet\\d+/glow"));
+            Assert.Contains("Bet11/glow: image glow", won);
+            Assert.Contains("History0/historyImage: image picture11", won);
+            Assert.Contains("History0/txtPos: \"12\"", won);
+            Assert.Contains("History0/txtBonus: \"2x\"", won);
+            Assert.Contains("bonusAnim/bonusImage: image bonus2x", won);
+            Assert.Contains("coinfallAnim/coinAnimImg", won);
+            Assert.Contains("totalWinTxt: \"200\"", won);
+            Assert.Contains("Canvas/Confetti: ", s.Show());
+            Assert.Contains("vibrate", s.Errors);
+            s.Do("click TakeButton");
+            s.WaitFor("balanceTxt: \"10080");
+
+            s.WaitFor("msgTxt: \"MINIMUM BET IS 2\"");
+            s.Do("click Chip10", "click Bet3");
+            s.WaitFor("msgTxt: \"BET ACCEPTED\"", 25);
+            s.Do("click Bet7");
+            Assert.DoesNotContain("Bet7/valTxt", s.Show());
+            // The sweep ends with more than 11 s of the next round left, so betting reopens at once.
+            var lost = s.WaitFor("History1/txtPos: \"12\"", 30);
+            Assert.Contains("History0/historyImage: image picture10", lost);
+            Assert.Contains("msgTxt: \"MINIMUM BET IS 2\"", lost);
+            Assert.DoesNotContain("Bet3/valTxt", lost);
+            Assert.Contains("balanceTxt: \"10070\"", lost);
+            s.Do("click PrevButton");
+            var again = s.Show();
+            Assert.Contains("Bet3/valTxt: \"10\"", again);
+            Assert.Contains("balanceTxt: \"10060\"", again);
+        }
+    }
+}
