@@ -23,12 +23,14 @@ namespace GameHost
             Runtime.AddScene("Login", Login);
             Runtime.AddScene("Lobby", Lobby);
             RegisterFunTarget();
+            RegisterTripleFun();
             RegisterYellowFuntarget();
             RegisterS2WPro();
             RegisterS2WTimer();
             RegisterDoubleChance();
             RegisterRoulette();
             RegisterBrownRoulette();
+            RegisterAndarBahar();
             RegisterTitli();
         }
 

@@ -6,8 +6,10 @@ namespace StandInServer;
 
 // Spots: bet spots, and the numbers drawn 0..Spots-1 unless Numbers is given. Payout: what one unit
 // staked on the drawn spot pays (times the bonus); 0 where the client sends win_values, what each
-// number pays. Bonuses: the bonus draw, each entry equally likely.
-record TakeRule(string Code, int Spots, int Payout, int[] Bonuses, int Numbers = 0)
+// number pays. Bonuses: the bonus draw, each entry equally likely. Parts: for a game whose bet comes in
+// several arrays (form field <Name>_bet, coupon_details.<Name>), each one's length and what one unit on its
+// drawn entry (the number modulo the length) pays; the stakes are kept one array after another.
+record TakeRule(string Code, int Spots, int Payout, int[] Bonuses, int Numbers = 0, (string Name, int Length, int Payout)[] Parts = null)
 {
     public int Draws => Numbers > 0 ? Numbers : Spots;
 }
@@ -34,6 +36,9 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
         new("G-21", 10, 9, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
         // Scene YellowFuntarget: the same target; the client shows bonuses up to 15 (coin animation, history, popup).
         new("G-18", 10, 9, [1, 1, 1, 1, 1, 1, 2, 2, 4, 10]),
+        // Scene TripleFun, numbers 000-999, stakes on the last digit, the last two and the whole number. The client
+        // shows no payout; as the target's 9 for 10 numbers, they pay 9, 90 and 900.
+        new("G-22", 1110, 9, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4], 1000, [("single", 10, 9), ("double", 100, 90), ("triple", 1000, 900)]),
         // Scene FunRouletteEuropean: the 156 spots of a single-zero table, numbers 0..36; bonuses as the popup shows them.
         new("G-20", 156, 0, [1, 1, 1, 1, 1, 1, 1, 1, 2, 3], 37),
         // Scene AmericanFunRlt: the 160 spots of a double-zero table, numbers 0..37 (37 = "00").
@@ -75,6 +80,16 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
     int WinOf(Seat seat, long round)
     {
         var r = ResultOf(round);
+        if (rule.Parts != null)
+        {
+            int win = 0, at = 0;
+            foreach (var (_, length, payout) in rule.Parts)
+            {
+                win += seat.Stakes[at + r.Number % length] * payout;
+                at += length;
+            }
+            return win * r.Bonus;
+        }
         return (rule.Payout > 0 ? seat.Stakes[r.Number] * rule.Payout : seat.WinValues[r.Number]) * r.Bonus;
     }
 
@@ -102,7 +117,7 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
         return Results.Json(new
         {
             success = true, game_code = rule.Code, balance = p.Balance,
-            total_play = seat.Stakes.Sum(), coupon_details = seat.Stakes, win_amount = seat.Win,
+            total_play = seat.Stakes.Sum(), coupon_details = rule.Parts == null ? (object)seat.Stakes : ByPart(seat.Stakes), win_amount = seat.Win,
             last_win_number = last.Number, last_bonus = last.Bonus, history_number = numbers, history_bonus = bonuses,
             play_count = round, game_total_counter = length, game_counter = EndOf(round) - now, // seconds left; the client never reads it
             currentServerTimeStamp = now, nextDrawTimeStamp = EndOf(round),
@@ -115,15 +130,23 @@ class TakeGame(TakeRule rule, long start, int length, Random rng)
         Array.Clear(seat.WinValues);
     }
 
-    // bet_values: the stake per spot as a JSON array; the stakes leave the balance at once.
+    // The stakes of a game with Parts, one array per part by its name.
+    Dictionary<string, int[]> ByPart(int[] stakes)
+    {
+        int at = 0;
+        return rule.Parts.ToDictionary(x => x.Name, x => stakes[at..(at += x.Length)]);
+    }
+
+    // bet_values (or each part's <Name>_bet): the stake per spot as a JSON array; the stakes leave the balance at once.
     // win_values (games without a payout): what each number pays, as a JSON array.
-    public IResult Bet(Player p, string betValues, string winValues)
+    public IResult Bet(Player p, IFormCollection form)
     {
         long round = RoundAt(Now);
         var seat = SeatOf(p, round);
-        var bets = JsonSerializer.Deserialize<int[]>(betValues);
-        var wins = rule.Payout > 0 ? new int[rule.Draws] : JsonSerializer.Deserialize<int[]>(winValues);
-        if (bets == null || bets.Length != rule.Spots || wins == null || wins.Length != rule.Draws)
+        string[] fields = rule.Parts?.Select(x => x.Name + "_bet").ToArray() ?? ["bet_values"];
+        var bets = fields.SelectMany(f => JsonSerializer.Deserialize<int[]>(form[f].ToString()) ?? []).ToArray();
+        var wins = rule.Payout > 0 ? new int[rule.Draws] : JsonSerializer.Deserialize<int[]>(form["win_values"].ToString());
+        if (bets.Length != rule.Spots || wins == null || wins.Length != rule.Draws)
             return Fail("Invalid bet");
         if (seat.Win > 0)
             return Fail("Take the winning points first");
