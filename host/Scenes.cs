@@ -32,6 +32,7 @@ namespace GameHost
             RegisterBrownRoulette();
             RegisterBlueRoulette();
             RegisterAndarBahar();
+            RegisterTitli();
         }
 
         static void Intro()
