@@ -78,7 +78,7 @@ public class JeetoRashiTimer : MonoBehaviour
         gameData.betAccepted = false;
         gameData.winReceived = false;
 
-        gameData.betArray = new int[10];
+        gameData.betArray = new int[BetPosButtons.Length];
         gameData.historyWinNo = new int[10];
         gameData.historyBonus = new int[10];
     }
@@ -785,7 +785,7 @@ public class JeetoRashiTimer : MonoBehaviour
 
     void storeRebetDatas()
     {
-        for (int i = 0; i < 10; i++)
+        for (int i = 0; i < BetPosButtons.Length; i++)
         {
             JeetoRashiBetPos betpos = BetPosButtons[i].GetComponent<JeetoRashiBetPos>();
             gameData.betArray[i] = betpos.BetVal;

@@ -41,8 +41,8 @@ public class KheloRashiTimer : MonoBehaviour
 
     public GameObject kheloRashiLoadingBg;
     public GameObject CoinFlow;
-    public KheloRashiWinPopup WinPopupClass;
-    public KheloRashiTimerPopupMessage Popupmsg;
+    public JeetoRashiWinPopup WinPopupClass;
+    public JeetoRashiTimerPopupMessage Popupmsg;
     public KheloRashiInfopage infopage;
     public GameObject networkErrorMsg;
 
@@ -72,7 +72,7 @@ public class KheloRashiTimer : MonoBehaviour
         gameData.betAccepted = false;
         gameData.winReceived = false;
 
-        gameData.betArray = new int[10];
+        gameData.betArray = new int[BetPosButtons.Length];
         gameData.historyWinNo = new int[10];
         gameData.historyBonus = new int[10];
     }
@@ -748,7 +748,7 @@ public class KheloRashiTimer : MonoBehaviour
 
     void storeRebetDatas()
     {
-        for (int i = 0; i < 10; i++)
+        for (int i = 0; i < BetPosButtons.Length; i++)
         {
             KhelorashiBetPos betpos = BetPosButtons[i].GetComponent<KhelorashiBetPos>();
             gameData.betArray[i] = betpos.BetVal;

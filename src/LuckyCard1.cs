@@ -66,8 +66,8 @@ public class LuckyCard1 : MonoBehaviour
         gameData.betSend = false;
         gameData.betAccepted = false;
         gameData.winReceived = false;
-        // Ten entries, one per bet position. PrevButtonClick restores from these by index.
-        gameData.betArray = new int[10];
+        // One entry per bet position. PrevButtonClick restores from these by index.
+        gameData.betArray = new int[BetPosButtons.Length];
         gameData.historyWinNo = new int[10];
         gameData.historyBonus = new int[10];
 
@@ -219,8 +219,7 @@ public class LuckyCard1 : MonoBehaviour
                     // the first call cancels the pending ones.
                     Invoke("ShowBetAcceptedMessage", 1.5f);
                     // The repeat data is taken from the positions as they stand when the server
-                    // acknowledges the bet. It reads indices 0 to 9, so BetPosButtons needs at
-                    // least ten entries.
+                    // acknowledges the bet.
                     storeRebetDatas(); // store the datas for rebetting
                     break;
             }
@@ -754,7 +753,7 @@ public class LuckyCard1 : MonoBehaviour
 
     private void storeRebetDatas()
     {
-        for (int i = 0; i < 10; i++)
+        for (int i = 0; i < BetPosButtons.Length; i++)
         {
             LC1BetPos betpos = BetPosButtons[i].GetComponent<LC1BetPos>();
             gameData.betArray[i] = betpos.BetVal;
