@@ -13,28 +13,18 @@ namespace GameHost
             Runtime.AddScene("Spin2WinPro", Spin2WinPro);
         }
 
-        /// <summary>The bonus popup with its confetti popper, as the games that show one hold it.</summary>
-        static BonusPopupAnimator BonusPopup(Transform canvas)
-        {
-            var popper = Kit.Add<popperEffect>("popper", canvas);
-            popper.canvas = canvas.GetComponent<Canvas>();
-            var bonusPopup = Kit.Add<BonusPopupAnimator>("bonusPopup", canvas);
-            bonusPopup.popper = popper;
-            bonusPopup.popup = (RectTransform)Kit.UI("popup", bonusPopup.transform).transform;
-            bonusPopup.explosion = Kit.Add<stopBonusExplosion>("explosion", bonusPopup.popup).gameObject;
-            Kit.Fill(bonusPopup, bonusPopup.popup);
-            return bonusPopup;
-        }
-
         /// <summary>The coin shower that CoinFlowAnim hides at start and its clip's event hides after it played.</summary>
-        static GameObject CoinFlow(Transform canvas)
+        static GameObject CoinFlow(Transform canvas) =>
+            Animated<CoinFlowAnim>(Kit.Image("CoinFlow", canvas).gameObject, nameof(CoinFlowAnim.StopCoinFlowAnim), 2f);
+
+        /// <summary>An object that plays a clip whose event calls `function` of its script T after `seconds`.</summary>
+        static GameObject Animated<T>(GameObject go, string function, float seconds) where T : Component
         {
-            var flow = Kit.Image("CoinFlow", canvas);
-            flow.gameObject.AddComponent<CoinFlowAnim>();
-            var clip = flow.gameObject.AddComponent<Animator>();
-            clip.eventFunction = nameof(CoinFlowAnim.StopCoinFlowAnim);
-            clip.eventTime = 2f;
-            return flow.gameObject;
+            go.AddComponent<T>();
+            var clip = go.AddComponent<Animator>();
+            clip.eventFunction = function;
+            clip.eventTime = seconds;
+            return go;
         }
 
         /// <summary>Chips Chip&lt;value&gt; with their glow, onClick to the manager's SelectCoin.</summary>
@@ -50,11 +40,29 @@ namespace GameHost
                 return coin;
             }).ToArray();
 
+        /// <summary>The win popup: its panel and amount.</summary>
+        static S2WProWinPopup S2WWinPopup(Transform canvas)
+        {
+            var win = Kit.Add<S2WProWinPopup>("WinPopup", canvas);
+            win.popup = (RectTransform)Kit.Image("popup", win.transform).transform;
+            win.winTxt = Kit.Text("winTxt", win.popup);
+            return win;
+        }
+
+        /// <summary>The status message with its six sprites, in the order showMessage indexes them.</summary>
+        static S2WPopupMessage S2WPopupMessages(Transform canvas)
+        {
+            var popup = Kit.Add<S2WPopupMessage>("Popupmsg", canvas);
+            popup.message = Kit.Image("message", popup.transform).gameObject;
+            popup.images = new[] { "placebet", "betok", "lastcall", "nomorebet", "topup", "wait" }.Select(Kit.Sprite).ToArray();
+            return popup;
+        }
+
         static void Spin2WinPro()
         {
             var canvas = Kit.Canvas().transform;
             var game = Kit.Add<S2WPro>("S2WPro", canvas);
-            game.bonusPopup = BonusPopup(canvas);
+            game.bonusPopup = Kit.BonusPopup(canvas);
 
             game.BetPosButtons = new Button[10];
             for (int i = 0; i < 10; i++)
@@ -102,12 +110,8 @@ namespace GameHost
             game.wheelRingLight = Kit.Image("wheelRingLight", canvas).gameObject;
             game.wheelCenterRingLight = Kit.Image("wheelCenterRingLight", canvas).gameObject;
             game.CoinFlow = CoinFlow(canvas);
-            var win = game.WinPopupClass = Kit.Add<S2WProWinPopup>("WinPopup", canvas);
-            win.popup = (RectTransform)Kit.Image("popup", win.transform).transform;
-            win.winTxt = Kit.Text("winTxt", win.popup);
-            var popup = game.Popupmsg = Kit.Add<S2WPopupMessage>("Popupmsg", canvas);
-            popup.message = Kit.Image("message", popup.transform).gameObject;
-            popup.images = new[] { "placebet", "betok", "lastcall", "nomorebet", "topup", "wait" }.Select(Kit.Sprite).ToArray();
+            game.WinPopupClass = S2WWinPopup(canvas);
+            game.Popupmsg = S2WPopupMessages(canvas);
             Kit.Add<escapetolobby>("escapetolobby", canvas);
             Kit.Fill(game, canvas);
         }

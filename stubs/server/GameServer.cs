@@ -1,4 +1,5 @@
-// Stand-in for the game's server: the settings file, login, the lobby's account calls and the take- and smart-game routes.
+// Stand-in for the game's server: the settings file, login, the lobby's account calls, the take- and smart-game
+// routes and the timer games' websocket ports.
 namespace StandInServer;
 
 public class ServerOptions
@@ -16,6 +17,7 @@ class Player(string name, string password, double balance)
     public string Password = password;
     public double Balance = balance;
     public Dictionary<string, Seat> Seats = []; // by game code
+    public Dictionary<string, int> Plays = []; // timer-game rounds played, by game code
 }
 
 // Everything one started server keeps; handlers use it under lock (state).
@@ -31,17 +33,18 @@ public static class GameServer
 {
     public static WebApplication Start(ServerOptions o)
     {
+        var s = new ServerState();
         var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
         var baseUrl = $"http://127.0.0.1:{o.Port}";
-        builder.WebHost.UseUrls(baseUrl);
+        var timers = TimerGame.Rules.Select(rule => new TimerGame(rule, s, o.Round, o.Seed is int seed ? new Random(seed) : new Random())).ToList();
+        builder.WebHost.UseUrls([baseUrl, .. timers.Select(t => $"http://127.0.0.1:{t.Port}")]);
         var app = builder.Build();
 
         var dir = AppContext.BaseDirectory;
         var settings = File.ReadAllText(Path.Combine(dir, "settings.xml"))
             .Replace("{base}", baseUrl).Replace("{version}", o.Version);
 
-        var s = new ServerState();
         foreach (var line in File.ReadAllLines(Path.Combine(dir, "players.csv")).Skip(1)) // line 1 is a comment
         {
             var c = line.Split(',');
@@ -52,6 +55,16 @@ public static class GameServer
             s.Games[rule.Code] = new TakeGame(rule, start, o.Round, o.Seed is int seed ? new Random(seed) : new Random());
         foreach (var rule in SmartGame.Rules)
             s.SmartGames[rule.Code] = new SmartGame(rule, o.Seed is int seed ? new Random(seed) : new Random());
+
+        var stop = app.Lifetime.ApplicationStopping;
+        foreach (var t in timers) _ = Task.Run(() => t.Run(stop));
+        app.UseWebSockets();
+        app.Use(async (ctx, next) =>
+        {
+            var timer = timers.Find(t => t.Port == ctx.Connection.LocalPort);
+            if (timer == null) await next();
+            else if (ctx.WebSockets.IsWebSocketRequest) await timer.Serve(await ctx.WebSockets.AcceptWebSocketAsync(), s.Keys, stop);
+        });
 
         app.MapGet("/settings.xml", () => Results.Text(settings, "application/xml"));
 
@@ -93,11 +106,12 @@ public static class GameServer
         });
 
         MapAuth(app, s, "/take_start", (f, p, key) => Game(s, f, g => g.Load(p)));
-        MapAuth(app, s, "/take_buy_coupon", (f, p, key) => Game(s, f, g => g.Bet(p, f["bet_values"].ToString())));
+        MapAuth(app, s, "/take_buy_coupon", (f, p, key) => Game(s, f, g => g.Bet(p, f["bet_values"].ToString(), f["win_values"].ToString())));
         MapAuth(app, s, "/take_win", (f, p, key) => Game(s, f, g => g.Win(p)));
         MapAuth(app, s, "/take_prize_take", (f, p, key) => Game(s, f, g => g.Claim(p)));
         MapAuth(app, s, "/time_adj", (f, p, key) => Game(s, f, g => g.Clock()));
-        MapAuth(app, s, "/smart_init", (f, p, key) => Smart(s, f, g => g.Load(p)));
+        MapAuth(app, s, "/smart_init", (f, p, key) => timers.Find(t => t.Code == f["game_code"].ToString()) is { } timer
+            ? timer.Load(p) : Smart(s, f, g => g.Load(p)));
         MapAuth(app, s, "/smart_buy", (f, p, key) => Smart(s, f, g => g.Bet(p, f["bet_values"].ToString(), f["win_values"].ToString())));
 
         app.StartAsync().Wait();
