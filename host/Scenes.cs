@@ -26,6 +26,7 @@ namespace GameHost
             RegisterYellowFuntarget();
             RegisterS2WPro();
             RegisterS2WTimer();
+            RegisterRashi();
             RegisterRoulette();
             RegisterBrownRoulette();
         }

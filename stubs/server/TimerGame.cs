@@ -48,6 +48,9 @@ class TimerGame(TimerRule rule, object state, int length, Random rng)
         // Scene Spin2WinTimer: a 10-number wheel, like Spin2Win Pro. The spin starts at the client's tick 0 (up to 1 s
         // late: timestamps are whole seconds) and waits 5.5 s for the result; it lands 9 s after, the refresh 2.5 s later.
         new("G-24", 25007, 10, 9, false, 10, 2, 15, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
+        // Scenes JeetoRashiTimer, KheloRashiTimer and LuckyCard1: a 12-symbol wheel with the same timing. The client
+        // shows no payout; 11, as the 10-number wheel pays 9. Bonuses within the spinners' 6 bonus sprites.
+        new("G-24", 25006, 12, 11, false, 10, 2, 15, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
     ];
 
     public int Port => rule.Port;
