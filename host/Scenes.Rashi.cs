@@ -18,6 +18,9 @@ namespace GameHost
             Runtime.AddScene("JeetoRashiTimer", () => Rashi(typeof(JeetoRashiTimer), "jeetoRashiLoadingBg", typeof(JeetoRashiBetPos),
                 typeof(JeetoRashiCoin), typeof(JeetoRashiCoinSelectionManager), typeof(JeetoRashiTimerWheelSpinner), typeof(JeetoRashiWinPopup),
                 typeof(JeetoRashiTimerPopupMessage), typeof(JeetoRashiInfopage), typeof(JeetoRashiInfoHistoryItem), typeof(JeetoRashiHistoryGlow)));
+            Runtime.AddScene("KheloRashiTimer", () => Rashi(typeof(KheloRashiTimer), "kheloRashiLoadingBg", typeof(KhelorashiBetPos),
+                typeof(KheloRashiCoin), typeof(KheloRashiCoinSelectionManager), typeof(KheloRashiTimerWheelSpinner), typeof(JeetoRashiWinPopup),
+                typeof(JeetoRashiTimerPopupMessage), typeof(KheloRashiInfopage), typeof(KheloRashiInfoHistoryItem), typeof(KheloRashiHistoryGlow)));
         }
 
         /// <summary>An inspector onClick entry: the target's public method by name, with its argument.</summary>
@@ -140,6 +143,17 @@ namespace GameHost
             coinFlow.AddComponent<CoinFlowAnim>();
             Kit.Set(game, "CoinFlow", coinFlow);
 
+            if (gameType == typeof(KheloRashiTimer))
+            {
+                var screens = Kit.Add<KheloRashiScreenSet>("screenSetter", canvas);
+                betItems.gameObject.AddComponent<GridLayoutGroup>();
+                screens.WheelItems = (RectTransform)wheelItems;
+                screens.BetItems = (RectTransform)betItems;
+                screens.PlayWinBox = (RectTransform)playWinBox;
+                screens.CoinItems = (RectTransform)coinItems;
+                screens.ButtonItems = (RectTransform)buttons;
+                screens.Clock = (RectTransform)clock;
+            }
             Kit.Fill(game, canvas);
             Kit.Add<escapetolobby>("escapetolobby", canvas);
         }
