@@ -21,6 +21,9 @@ namespace GameHost
             Runtime.AddScene("KheloRashiTimer", () => Rashi(typeof(KheloRashiTimer), "kheloRashiLoadingBg", typeof(KhelorashiBetPos),
                 typeof(KheloRashiCoin), typeof(KheloRashiCoinSelectionManager), typeof(KheloRashiTimerWheelSpinner), typeof(JeetoRashiWinPopup),
                 typeof(JeetoRashiTimerPopupMessage), typeof(KheloRashiInfopage), typeof(KheloRashiInfoHistoryItem), typeof(KheloRashiHistoryGlow)));
+            Runtime.AddScene("LuckyCard1", () => Rashi(typeof(LuckyCard1), "LuckyCardLoadingBg", typeof(LC1BetPos),
+                typeof(LC1Coin), typeof(LC1CoinSelectionManager), typeof(LC1WheelSpinner), typeof(LC1WinPopup),
+                typeof(LC1PopupMessage), typeof(LC1Infopage), typeof(LC1InfoHistoryItem), typeof(LC1HistoryGlow)));
         }
 
         /// <summary>An inspector onClick entry: the target's public method by name, with its argument.</summary>
