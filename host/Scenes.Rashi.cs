@@ -44,7 +44,7 @@ namespace GameHost
         {
             var canvas = Kit.Canvas().transform;
             var game = Kit.UI(gameType.Name, canvas).AddComponent(gameType);
-            Kit.Set(game, "serverIP", new Uri(ServerUrl).Host);
+            Kit.Set(game, "serverIP", ServerHost);
             bool Has(Type type, string field) => type.GetField(field, BindingFlags.Instance | BindingFlags.Public) != null;
             Component Add(Type type, string name, Transform parent) => Kit.UI(name, parent).AddComponent(type);
             Transform Group(string name) => Kit.UI(name, canvas).transform;
