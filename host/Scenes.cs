@@ -27,6 +27,7 @@ namespace GameHost
             RegisterS2WPro();
             RegisterS2WTimer();
             RegisterRashi();
+            RegisterDoubleChance();
             RegisterRoulette();
             RegisterBrownRoulette();
         }

@@ -51,6 +51,9 @@ class TimerGame(TimerRule rule, object state, int length, Random rng)
         // Scenes JeetoRashiTimer, KheloRashiTimer and LuckyCard1: a 12-symbol wheel with the same timing. The client
         // shows no payout; 11, as the 10-number wheel pays 9. Bonuses within the spinners' 6 bonus sprites.
         new("G-24", 25006, 12, 11, false, 10, 2, 15, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
+        // Scene DoubleChance: numbers 00-99 (Bahar tens, Andar units) paid by win_values; the client spins at the draw
+        // if the result is in, else gives it 2 s more; the panel is back 14 s after the draw.
+        new("G-23", 25005, 100, 0, true, 7, 0, 15, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
     ];
 
     public int Port => rule.Port;
