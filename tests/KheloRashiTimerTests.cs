@@ -34,6 +34,7 @@ namespace Tests
         public void ARoundFillsTheBarSlidesTheWheelInAtZeroWinsRepeatsSpotElevenSlidesBackAndLosesTheNext()
         {
             using var s = JeetoRashiTimerTests.Enter(new ServerOptions { Round = 20, Seed = 10 }, "player2", "Btn_kheloRashiTimer");
+            s.Wait(1.1); // the first tick
             float fill = Player.Find("timerFillImage").GetComponent<Image>().fillAmount;
             Assert.InRange(fill, 0.01f, 0.99f);
             JeetoRashiTimerTests.RoundWonRepeatedAndLost(s, "KR16",
