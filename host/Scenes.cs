@@ -23,6 +23,7 @@ namespace GameHost
             Runtime.AddScene("Login", Login);
             Runtime.AddScene("Lobby", Lobby);
             RegisterFunTarget();
+            RegisterTripleFun();
             RegisterYellowFuntarget();
             RegisterS2WPro();
             RegisterS2WTimer();
@@ -30,6 +31,7 @@ namespace GameHost
             RegisterDoubleChance();
             RegisterRoulette();
             RegisterBrownRoulette();
+            RegisterAndarBahar();
         }
 
         static void Intro()
