@@ -32,6 +32,7 @@ namespace GameHost
             RegisterRoulette();
             RegisterBrownRoulette();
             RegisterAndarBahar();
+            RegisterTitli();
         }
 
         static void Intro()
