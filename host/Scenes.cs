@@ -27,6 +27,7 @@ namespace GameHost
             RegisterYellowFuntarget();
             RegisterS2WPro();
             RegisterS2WTimer();
+            RegisterRashi();
             RegisterDoubleChance();
             RegisterRoulette();
             RegisterBrownRoulette();

@@ -52,6 +52,9 @@ class TimerGame(TimerRule rule, object state, int length, Random rng)
         // win_values. The result comes at 5 s left (bets go at 10 s); the wheel turns 8 s from the draw, the balance
         // refresh follows 3.5 s later.
         new("G-16", 25009, 37, 0, true, 12, -5, 15, [1, 1, 1, 1, 1, 1, 2, 3, 5], Also: "G-15"),
+        // Scenes JeetoRashiTimer, KheloRashiTimer and LuckyCard1: a 12-symbol wheel with the same timing. The client
+        // shows no payout; 11, as the 10-number wheel pays 9. Bonuses within the spinners' 6 bonus sprites.
+        new("G-24", 25006, 12, 11, false, 10, 2, 15, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
         // Scene DoubleChance: numbers 00-99 (Bahar tens, Andar units) paid by win_values; the client spins at the draw
         // if the result is in, else gives it 2 s more; the panel is back 14 s after the draw.
         new("G-23", 25005, 100, 0, true, 7, 0, 15, [1, 1, 1, 1, 1, 1, 1, 2, 2, 4]),
