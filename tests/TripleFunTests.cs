@@ -120,7 +120,8 @@ namespace Tests
             s.WaitFor("bonusPopup/popup/bonusTxt: \"4X\"");
 
             s.Do("click TakeButton");
-            s.WaitFor("PrevButton: image PrevButton");
+            s.WaitFor("PrevButton: image PrevButton\n"); // interactable again: the claim's reply is in
+            s.Wait(0.6); // the take's count-up runs 0.5 s
             s.WaitFor("balanceTxt: \"24430.00\"");
             s.Do("click PrevButton");
             var again = s.Show();
