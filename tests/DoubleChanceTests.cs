@@ -108,7 +108,9 @@ namespace Tests
             s.Do("click InfoCloseButton");
 
             // Round 2: the wheel panel is back, Repeat replays the accepted bets; then a lost bet and an expired key.
-            shown = s.WaitFor("msgTxt: \"Place your chips\"", 15);
+            s.WaitFor("msgTxt: \"Place your chips\"", 15);
+            s.Wait(0.3); // the win popup shrinks for 0.25 s as betting opens
+            shown = s.Show();
             Assert.DoesNotContain("WinPopup/popup", shown);
             Assert.DoesNotContain("highLight", shown);
             s.Do("click RepeatButton");
