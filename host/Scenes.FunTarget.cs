@@ -16,6 +16,16 @@ namespace GameHost
         /// <summary>Numbered sprites as named blank placeholders: name0, name1, ...</summary>
         static Sprite[] Sprites(string name, int count) => Enumerable.Range(0, count).Select(i => Kit.Sprite(name + i)).ToArray();
 
+        /// <summary>The coin fall that funGreenCoinAnim shows after a win and its clip's event hides after it played.</summary>
+        static funGreenCoinAnim CoinFall(Transform canvas)
+        {
+            var image = Animated<funGreenCoinAnim>(Kit.Image("coinAnimImg", canvas).gameObject, nameof(funGreenCoinAnim.stopCoinAnim), 2f);
+            var coins = image.GetComponent<funGreenCoinAnim>();
+            coins.coinAnimImg = image;
+            coins.coinAnimator = image.GetComponent<Animator>();
+            return coins;
+        }
+
         static void GreenFuntarget()
         {
             var canvas = Kit.Canvas().transform;
@@ -29,8 +39,8 @@ namespace GameHost
                 var spot = game.BetPosButtons[i] = Kit.Button("Bet" + i, canvas);
                 var pos = spot.gameObject.AddComponent<funGreenBetPosNo>();
                 pos.manager = game;
-                pos.highlight = Kit.Image("highlight", spot.transform).gameObject;
-                pos.highlight.AddComponent<fungreenWinPosHighlight>();
+                pos.highlight = Animated<fungreenWinPosHighlight>(Kit.Image("highlight", spot.transform).gameObject,
+                    nameof(fungreenWinPosHighlight.StopHighlightAnim), 5f);
                 Kit.Fill(pos);
             }
 
@@ -56,9 +66,7 @@ namespace GameHost
             bonus.bonusAnimImg = Kit.Image("bonusAnimImg", bonus.transform).gameObject;
             bonus.bonusAnimator = bonus.bonusAnimImg.AddComponent<Animator>();
             Kit.Fill(bonus);
-            var coins = game.funGreenCoinAnimClass = Kit.Add<funGreenCoinAnim>("coinAnim", canvas);
-            coins.coinAnimImg = Kit.Image("coinAnimImg", coins.transform).gameObject;
-            coins.coinAnimator = coins.coinAnimImg.AddComponent<Animator>();
+            game.funGreenCoinAnimClass = CoinFall(canvas);
             game.wheelSpinner = Kit.Add<WheelSpinner>("wheel", canvas);
             game.wheelSpinner.winNumberboxControllerClass = board;
             game.wheelSpinner.funGreenBonusAnimClass = bonus;

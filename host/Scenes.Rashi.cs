@@ -142,9 +142,7 @@ namespace GameHost
             if (Has(gameType, "timerFillImage")) Kit.Set(game, "timerFillImage", Kit.Image("timerFillImage", clock));
             foreach (var field in new[] { loadingBg, "networkErrorMsg", "arrow", "arrowDiamond" })
                 if (Has(gameType, field)) Kit.Set(game, field, Kit.Image(field, canvas).gameObject);
-            var coinFlow = Kit.Image("CoinFlow", canvas).gameObject;
-            coinFlow.AddComponent<CoinFlowAnim>();
-            Kit.Set(game, "CoinFlow", coinFlow);
+            Kit.Set(game, "CoinFlow", CoinFlow(canvas));
 
             if (gameType == typeof(KheloRashiTimer))
             {

@@ -62,10 +62,7 @@ namespace GameHost
             game.HistorySprites = Sprites("picture", spots);
             dynamic bonus = Kit.Add<TBonus>("bonusAnim", canvas);
             bonus.bonusSprites = Enumerable.Range(1, 10).Select(k => Kit.Sprite($"bonus{k}x")).ToArray();
-            var coinfall = Kit.Add<funGreenCoinAnim>("coinfallAnim", canvas);
-            coinfall.coinAnimImg = Kit.Image("coinAnimImg", coinfall.transform).gameObject;
-            coinfall.coinAnimator = coinfall.coinAnimImg.AddComponent<Animator>();
-            game.coinfallAnim = coinfall.gameObject;
+            game.coinfallAnim = CoinFall(canvas).gameObject;
 
             game.BetButton = Kit.Button("BetButton", canvas, () => game.BetButtonClick());
             game.PrevButton = Kit.Button("PrevButton", canvas, () => game.PrevButtonClick());

@@ -49,9 +49,7 @@ namespace GameHost
             bonus.bonusAnimImg = Kit.Image("bonusAnimImg", bonus.transform).gameObject;
             bonus.bonusAnimator = bonus.bonusAnimImg.AddComponent<Animator>();
             Kit.Fill(bonus);
-            var coins = game.funGreenCoinAnimClass = Kit.Add<funGreenCoinAnim>("coinAnim", canvas);
-            coins.coinAnimImg = Kit.Image("coinAnimImg", coins.transform).gameObject;
-            coins.coinAnimator = coins.coinAnimImg.AddComponent<Animator>();
+            game.funGreenCoinAnimClass = CoinFall(canvas);
             game.wheelSpinner = Kit.Add<YellowFunWheelSpinner>("wheel", canvas);
             game.wheelSpinner.yellowFunBonusAnimClass = bonus;
             game.wheelSpinner.yellowFuntargetClass = game;

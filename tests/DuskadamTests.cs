@@ -84,7 +84,7 @@ namespace Tests
             Assert.Contains("History0/txtPos: \"12\"", won);
             Assert.Contains("History0/txtBonus: \"2x\"", won);
             Assert.Contains("bonusAnim/bonusImage: image bonus2x", won);
-            Assert.Contains("coinfallAnim/coinAnimImg", won);
+            Assert.Contains("coinAnimImg: image coinAnimImg", won);
             Assert.Contains("totalWinTxt: \"200\"", won);
             Assert.Contains("Canvas/Confetti: ", s.Show());
             Assert.Contains("vibrate", s.Errors);

@@ -73,7 +73,7 @@ namespace Tests
             Assert.Contains("History0/bonusTxt: \"4x\"", won);
             Assert.Contains("Bet1/highlight: image highlight", won);
             Assert.Contains("totalWinTxt: \"360.00\"", won);
-            Assert.Contains("coinAnim/coinAnimImg", won);
+            Assert.Contains("coinAnimImg: image coinAnimImg", won);
             s.WaitFor("bonusPopup/popup/bonusTxt: \"4X\"");
             Assert.DoesNotContain("vibrate", s.Errors);
 
@@ -83,6 +83,10 @@ namespace Tests
             Assert.Contains("Bet9/valTxt: \"10\"", s.Show());
             s.Do("click BetButton");
             s.WaitFor("msgTxt: \"Bet Accepted\"");
+            // The win's highlight and coin fall are over by then (their clips' events, 5 s and 2 s).
+            var next = s.WaitFor("timerTxt: \"15\"");
+            Assert.DoesNotContain("highlight", next);
+            Assert.DoesNotContain("coinAnimImg", next);
 
             s.Do("click exitBtn");
             s.WaitFor("Btn_funtargetGreen: image");

@@ -81,7 +81,7 @@ namespace Tests
             Assert.Contains("History0/bonusTxt: \"10x\"", won);
             Assert.Contains("Bet1/highlight: image highlight", won);
             Assert.Contains("totalWinTxt: \"900\"", won);
-            Assert.Contains("coinAnim/coinAnimImg", won);
+            Assert.Contains("coinAnimImg: image coinAnimImg", won);
             Assert.Contains("vibrate", s.Errors);
             s.WaitFor("bonusPopup/popup/bonusTxt: \"10X\"");
             s.Do("click TakeButton");

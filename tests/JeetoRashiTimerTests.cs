@@ -107,6 +107,7 @@ namespace Tests
             var next = s.WaitFor("msgTxt: \"Place your chips\"", 10);
             Assert.Contains($"handIdTxt: \"{handId}2\"", next);
             Assert.DoesNotContain("valTxt", next);
+            Assert.DoesNotContain("CoinFlow", next);
             atNextRound?.Invoke(s);
             s.Do("click RepeatButton", "click Bet9 right");
             next = s.Show();

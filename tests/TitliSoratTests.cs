@@ -80,7 +80,7 @@ namespace Tests
             Assert.Contains("History0/historyImage: image picture1", won);
             Assert.Contains("History0/txtBonus: \"4x\"", won);
             Assert.Contains("bonusAnim/bonusImage: image bonus4x", won);
-            Assert.Contains("coinfallAnim/coinAnimImg", won);
+            Assert.Contains("coinAnimImg: image coinAnimImg", won);
             Assert.Contains("totalWinTxt: \"360\"", won);
             Assert.Contains("vibrate", s.Errors);
             s.Do("click TakeButton");
