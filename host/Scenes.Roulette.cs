@@ -109,12 +109,8 @@ namespace GameHost
             (game.BetPosButtons, game.TablePositions) = RouletteTable<funrouletteEuBetPos>(table.transform, false, pos =>
             {
                 pos.manager = game;
-                if (pos.winMarker == null) return;
-                pos.winMarker.AddComponent<funrouletteEuWinMarker>();
                 // The marker's clip hides it when it has played (its Animation Event).
-                var clip = pos.winMarker.AddComponent<Animator>();
-                clip.eventFunction = nameof(funrouletteEuWinMarker.StopHighlightAnim);
-                clip.eventTime = 5f;
+                if (pos.winMarker) Animated<funrouletteEuWinMarker>(pos.winMarker, nameof(funrouletteEuWinMarker.StopHighlightAnim), 5f);
             });
 
             var chooser = game.coinSelectionManagerClass = Kit.Add<funrouletteEuCoinSelectionManager>("coinSelectionManager", canvas);
