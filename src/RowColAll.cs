@@ -42,6 +42,8 @@ public class RowColAll : MonoBehaviour, IPointerClickHandler, IPointerDownHandle
             // Reset on each press so a click after a short press is not swallowed by an earlier
             // long press.
             longPressStarted = false;
+            if (holdRoutine != null)
+                StopCoroutine(holdRoutine);
             holdRoutine = StartCoroutine(HoldRoutine());
         }
         

@@ -51,9 +51,10 @@ public class S2WPopupMessage : MonoBehaviour
         }
         else if(msg == "wait")
         {
-            // "wait" neither sets nor cancels a timer, so a hide still pending from an earlier
-            // message will close it.
+            // "wait" cancels a hide still pending from an earlier message and sets no timer, so it
+            // stays up until the next message replaces it.
             message.GetComponent<Image>().sprite = images[5];
+            CancelInvoke("removeAfterDelay");
         }
     }
     public void hideMessage()

@@ -690,7 +690,7 @@ public class S2WPro : MonoBehaviour
                     gameData.historyWinNo[i] = historyNum[i].AsInt;
                 }
                 JSONArray historyBonus = node["history_bonus"].AsArray;
-                gameData.historyBonus = new int[historyNum.Count];
+                gameData.historyBonus = new int[historyBonus.Count];
                 for (int i = 0; i < historyBonus.Count; i++)
                 {
                     gameData.historyBonus[i] = historyBonus[i].AsInt;

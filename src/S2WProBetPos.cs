@@ -74,6 +74,8 @@ public class S2WProBetPos : MonoBehaviour, IPointerClickHandler, IPointerDownHan
         {
             currentButton = eventData.button;
             longPressStarted = false;
+            if (holdRoutine != null)
+                StopCoroutine(holdRoutine);
             holdRoutine = StartCoroutine(HoldRoutine());
         }
     }

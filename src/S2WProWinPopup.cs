@@ -26,6 +26,8 @@ public class S2WProWinPopup : MonoBehaviour
 
     public void ShowPopup(float winAmount)
     {
+        // A hide still running would shrink and deactivate this popup, so it is killed first.
+        popup.DOKill();
         popup.gameObject.SetActive(true);
         winTxt.text = winAmount.ToString("0.00");
 

@@ -84,6 +84,7 @@ public class S2WTimer : MonoBehaviour
         gameData.winReceived = false;
         gameData.betArray = new int[10];
         gameData.historyWinNo = new int[10];
+        Array.Fill(gameData.historyWinNo, -1);
         gameData.historyBonus = new int[10];
     }
 

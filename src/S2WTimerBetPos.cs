@@ -90,6 +90,8 @@ public class S2WTimerBetPos : MonoBehaviour ,IPointerClickHandler, IPointerDownH
             // Reset on every press, so a short press after an earlier long press still counts as a
             // click.
             longPressStarted = false;
+            if (holdRoutine != null)
+                StopCoroutine(holdRoutine);
             holdRoutine = StartCoroutine(HoldRoutine());
         }
     }

@@ -68,6 +68,7 @@ public class TplFun : MonoBehaviour
 
     float requestStartTime;
     bool highLighting;
+    Coroutine takeAnimRoutine;
 
     private void Awake()
     {
@@ -965,7 +966,7 @@ public class TplFun : MonoBehaviour
 
     /// <summary>
     /// The balance animation runs alongside the claim request. The animated figure is a local
-    /// estimate, and a successful reply replaces the credit with the server balance. winAmount is
+    /// estimate, and a successful reply stops it and shows the server balance. winAmount is
     /// cut to a whole number, so 12.7 becomes 12.
     /// </summary>
     void callTakeWinAmountCoroutine()
@@ -975,7 +976,7 @@ public class TplFun : MonoBehaviour
         float currentBalance = gameData.playerCredit;
         int winAmount = (int)gameData.winAmount;
         float targetBalance = gameData.playerCredit + winAmount;
-        StartCoroutine(AnimateTake(currentWinAmount, currentBalance, winAmount, targetBalance));
+        takeAnimRoutine = StartCoroutine(AnimateTake(currentWinAmount, currentBalance, winAmount, targetBalance));
         StartCoroutine(sendTakeCallToServer());
     }
 
@@ -1057,7 +1058,7 @@ public class TplFun : MonoBehaviour
                 }
 
                 JSONArray bonus = data["history_bonus"].AsArray;
-                gameData.historyBonus = new int[wins.Count];
+                gameData.historyBonus = new int[bonus.Count];
                 for (int i = 0; i < bonus.Count; i++)
                 {
                     gameData.historyBonus[i] = bonus[i].AsInt;
@@ -1077,6 +1078,8 @@ public class TplFun : MonoBehaviour
                 setInitialWheelsPos(gameData.winNumber);
                 tabSelectionManagerClass.setDefaultTab(0);
                 ResetBetPosValues();
+                if (takeAnimRoutine != null)
+                    StopCoroutine(takeAnimRoutine);
                 UpdateScoreBoard();
                 showHistory();
 

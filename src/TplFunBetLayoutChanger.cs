@@ -71,6 +71,7 @@ public class TplFunBetLayoutChanger : MonoBehaviour
     public bool DoubleExpanded = false;
     public bool TripleExpanded = false;
 
+    int siblingIndexSinglePanel, siblingIndexSingleTitle;
     int siblingIndexDoublePanel, siblingIndexDoubleTitle;
     int siblingIndexTriplePanel, siblingIndexTripleTitle;
 
@@ -126,6 +127,8 @@ public class TplFunBetLayoutChanger : MonoBehaviour
         normalTimerBoxScale = timerBox.localScale;
 
         // Store sibling indices
+        siblingIndexSinglePanel = singlePanel.GetSiblingIndex();
+        siblingIndexSingleTitle = singleTitle.GetSiblingIndex();
         siblingIndexDoublePanel = doublePanel.GetSiblingIndex();
         siblingIndexDoubleTitle = doubleTitle.GetSiblingIndex();
         siblingIndexTriplePanel = triplePanel.GetSiblingIndex();
@@ -211,8 +214,8 @@ public class TplFunBetLayoutChanger : MonoBehaviour
         coinPanel.SetSiblingIndex(siblingIndexCoinPanel);
         exitButton.SetSiblingIndex(siblingIndexExitButton);
 
-        singlePanel.SetSiblingIndex(siblingIndexDoublePanel);
-        singleTitle.SetSiblingIndex(siblingIndexDoubleTitle);
+        singlePanel.SetSiblingIndex(siblingIndexSinglePanel);
+        singleTitle.SetSiblingIndex(siblingIndexSingleTitle);
 
         cancelButton.SetSiblingIndex(siblingIndexCancelButton);
         cancelSpecificButton.SetSiblingIndex(siblingIndexCancelSpecificButton);

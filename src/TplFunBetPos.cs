@@ -145,6 +145,8 @@ public class TplFunBetPos : MonoBehaviour , IPointerClickHandler, IPointerDownHa
             // the event.
             currentButton = eventData.button;
             longPressStarted = false;
+            if(holdRoutine!=null)
+                StopCoroutine(holdRoutine);
             holdRoutine = StartCoroutine(HoldRoutine());
         }
     }

@@ -29,6 +29,7 @@ public class TplFunWheelController : MonoBehaviour
 
     private float currentRotation;
     private Tween spinTween;
+    private Tween endCallTween;
     public TplFun TplFunClass;
 
     public bool IsSpinning { get; private set; }
@@ -40,7 +41,7 @@ public class TplFunWheelController : MonoBehaviour
     }
 
     /// <summary>
-    /// Places the object at the segment angle with no offset or animation. It then syncs
+    /// Places the wheel at the segment angle with no offset or animation. It then syncs
     /// currentRotation, in the range -180 to 180, so the next spin starts from it.
     /// </summary>
     public void setWheelPosition(int winNumber)
@@ -48,7 +49,7 @@ public class TplFunWheelController : MonoBehaviour
         float segmentAngle = 360f / totalSegments;
         float winAngle = winNumber * segmentAngle;
 
-        transform.localRotation = Quaternion.Euler(0f, 0f, winAngle);
+        wheel.localRotation = Quaternion.Euler(0f, 0f, winAngle);
         currentRotation = wheel.localEulerAngles.z;
 
         if (currentRotation > 180f)
@@ -129,7 +130,7 @@ public class TplFunWheelController : MonoBehaviour
             });
         // Fires 0.4 s before the tween ends. Only the wheel named "Wheel3" plays the end sound and
         // stops the center animation, so other wheels using this script stay silent.
-        DOVirtual.DelayedCall(Mathf.Max(0f, spinDuration-0.4f), () =>
+        endCallTween = DOVirtual.DelayedCall(Mathf.Max(0f, spinDuration-0.4f), () =>
         {
             if(wheel.name=="Wheel3")
             {
@@ -141,11 +142,12 @@ public class TplFunWheelController : MonoBehaviour
 
     /// <summary>
     /// Killing the tween skips OnComplete, so OnSpinFinished is not raised and currentRotation
-    /// stays where the tween left it.
+    /// stays where the tween left it. The end sound's delayed call is killed with it.
     /// </summary>
     public void StopWheel()
     {
         spinTween?.Kill();
+        endCallTween?.Kill();
         IsSpinning = false;
     }
 }

@@ -78,7 +78,7 @@ public class TplFunWinManager : MonoBehaviour
                     gameData.historyWinNo[i] = historyWinArray[i].AsInt;   
                 }
                 JSONArray historyBonusArray = rootNode["history_bonus"].AsArray;
-                gameData.historyBonus = new int[historyWinArray.Count];
+                gameData.historyBonus = new int[historyBonusArray.Count];
                 for (int j = 0; j < historyBonusArray.Count; j++)
                 {
                     gameData.historyBonus[j] = historyBonusArray[j].AsInt;

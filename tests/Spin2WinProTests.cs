@@ -34,6 +34,12 @@ namespace Tests
             s.Do("hold Bet4 1");
             int held = int.Parse(Player.Find("Bet4/valTxt").GetComponent<TMPro.TMP_Text>().text);
             Assert.InRange(held, 30, 80);
+            // A second pointer while the first is held: one hold's bets, none after the release.
+            TripleFunTests.HoldWithASecondPointer(s, 1, "Bet5");
+            Assert.InRange(int.Parse(TripleFunTests.Text("Bet5/valTxt")), 30, 80);
+            string total = TripleFunTests.Text("totalBetTxt");
+            s.Wait(0.5);
+            Assert.Equal(total, TripleFunTests.Text("totalBetTxt"));
             s.Do("click OddButton", "click EvenButton", "click DoubleButton");
             shown = s.Show();
             Assert.Contains("Bet3/valTxt: \"40\"", shown);

@@ -4,6 +4,8 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using GameHost;
 using StandInServer;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
 using Xunit;
 
 namespace Tests
@@ -20,6 +22,29 @@ namespace Tests
         }
 
         static int Count(string text, string part) => Regex.Matches(text, Regex.Escape(part)).Count;
+
+        internal static string Text(string name) => Player.Find(name).GetComponent<TMPro.TMP_Text>().text;
+
+        /// <summary>Each object gets two presses (a second pointer, e.g. both mouse buttons), then one release after `seconds`.</summary>
+        internal static void HoldWithASecondPointer(Session s, double seconds, params string[] names)
+        {
+            var targets = names.Select(Player.Find).ToArray();
+            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+            Runtime.OnMainThread(() =>
+            {
+                foreach (var t in targets)
+                    foreach (var h in t.GetComponents<IPointerDownHandler>()) { h.OnPointerDown(data); h.OnPointerDown(data); }
+            });
+            s.Wait(seconds);
+            Runtime.OnMainThread(() =>
+            {
+                foreach (var t in targets)
+                {
+                    foreach (var h in t.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+                    foreach (var h in t.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+                }
+            });
+        }
 
         [Fact]
         public void ZoomChipsSpotsRowsTabsCancelClearAndHoldFollowTheBoardRulesAndAnExpiredKeyGoesToLogin()
@@ -65,6 +90,12 @@ namespace Tests
             s.Do("click Chip5", "hold singlePanel/Bet8 1");
             int held = int.Parse(Player.Find("singlePanel/Bet8/valTxt").GetComponent<TMPro.TMP_Text>().text);
             Assert.InRange(held, 15, 40);
+            // A second pointer on a spot and on a row while the first is held: one hold's bets, none after the release.
+            HoldWithASecondPointer(s, 1, "singlePanel/Bet2", "doublePanel/Row3");
+            Assert.InRange(int.Parse(Text("singlePanel/Bet2/valTxt")), 15, 40);
+            string total = Text("totalBetTxt");
+            s.Wait(0.5);
+            Assert.Equal(total, Text("totalBetTxt"));
             s.Do("click ClearButton");
             shown = s.Show();
             Assert.DoesNotContain("valTxt", shown);
