@@ -31,9 +31,9 @@ public class LobbyScroll : MonoBehaviour
     void UpdateArrows()
     {
         // A 1% margin at each end counts as the end, e.g. position 0.995 already hides the right
-        // arrow.
+        // arrow. Content that fits the viewport cannot scroll, so it shows no right arrow.
         bool showLeft = scrollRect.horizontalNormalizedPosition > 0.01f;
-        bool showRight = scrollRect.horizontalNormalizedPosition < 0.99f;
+        bool showRight = scrollRect.content.rect.width > scrollRect.viewport.rect.width && scrollRect.horizontalNormalizedPosition < 0.99f;
 
         leftArrow.SetActive(showLeft);
         rightArrow.SetActive(showRight);

@@ -175,6 +175,15 @@ namespace UnityEngine.UI
 
         // The content's left edge in the view's space (the content is a child of the view).
         float ContentMinX => content.localPosition.x + content.rect.xMin;
+
+        // As the engine's ScrollRect does in LateUpdate: a change of the content's width raises onValueChanged too.
+        float lastContentWidth;
+        void LateUpdate()
+        {
+            if (content == null || content.rect.width == lastContentWidth) return;
+            lastContentWidth = content.rect.width;
+            onValueChanged.Invoke(new Vector2(horizontalNormalizedPosition, 0));
+        }
     }
 
     public class RectOffset
