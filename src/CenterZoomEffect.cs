@@ -24,8 +24,8 @@ public class CenterZoomEffect : MonoBehaviour
             // Convert item center position to local viewport coordinates
             Vector3 localPos = viewport.InverseTransformPoint(item.position);
 
-            // Distance from center in X
-            float distance = Mathf.Abs(localPos.x);
+            // Distance from center in X, measured from the viewport rect's centre whatever its pivot
+            float distance = Mathf.Abs(localPos.x - viewport.rect.center.x);
 
             // Normalize
             float t = Mathf.Clamp01(distance / zoomDistance);
