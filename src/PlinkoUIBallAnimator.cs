@@ -546,8 +546,12 @@ public class PlinkoUIBallAnimator : MonoBehaviour
         path.Reverse();
 
         // Start and end points can be slightly outside the grid, so connect to them explicitly.
+        // The ball starts at the start point, so a start that cannot reach the first node
+        // directly rejects the whole path.
         if (SegmentIsSafe(start, path[0]))
             path.Insert(0, start);
+        else
+            return null;
 
         // The target must connect to the last node directly, otherwise the whole path is rejected.
         if (SegmentIsSafe(path[path.Count - 1], target))
