@@ -325,6 +325,13 @@ public class UIFireworks : MonoBehaviour
         );
     }
 
+    // The runtime sprite and its texture are not freed with the object, so they go with it here.
+    void OnDestroy()
+    {
+        Destroy(circleSprite.texture);
+        Destroy(circleSprite);
+    }
+
     class Rocket
     {
         public Vector2 position;

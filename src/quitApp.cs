@@ -38,7 +38,7 @@ public class quitApp : MonoBehaviour
             WWWForm form = new WWWForm();
             form.AddField("active", "false");
 
-            UnityWebRequest request = UnityWebRequest.Post(gameData.logoutURL, form);
+            using UnityWebRequest request = UnityWebRequest.Post(gameData.logoutURL, form);
             request.SetRequestHeader(gameData.roomAuth, "Bearer " + gameData.gameKey);
             request.timeout = gameData.requestTimeOut;
 
