@@ -82,6 +82,7 @@ public class JeetoRashiBetPos : MonoBehaviour, IPointerClickHandler, IPointerDow
             currentButton = eventData.button;
             // Reset on each press so a short click after an earlier hold is not swallowed.
             longPressStarted = false;
+            if (holdRoutine != null) StopCoroutine(holdRoutine);
             holdRoutine = StartCoroutine(HoldRoutine());
         }
     }

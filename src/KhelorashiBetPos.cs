@@ -93,6 +93,7 @@ public class KhelorashiBetPos : MonoBehaviour,
         // The flag is cleared on each new press so a tap after an earlier long press still counts.
         longPressStarted = false;
 
+        if (holdRoutine != null) StopCoroutine(holdRoutine);
         holdRoutine = StartCoroutine(HoldRoutine());
         }
     }

@@ -76,6 +76,7 @@ public class LC1BetPos : MonoBehaviour, IPointerClickHandler, IPointerDownHandle
         {
             currentButton = eventData.button;
             longPressStarted = false;
+            if (holdRoutine != null) StopCoroutine(holdRoutine);
             holdRoutine = StartCoroutine(HoldRoutine());
         }
     }

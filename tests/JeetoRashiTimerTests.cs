@@ -2,6 +2,8 @@
 // Round 1 starts with the server; a seeded server draws known rounds.
 using GameHost;
 using StandInServer;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
 using Xunit;
 
 namespace Tests
@@ -40,6 +42,27 @@ namespace Tests
             Assert.DoesNotContain("valTxt", shown);
             Assert.Contains("balanceTxt: \"10000.00\"", shown);
             Assert.Contains("ClearButton: image ClearButton, not interactable", shown);
+
+            // A second finger presses the held spot; the one release ends the repeat.
+            s.Do("click Chip10");
+            var spot = Player.Find("Bet6");
+            var finger = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+            void Down() => Runtime.OnMainThread(() => { foreach (var h in spot.GetComponents<IPointerDownHandler>()) h.OnPointerDown(finger); });
+            Down();
+            s.Wait(0.2);
+            Down();
+            s.Wait(0.8);
+            Runtime.OnMainThread(() =>
+            {
+                foreach (var h in spot.GetComponents<IPointerUpHandler>()) h.OnPointerUp(finger);
+                foreach (var h in spot.GetComponents<IPointerClickHandler>()) h.OnPointerClick(finger);
+            });
+            int Stake() => int.Parse(Player.Find("Bet6/valTxt").GetComponent<TMPro.TMP_Text>().text);
+            int released = Stake();
+            s.Wait(0.5);
+            Assert.Equal(released, Stake());
+            Assert.InRange(released, 10, 50);
+            s.Do("click ClearButton");
 
             // A spot holds 5000 at most; a chip above the balance asks for a top-up.
             s.Do("click Chip1000", "hold Bet5 1.5", "hold Bet11 1.5", "click Bet7");
