@@ -46,10 +46,11 @@ public class JeetoRashiTimerPopupMessage : MonoBehaviour
             CancelInvoke("removeAfterDelay");            
             Invoke("removeAfterDelay", 1.5f);
             break;
-            // No hide is scheduled here. This text stays until hideMessage runs or a hide already
-            // pending from an earlier message fires.
+            // No hide is scheduled here, and one pending from an earlier message is cancelled. This
+            // text stays until hideMessage runs.
             case "wait":
             msgTxt.text = "Please wait to complete last game";
+            CancelInvoke("removeAfterDelay");            
             break;
         }
     }

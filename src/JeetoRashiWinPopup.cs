@@ -29,6 +29,7 @@ public class JeetoRashiWinPopup : MonoBehaviour
 
     public void ShowPopup(float winAmount)
     {
+        popup.DOKill();
         popup.gameObject.SetActive(true);
         winTxt.text = winAmount.ToString();
 

@@ -16,6 +16,8 @@ public class KheloRashiScreenSet : MonoBehaviour
     public RectTransform ButtonItems;
     public RectTransform Clock;
 
+    private Sequence layoutSequence;
+
     private void Start()
     {
         // Starts in the betting layout with no animation.
@@ -55,8 +57,9 @@ public class KheloRashiScreenSet : MonoBehaviour
     // Animates the layout transition to the Rotation Condition
     public void AnimatedRotationCondition()
     {
-        // Kills any running tweens on these rects first, so a transition started mid-way through
-        // the other one does not keep pulling the same panels back.
+        // Kills the running transition and any tweens on these rects first, so a transition started
+        // mid-way through the other one does not keep pulling the same panels back.
+        layoutSequence?.Kill();
         WheelItems.DOKill();
         BetItems.DOKill();
         PlayWinBox.DOKill();
@@ -65,6 +68,7 @@ public class KheloRashiScreenSet : MonoBehaviour
         Clock.DOKill();
 
         Sequence rotationSequence = DOTween.Sequence();
+        layoutSequence = rotationSequence;
 
         // Each Join lands at time zero, so all six moves run together and finish after
         // animationDuration.
@@ -85,6 +89,7 @@ public class KheloRashiScreenSet : MonoBehaviour
     // Animates the layout transition to the Bet Condition
     public void AnimatedBetCondition()
     {
+        layoutSequence?.Kill();
         WheelItems.DOKill();
         BetItems.DOKill();
         PlayWinBox.DOKill();
@@ -93,6 +98,7 @@ public class KheloRashiScreenSet : MonoBehaviour
         Clock.DOKill();
 
         Sequence betSequence = DOTween.Sequence();
+        layoutSequence = betSequence;
 
         betSequence.Join(WheelItems.DOAnchorPos(new Vector2(0, 800), animationDuration));
         betSequence.Join(BetItems.DOAnchorPos(new Vector2(-194.6f, 0), animationDuration));
@@ -110,6 +116,7 @@ public class KheloRashiScreenSet : MonoBehaviour
     private void OnDestroy()
     {
         // Ensure any ongoing animations are stopped when the object is destroyed
+        layoutSequence?.Kill();
         WheelItems.DOKill();
         BetItems.DOKill();
         PlayWinBox.DOKill();

@@ -50,6 +50,7 @@ public class LC1PopupMessage : MonoBehaviour
         else if (msg == "wait")
         {
             msgTxt.text = "Please wait to complete last game";
+            CancelInvoke(nameof(removeAfterDelay));
         }
 
     }

@@ -21,6 +21,7 @@ public class LC1WinPopup : MonoBehaviour
 
     public void ShowPopup(float winAmount)
     {
+        popup.DOKill();
         popup.gameObject.SetActive(true);
         winTxt.text = winAmount.ToString();
 
