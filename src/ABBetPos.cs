@@ -110,6 +110,7 @@ public class ABBetPos : MonoBehaviour ,
 
             // Cleared on every press so that the click after a short press is not swallowed.
             longPressStarted = false;
+            if (holdRoutine != null) StopCoroutine(holdRoutine);
             holdRoutine = StartCoroutine(HoldRoutine());
         }
     }

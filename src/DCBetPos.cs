@@ -134,6 +134,7 @@ public class DCBetPos : MonoBehaviour, IPointerClickHandler, IPointerDownHandler
 		
 			currentButton = eventData.button;
 			longPressStarted = false;
+			if (holdRoutine != null) StopCoroutine(holdRoutine);
 			holdRoutine = StartCoroutine(HoldRoutine());	
 		}
      }

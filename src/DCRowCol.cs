@@ -39,6 +39,7 @@ public class DCRowCol : MonoBehaviour, IPointerClickHandler, IPointerDownHandler
 		
 			currentButton = eventData.button;
 			longPressStarted = false;
+			if (holdRoutine != null) StopCoroutine(holdRoutine);
 			holdRoutine = StartCoroutine(HoldRoutine());	
 		}
      }

@@ -2,6 +2,8 @@
 // Seeded servers draw known rounds: round 1 starts with the server.
 using GameHost;
 using StandInServer;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
 using Xunit;
 
 namespace Tests
@@ -14,6 +16,21 @@ namespace Tests
             s.LogIn(player, "pass" + player[^1]);
             Open(s);
             return s;
+        }
+
+        // Two pointers go down on one spot before the first comes up, then both are released (the host's Press, with a second down).
+        static void HoldWithTwoPointers(Session s, string name, double seconds)
+        {
+            var target = Player.Find(name);
+            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+            Runtime.OnMainThread(() => { foreach (var h in target.GetComponents<IPointerDownHandler>()) { h.OnPointerDown(data); h.OnPointerDown(data); } });
+            s.Wait(seconds);
+            Runtime.OnMainThread(() =>
+            {
+                foreach (var h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+                foreach (var h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+            });
+            Player.Frame();
         }
 
         // The lobby's button, then until the clock counts the round (Awake shows "00").
@@ -91,7 +108,7 @@ namespace Tests
             Assert.Contains("Bahar8/highLight", won);
             Assert.Contains("Double81/highLight", won);
             Assert.DoesNotContain("Double18/highLight", won);
-            Assert.Contains("bonusPopup/popup/bonusTxt: \"4X\"", won);
+            s.WaitFor("bonusPopup/popup/bonusTxt: \"4X\"", 1); // the box opens 1 s after the spin, as the win popup comes
             Assert.Contains("History0/Double: \"81\"", won);
             Assert.Contains("History0/Bahar: \"8\"", won);
             Assert.Contains("History0/Andar: \"1\"", won);
@@ -117,6 +134,12 @@ namespace Tests
             shown = s.Show();
             Assert.Contains("Double99/valTxt: \"2\"", shown);
             Assert.Contains("balance1Txt: \"10432.00\"", shown);
+            // A second pointer down on a held box or row leaves no repeat going after the release.
+            HoldWithTwoPointers(s, "Andar5", 1);
+            HoldWithTwoPointers(s, "Row3", 1);
+            string total = Player.Find("totalBet1Txt").GetComponent<TMPro.TMP_Text>().text;
+            s.Wait(0.5);
+            Assert.Contains($"totalBet1Txt: \"{total}\"", s.Show());
             s.Do("click ClearButton", "click Andar3");
             s.Post("/player_out", gameData.gameKey);
             var lost = s.WaitFor("History0/Double: \"56\"", 40);
