@@ -246,6 +246,7 @@ public class ABBetPos : MonoBehaviour ,
     /// </summary>
     public void showHighLight(bool val, bool yoyo)
     {
+        CancelInvoke("hideHighLight");
         Highlight.SetActive(val);
         if (!yoyo)
         {

@@ -35,6 +35,7 @@ public class ABDialogues : MonoBehaviour
             case "topup":
                 message.GetComponent<UnityEngine.UI.Image>().sprite = images[5]; break;
         }
+        message.transform.DOKill();
         message.transform.localScale = new Vector2(0, 0);
         message.transform.DOScale(new Vector2(1, 1), 0.3f).SetEase(Ease.Linear);
         CancelInvoke("removeAfterDelay");

@@ -26,6 +26,7 @@ public class ABWinPopup : MonoBehaviour
     {
         popup.gameObject.SetActive(true);
         winTxt.text = "0.00";
+        popup.DOKill();
         popup.localScale = Vector3.zero;
 
         popup.DOScale(1f, 0.4f).SetEase(Ease.OutBack);

@@ -43,6 +43,7 @@ public class DCWheelController : MonoBehaviour
 
     private float currentRotation;
     private Tween spinTween;
+    private Tween endSoundCall;
     public DCWheelContainer wheelContainer;
 
     #endregion
@@ -68,7 +69,7 @@ public class DCWheelController : MonoBehaviour
     {
         float segmentAngle = 360f / totalSegments;
         float targetRotation = winNumber * segmentAngle;
-        transform.localRotation = Quaternion.Euler(0, 0, targetRotation);
+        wheel.localRotation = Quaternion.Euler(0, 0, targetRotation);
         currentRotation = wheel.localEulerAngles.z;
         // Euler angles come back in the range 0 to 360. They are mapped to the range -180 to 180,
         // e.g. 300 becomes -60.
@@ -162,7 +163,7 @@ public class DCWheelController : MonoBehaviour
         // The end sound plays 0.5s before the stop, clamped to 0 for short spins. This only
         // happens for wheels named exactly "BaharWheel" or "AndarWheel". The Andar wheel also
         // reveals the centre number, so it needs wheelContainer assigned.
-        DOVirtual.DelayedCall(Mathf.Max(0, spinDuration - 0.5f), () =>
+        endSoundCall = DOVirtual.DelayedCall(Mathf.Max(0, spinDuration - 0.5f), () =>
         {
             if (wheel.name == "BaharWheel")
             {
@@ -180,11 +181,13 @@ public class DCWheelController : MonoBehaviour
     }
 
     /// <summary>
-    /// Kill does not complete the tween, so OnSpinFinished is not raised.
+    /// Kill does not complete the tweens, so OnSpinFinished is not raised, and neither the end sound
+    /// nor the centre number comes.
     /// </summary>
     public void StopWheel()
     {
         spinTween?.Kill();
+        endSoundCall?.Kill();
         IsSpinning = false;
     }
 

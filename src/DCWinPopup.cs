@@ -27,6 +27,7 @@ public class DCWinPopup : MonoBehaviour
         // Always shows two decimals, e.g. 12.5 shows as "12.50".
         winTxt.text = winAmount.ToString("0.00") ?? "";
         // Reset every call so that reopening replays the bounce from zero.
+        popup.DOKill();
         popup.localScale = Vector3.zero;       // Start small
 
         // Animate to normal scale with bounce
