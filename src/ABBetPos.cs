@@ -110,6 +110,7 @@ public class ABBetPos : MonoBehaviour ,
 
             // Cleared on every press so that the click after a short press is not swallowed.
             longPressStarted = false;
+            if (holdRoutine != null) StopCoroutine(holdRoutine);
             holdRoutine = StartCoroutine(HoldRoutine());
         }
     }
@@ -245,6 +246,7 @@ public class ABBetPos : MonoBehaviour ,
     /// </summary>
     public void showHighLight(bool val, bool yoyo)
     {
+        CancelInvoke("hideHighLight");
         Highlight.SetActive(val);
         if (!yoyo)
         {
