@@ -70,6 +70,7 @@ public class AmericanFunRlt : MonoBehaviour
     [SerializeField] private TMP_Text timerTxt;
     private float remainingTime;
     private float requestStartTime;
+    private Coroutine takeAnimRoutine;
 
     private void Start()
     {
@@ -726,15 +727,15 @@ public class AmericanFunRlt : MonoBehaviour
         AudioManager.Instance.FunGreen_PlayTake();
 
         // Values are captured before the claim starts, because the claim response overwrites
-        // playerCredit and winAmount. The animation is visual only. UpdateScoreBoard later shows
-        // the server balance.
+        // playerCredit and winAmount. The animation is visual only. The claim response stops it
+        // and UpdateScoreBoard shows the server balance.
         int currWinAmount = (int)gameData.winAmount;
         float currBalance = gameData.playerCredit;
 
         int winAmount = (int)gameData.winAmount;
         float targetBalance = gameData.playerCredit + winAmount;
 
-        StartCoroutine(AnimateTake(currWinAmount, currBalance, winAmount, targetBalance));
+        takeAnimRoutine = StartCoroutine(AnimateTake(currWinAmount, currBalance, winAmount, targetBalance));
 
         StartCoroutine(sendTakeCallToServer());
     }
@@ -811,7 +812,7 @@ public class AmericanFunRlt : MonoBehaviour
                 //bonusList
                 JSONArray bonusValue = parsedResponse["history_bonus"].AsArray;
                 gameData.historyBonus = new int[arrayValue.Count];
-                for (int i = 0; i < bonusValue.Count; i++)
+                for (int i = 0; i < bonusValue.Count && i < arrayValue.Count; i++)
                 {
                     gameData.historyBonus[i] = bonusValue[i].AsInt;
                 }
@@ -824,6 +825,7 @@ public class AmericanFunRlt : MonoBehaviour
                 TimeManager.Instance.SyncClock(parsedResponse["currentServerTimeStamp"].AsLong, parsedResponse["nextDrawTimeStamp"].AsLong, latency);
 
                 ResetBetPosValues();
+                if (takeAnimRoutine != null) StopCoroutine(takeAnimRoutine);
                 UpdateScoreBoard();
                 showHistory();
                 // Betting reopens only with 11 or more seconds left. With 5 or fewer, the result

@@ -158,14 +158,15 @@ public class AmericanFunRltBetPos : MonoBehaviour,  IPointerClickHandler, IPoint
     
     public void OnPointerDown(PointerEventData eventData)
     {
+        // Cleared on every press so that a short press still reaches OnPointerClick.
+        longPressStarted = false;
         // With long press off, no hold coroutine starts, so only clicks place or remove bets.
         if (gameData.longPressBet != 1)
             return;
         
         currentButton = eventData.button;
-        // Cleared on every press so that a short press still reaches OnPointerClick.
-        longPressStarted = false;
 
+        if (holdRoutine != null) StopCoroutine(holdRoutine);
         holdRoutine = StartCoroutine(HoldRoutine());
     }
     public void OnPointerUp(PointerEventData eventData)

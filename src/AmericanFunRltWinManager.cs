@@ -85,7 +85,7 @@ public class AmericanFunRltWinManager : MonoBehaviour
                 JSONArray historyBonus = data["history_bonus"].AsArray;
                 // Sized by the number history so both arrays index the same past rounds.
                 gameData.historyBonus = new int[historyNo.Count];
-                for (int i = 0; i < historyBonus.Count; i++)
+                for (int i = 0; i < historyBonus.Count && i < historyNo.Count; i++)
                 {
                     gameData.historyBonus[i] = historyBonus[i].AsInt;
                 }

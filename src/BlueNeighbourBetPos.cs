@@ -43,12 +43,13 @@ public class BlueNeighbourBetPos : MonoBehaviour , IPointerClickHandler, IPointe
     /// </summary>
     public void OnPointerDown(PointerEventData eventData)
     {
+        // Cleared on every press, so a short press after an earlier hold is not swallowed by
+        // OnPointerClick.
+        longPressStarted = false;
         if (gameData.longPressBet == 1)
         {
             currentButton = eventData.button;
-            // Cleared on every press, so a short press after an earlier hold is not swallowed by
-            // OnPointerClick.
-            longPressStarted = false;
+            if (holdRoutine != null) StopCoroutine(holdRoutine);
             holdRoutine = StartCoroutine(HoldRoutine());
         }
     }

@@ -177,10 +177,11 @@ public class BlueRouletteBetPos : MonoBehaviour , IPointerClickHandler, IPointer
 
     public void OnPointerDown(PointerEventData eventData)
     {
+        longPressStarted = false;
         if (gameData.longPressBet == 1)
         {
             currentButton = eventData.button;
-            longPressStarted = false;
+            if (holdRoutine != null) StopCoroutine(holdRoutine);
             holdRoutine = StartCoroutine(HoldRoutine());
         }
     }

@@ -582,7 +582,7 @@ public class BrownRoulette : MonoBehaviour
          // Sized to match the number history. Entries past bonusList's length stay 0.
          gameData.historyBonus = new int[winNoList.Count];
 
-         for(int i = 0; i < bonusList.Count; i++)
+         for(int i = 0; i < bonusList.Count && i < winNoList.Count; i++)
             {
                 gameData.historyBonus[i] = bonusList[i].AsInt;
             }
@@ -692,7 +692,8 @@ public class BrownRoulette : MonoBehaviour
         DisplayFinalWinNumber();
         showHistory();
         PlayWinPosSound();
-        totalWinTxt.text = "You Won " +gameData.winAmount.ToString("0.00");
+        // A win is shown with its effects in delayedCallAfterWin; a loss shows none.
+        totalWinTxt.text = "";
 
     }
 

@@ -103,9 +103,12 @@ public class FunRltWheelNew : MonoBehaviour
         currentPocketIndex = targetIndex;
 
         // Idle turning moves the wheel and ball by the same amount, so the ball stays over the
-        // same pocket.
+        // same pocket. An idle turn already running is stopped first, so only one turns it.
         if (idleRotate)
+        {
+            StopAllCoroutines();
             StartCoroutine(IdleRotation());
+        }
         ball.gameObject.SetActive(true);
     }
 

@@ -51,14 +51,15 @@ public class NeighbourBetPos : MonoBehaviour,
     // ---------------------------
     public void OnPointerDown(PointerEventData eventData)
     {
+        longPressStarted = false;
         // Hold-to-repeat only runs when gameData.longPressBet is 1; plain clicks still work.
         if (gameData.longPressBet != 1)
             return;
 
         // Stored because the hold coroutine has no event data of its own.
         currentButton = eventData.button;
-        longPressStarted = false;
 
+        if (holdRoutine != null) StopCoroutine(holdRoutine);
         holdRoutine = StartCoroutine(HoldRoutine());
     }
 

@@ -201,13 +201,14 @@ public class RouletteBetPos : MonoBehaviour,
     // ---------------------------
     public void OnPointerDown(PointerEventData eventData)
     {
+        longPressStarted = false;
         // Hold-to-repeat only runs when gameData.longPressBet is 1.
         if (gameData.longPressBet != 1)
             return;
 
         currentButton = eventData.button;
-        longPressStarted = false;
 
+        if (holdRoutine != null) StopCoroutine(holdRoutine);
         holdRoutine = StartCoroutine(HoldRoutine());
     }
 

@@ -71,6 +71,7 @@ public class funrouletteEu : MonoBehaviour
     float remainingTime;
 
     float requestStartTime;
+    Coroutine takeAnimRoutine;
 
     void Awake()
     {
@@ -694,8 +695,8 @@ public class funrouletteEu : MonoBehaviour
     }
     /// <summary>
     /// The count-up animation and the claim request run in parallel. The animation is display only.
-    /// The real balance comes from the server reply. The win is truncated to whole points for the
-    /// target.
+    /// The real balance comes from the server reply, which ends the animation. The win is
+    /// truncated to whole points for the target.
     /// </summary>
     void callTakeWinAmountCoroutine()
     {
@@ -705,7 +706,7 @@ public class funrouletteEu : MonoBehaviour
         int winAmount = (int)gameData.winAmount;                    // amount to be added
         float targetBalance = gameData.playerCredit + (int)gameData.winAmount;  // target balance
 
-        StartCoroutine(AnimateTake(currentWinAmount, currentBalance, winAmount, targetBalance));
+        takeAnimRoutine = StartCoroutine(AnimateTake(currentWinAmount, currentBalance, winAmount, targetBalance));
         StartCoroutine(sendTakeCallToServer());
     }
     IEnumerator sendTakeCallToServer()
@@ -783,7 +784,7 @@ public class funrouletteEu : MonoBehaviour
                 var his_b = response["history_bonus"].AsArray;
                 // Sized by the history numbers so both arrays stay parallel for showHistory.
                 gameData.historyBonus = new int[his_w_n.Count];
-                for (int i = 0; i < his_b.Count; i++)
+                for (int i = 0; i < his_b.Count && i < his_w_n.Count; i++)
                 {
                     gameData.historyBonus[i] = his_b[i].AsInt;
                 }
@@ -797,6 +798,7 @@ public class funrouletteEu : MonoBehaviour
                 TimeManager.Instance.SyncClock(response["currentServerTimeStamp"].AsLong, response["nextDrawTimeStamp"].AsLong, latency);
 
                 ResetBetPosValues();
+                if (takeAnimRoutine != null) StopCoroutine(takeAnimRoutine);
                 UpdateScoreBoard();
                 showHistory();
 

@@ -174,14 +174,15 @@ public class funrouletteEuBetPos : MonoBehaviour, IPointerClickHandler, IPointer
     /// </summary>
     public void OnPointerDown(PointerEventData eventData)
     {
+        longPressStarted = false;
         if(gameData.longPressBet != 1)
         {
             return;
         }
 
         currentButton = eventData.button;
-        longPressStarted = false;
 
+        if (holdRoutine != null) StopCoroutine(holdRoutine);
         holdRoutine = StartCoroutine(HoldRoutine());
     }
 

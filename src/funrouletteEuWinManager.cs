@@ -91,7 +91,7 @@ public class funrouletteEuWinManager : MonoBehaviour
                 }
                 var historyArrayB = result["history_bonus"].AsArray;
                 gameData.historyBonus = new int[historyArray.Count];
-                for (int i = 0; i < historyArrayB.Count; i++)
+                for (int i = 0; i < historyArrayB.Count && i < historyArray.Count; i++)
                 {
                     gameData.historyBonus[i] = historyArrayB[i].AsInt;
                 }

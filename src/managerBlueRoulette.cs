@@ -908,7 +908,8 @@ void storeRebetDatas()
 
         PlayWinPosSound();
 
-        totalWinTxt.text = "You Won " + gameData.winAmount.ToString("0.00");
+        // A win is shown with its effects in delayedCallAfterWin; a loss shows none.
+        totalWinTxt.text = "";
     }
 
     void PlayWinPosSound()

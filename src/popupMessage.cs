@@ -52,9 +52,10 @@ public class popupMessage : MonoBehaviour
         }
         else if (msg == "wait")
         {
-            // No hide is scheduled here, so "wait" stays up until hideMessage runs or a later
-            // message's timer hides it.
+            // No hide is scheduled here, and an earlier message's pending hide is cancelled, so
+            // "wait" stays up until hideMessage runs or a later message's timer hides it.
             message.GetComponent<Image>().sprite = images[4];
+            CancelInvoke("removeAfterDelay");
         }
         else if (msg == "minimum10")
         {

@@ -75,7 +75,8 @@ namespace Tests
             var won = s.WaitFor("finalWinNoTxt: \"30\"", 20);
             Assert.Contains("Bet30/winMarker: image winMarker", won);
             Assert.Contains("history/Red0: \"30\"", won);
-            Assert.Contains("totalWinTxt: \"You Won 1800.00\"", won);
+            // The win shows with its effects, not as the wheel stops.
+            Assert.DoesNotContain("totalWinTxt", won);
             Assert.Equal(Color.red, Player.Find("finalWinNoTxt").GetComponent<TMPro.TMP_Text>().color);
             Assert.Equal(new Color32(255, 0, 0, 163), Fill());
             // Pocket 15 of the wheel's 37: the side wheel turns to it, the ball lies in it.
@@ -84,6 +85,7 @@ namespace Tests
             s.WaitFor("bonusPopup/popup/bonusTxt: \"5X\"", 5);
             shown = s.WaitFor("coinFlyAnim: image coinFlyAnim", 5);
             Assert.Contains("balanceTxt: \"11740.00\"", shown);
+            Assert.Contains("totalWinTxt: \"You Won 1800.00\"", shown);
             Assert.Contains("vibrate", s.Errors);
 
             // Round 2: the hand id counts on, the marker has gone, Repeat replays the accepted bets.
@@ -110,7 +112,7 @@ namespace Tests
             s.Do("click ClearButton", "click Chip10", "click Bet17");
             var lost = s.WaitFor("finalWinNoTxt: \"9\"", 30);
             Assert.Contains("history/Red0: \"9\"", lost);
-            Assert.Contains("totalWinTxt: \"You Won 0.00\"", lost);
+            Assert.DoesNotContain("totalWinTxt", lost);
             Assert.Contains("balanceTxt: \"9990.00\"", lost);
             Assert.DoesNotContain("bonusPopup/popup", lost);
 
@@ -145,7 +147,8 @@ namespace Tests
             s.Do("click Chip10", "click Red");
             s.Post("/player_out", gameData.gameKey);
             var won = s.WaitFor("finalWinNoTxt: \"9\"", 30);
-            Assert.Contains("totalWinTxt: \"You Won 20.00\"", won);
+            Assert.DoesNotContain("totalWinTxt", won);
+            s.WaitFor("totalWinTxt: \"You Won 20.00\"", 5);
             s.WaitFor("scene Login", 10);
         }
     }

@@ -2,6 +2,8 @@
 // Seeded servers draw known spins, in the order they are bought.
 using GameHost;
 using StandInServer;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
 using Xunit;
 
 namespace Tests
@@ -18,6 +20,25 @@ namespace Tests
         }
 
         static float Rotation(string name) => Player.Find(name).transform.localEulerAngles.z;
+        static int Value(string spot) => int.Parse(Player.Find(spot + "/valTxt").GetComponent<TMPro.TMP_Text>().text);
+
+        // A second button pressed on the spot while the first is held, then the release.
+        static void PressTwice(string name, double seconds)
+        {
+            var target = Player.Find(name);
+            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+            Runtime.OnMainThread(() =>
+            {
+                foreach (var h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+                foreach (var h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+            });
+            Player.Wait(seconds);
+            Runtime.OnMainThread(() =>
+            {
+                foreach (var h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+                foreach (var h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+            });
+        }
 
         [Fact]
         public void TableAndRacetrackBetsRulesAndAWonSpinWithMarkerBallSideWheelBonusAndRepeat()
@@ -52,6 +73,14 @@ namespace Tests
             Assert.DoesNotContain("valTxt", shown);
             Assert.Contains("balanceTxt: \"10000.00\"", shown);
             Assert.Contains("Chip2/glow", shown);
+            // Two presses on a racetrack spot: the one release ends the repeat.
+            PressTwice("Neighbour0", 1);
+            int repeated = Value("Bet0");
+            Assert.InRange(repeated, 6, 40);
+            s.Wait(0.5);
+            Assert.Equal(repeated, Value("Bet0"));
+            s.Do("click ClearButton");
+            Assert.DoesNotContain("valTxt", s.Show());
             s.Do("click RulesButton");
             Assert.Contains("Rules: image Rules", s.Show());
             s.Do("click closeRulesBtn");
@@ -66,13 +95,15 @@ namespace Tests
             Assert.Contains("Bet30/winMarker: image winMarker", won);
             Assert.Contains("history/Red0: \"30\"", won);
             Assert.Equal(UnityEngine.Color.red, Player.Find("finalWinNoTxt").GetComponent<TMPro.TMP_Text>().color);
-            Assert.Contains("totalWinTxt: \"You Won 1800.00\"", won);
+            // The win shows with its effects, not as the wheel stops.
+            Assert.DoesNotContain("totalWinTxt", won);
             // Pocket 15 of the wheel's 37: the side wheel turns to it, the ball lies in it.
             Assert.Equal(15 * 360.0 / 37, Rotation("sideWheel"), 0.5);
             Assert.Equal(360 - 15 * 360.0 / 37, (Rotation("ballPivot") - Rotation("wheelSpinner/wheel") + 720) % 360, 0.5);
             s.WaitFor("bonusPopup/popup/bonusTxt: \"5X\"", 5);
             shown = s.WaitFor("coinFlyAnim: image coinFlyAnim", 5);
             Assert.Contains("balanceTxt: \"11740.00\"", shown);
+            Assert.Contains("totalWinTxt: \"You Won 1800.00\"", shown);
             Assert.Contains("vibrate", s.Errors);
             shown = s.WaitFor("RepeatButton: image RepeatButton\n", 5);
             Assert.DoesNotContain("valTxt", shown);
@@ -92,7 +123,7 @@ namespace Tests
             s.Do("click Chip10", "click Bet17", "click SpinButton");
             var lost = s.WaitFor("finalWinNoTxt: \"9\"", 10);
             Assert.Contains("history/Red0: \"9\"", lost);
-            Assert.Contains("totalWinTxt: \"You Won 0.00\"", lost);
+            Assert.DoesNotContain("totalWinTxt", lost);
             var after = s.WaitFor("RepeatButton: image RepeatButton\n", 6);
             Assert.Contains("balanceTxt: \"9990.00\"", after);
             Assert.DoesNotContain("Bet17/valTxt", after);
