@@ -104,11 +104,12 @@ public class YellowFunBetPos : MonoBehaviour, IPointerClickHandler, IPointerDown
     {
         // Holding repeats bets only when the remote switch is exactly 1. Any other value gives
         // single clicks only.
+        longPressStarted = false;
         if (gameData.longPressBet == 1)
         {
             currentButton    = eventData.button;
-            longPressStarted = false;
             // currentButton fixes which action repeats for the whole hold.
+            if (holdRoutine != null) StopCoroutine(holdRoutine);
             holdRoutine      = StartCoroutine(HoldRoutine());
         }
     }

@@ -96,14 +96,15 @@ public class duskadamBetPos : MonoBehaviour, IPointerClickHandler, IPointerDownH
     {
         // Hold-to-repeat works only when gameData.longPressBet is 1. Otherwise only single clicks
         // act.
+        // Cleared only here, so a click after a completed hold is blocked until the next
+        // press.
+        longPressStarted = false;
         if (gameData.longPressBet == 1)
         {
 
             currentButton = eventData.button;
-            // Cleared only here, so a click after a completed hold is blocked until the next
-            // press.
-            longPressStarted = false;
 
+            if (holdRoutine != null) StopCoroutine(holdRoutine);
             holdRoutine = StartCoroutine(HoldRoutine());
         }
     }

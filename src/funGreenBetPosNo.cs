@@ -87,10 +87,11 @@ public class funGreenBetPosNo : MonoBehaviour , IPointerClickHandler, IPointerDo
     {
         // Held presses repeat only when gameData.longPressBet is 1. Otherwise only single clicks
         // act.
+        longPressStarted = false;
         if (gameData.longPressBet == 1)
         {
             currentButton = eventData.button;
-            longPressStarted = false;
+            if (holdRoutine != null) StopCoroutine(holdRoutine);
             holdRoutine = StartCoroutine(HoldRoutine());
         }
     }

@@ -80,11 +80,12 @@ public class titliSoratBetPos : MonoBehaviour, IPointerClickHandler, IPointerDow
     public void OnPointerDown(PointerEventData eventData)
     {
         // Holding repeats only when gameData.longPressBet is 1. Otherwise only single clicks act.
+        // Reset on every press, so a click after an earlier hold is not ignored.
+        longPressStarted = false;
         if (gameData.longPressBet == 1)
         {
             currentButton = eventData.button;
-            // Reset on every press, so a click after an earlier hold is not ignored.
-            longPressStarted = false;
+            if (holdRoutine != null) StopCoroutine(holdRoutine);
             holdRoutine = StartCoroutine(HoldRoutine());
         }
 
