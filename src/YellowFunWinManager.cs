@@ -144,8 +144,6 @@ public class YellowFunWinManager : MonoBehaviour
 
     void RetryRequest()
     {
-        retryCount--;
-
         if (retryCount > 0)
         {
             Debug.Log("Request Failed. Retry Remaining : " + retryCount);

@@ -53,6 +53,7 @@ public class YellowFuntarget : MonoBehaviour
 
     private float remainingTime;
     private float requestStartTime;
+    private Coroutine takeRoutine;
     private bool isClosing;
 
 
@@ -759,7 +760,7 @@ public class YellowFuntarget : MonoBehaviour
         int winAmount = (int)gameData.winAmount;
         float targetBalance = gameData.playerCredit + winAmount;
 
-        StartCoroutine(AnimateTake(currentWinAmount, currentBalance, winAmount, targetBalance));
+        takeRoutine = StartCoroutine(AnimateTake(currentWinAmount, currentBalance, winAmount, targetBalance));
         StartCoroutine(sendTakeCallToServer());
     }
 
@@ -839,7 +840,7 @@ public class YellowFuntarget : MonoBehaviour
                 }
 
                 JSONArray historyBonus = jsonData["history_bonus"].AsArray;
-                gameData.historyBonus = new int[winNumbers.Count];
+                gameData.historyBonus = new int[historyBonus.Count];
                 for (int i = 0; i < historyBonus.Count; i++)
                 {
                     gameData.historyBonus[i] = historyBonus[i].AsInt;
@@ -857,6 +858,7 @@ public class YellowFuntarget : MonoBehaviour
 
                 TimeManager.Instance.SyncClock(jsonData["currentServerTimeStamp"].AsLong, jsonData["nextDrawTimeStamp"].AsLong, requestDuration);
 
+                if (takeRoutine != null) StopCoroutine(takeRoutine);
                 ResetBetPosValues();
                 UpdateScoreBoard();
                 showHistory();

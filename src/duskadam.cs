@@ -37,6 +37,7 @@ public class duskadam : MonoBehaviour
 
     //Timing
     private float requestStartTime; //used for latency compensation
+    private Coroutine takeRoutine;
 
     /// <summary>
     /// remainingTime is read here rather than in Start because duskadamInitialScene compares it
@@ -769,7 +770,7 @@ public class duskadam : MonoBehaviour
         int winAmount = (int)gameData.winAmount;
         float targetBalance = gameData.playerCredit + winAmount;
 
-        StartCoroutine(AnimateTake(currentWinAmount, currentBalance, winAmount, targetBalance));
+        takeRoutine = StartCoroutine(AnimateTake(currentWinAmount, currentBalance, winAmount, targetBalance));
         StartCoroutine(sendTakeCallToServer());
     }
 
@@ -846,7 +847,7 @@ public class duskadam : MonoBehaviour
                     gameData.historyWinNo[i] = historyWins[i].AsInt;
                 }
                 JSONArray historybonus = node["history_bonus"].AsArray;
-                gameData.historyBonus = new int[historyWins.Count];
+                gameData.historyBonus = new int[historybonus.Count];
                 for (int i = 0; i < historybonus.Count; i++)
                 {
                     gameData.historyBonus[i] = historybonus[i].AsInt;
@@ -866,6 +867,7 @@ public class duskadam : MonoBehaviour
                     timeTakenForRequest
                 );
 
+                if (takeRoutine != null) StopCoroutine(takeRoutine);
                 ResetBetPosValues();
                 UpdateScoreBoard();
                 showHistory();

@@ -82,7 +82,7 @@ public class duskadamWinManager : MonoBehaviour
                     gameData.historyWinNo[i] = nos[i].AsInt;
                 }
                 JSONArray bonuses = res["history_bonus"].AsArray;
-                gameData.historyBonus = new int[nos.Count];
+                gameData.historyBonus = new int[bonuses.Count];
                 for (int i = 0; i < bonuses.Count; i++)
                 {
                     gameData.historyBonus[i] = bonuses[i].AsInt;
@@ -140,8 +140,6 @@ public class duskadamWinManager : MonoBehaviour
 
     private void RetryRequest()
     {
-        retryCount--;
-
         if (retryCount > 0)
         {
             Debug.Log("Request Failed. Retry Remaining : " + retryCount);

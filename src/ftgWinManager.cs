@@ -19,8 +19,8 @@ public class ftgWinManager : MonoBehaviour
     public funtargetGreen funtargetGreenClass;
 
     /// <summary>
-    /// The budget is reset every round. A failed request costs two counts and a pending reply one.
-    /// With 5, that gives four re-polls for pending replies but two after network failures.
+    /// The budget is reset every round. A failed request and a pending reply each cost one count.
+    /// With 5, that gives four re-polls.
     /// </summary>
     public void AccessWinValue()
     {
@@ -88,7 +88,7 @@ public class ftgWinManager : MonoBehaviour
                     gameData.historyWinNo[i] = historyArray[i].AsInt;
                 }
                 var historyArrayB = result["history_bonus"].AsArray;
-                gameData.historyBonus = new int[historyArray.Count];
+                gameData.historyBonus = new int[historyArrayB.Count];
                 for (int i = 0; i < historyArrayB.Count; i++)
                 {
                     gameData.historyBonus[i] = historyArrayB[i].AsInt;
@@ -143,12 +143,10 @@ public class ftgWinManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs on network failure. It spends one retry here and another in RetryAfterDelay.
+    /// Runs on network failure. The retry is spent in RetryAfterDelay.
     /// </summary>
     void RetryRequest()
     {
-        retryCount--;
-
         if (retryCount > 0)
         {
             Debug.Log("Request Failed. Retry Remaining : " + retryCount);

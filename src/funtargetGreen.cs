@@ -39,6 +39,7 @@ public class funtargetGreen : MonoBehaviour
     [SerializeField] private TMP_Text timerTxt;
     private float remainingTime;
     private float requestStartTime;
+    private Coroutine takeRoutine;
 
     void Awake()
     {
@@ -785,7 +786,7 @@ public class funtargetGreen : MonoBehaviour
         float animateFromWinAmount = (float)(gameData.winAmount); ;
         float animateToBalance = gameData.playerCredit + (float)(gameData.winAmount);
         // Call animation first, then backend
-        StartCoroutine(AnimateTake(animateFromCurntWinAmt, animateFromCurntBalance, animateFromWinAmount, animateToBalance));
+        takeRoutine = StartCoroutine(AnimateTake(animateFromCurntWinAmt, animateFromCurntBalance, animateFromWinAmount, animateToBalance));
         StartCoroutine(sendTakeCallToServer());
     }
 
@@ -862,7 +863,7 @@ public class funtargetGreen : MonoBehaviour
                     gameData.historyWinNo[i] = historyWin[i].AsInt;
                 }
                 var historyBonus = jsondata["history_bonus"].AsArray;
-                gameData.historyBonus = new int[historyWin.Count];
+                gameData.historyBonus = new int[historyBonus.Count];
                 for (int i = 0; i < historyBonus.Count; ++i)
                 {
                     gameData.historyBonus[i] = historyBonus[i].AsInt;
@@ -882,6 +883,7 @@ public class funtargetGreen : MonoBehaviour
                     jsondata["currentServerTimeStamp"].AsLong, 
                     jsondata["nextDrawTimeStamp"].AsLong, 
                     rtt);
+                if (takeRoutine != null) StopCoroutine(takeRoutine);
                 ResetBetPosValues();
                 UpdateScoreBoard();
                 showHistory();

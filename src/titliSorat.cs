@@ -39,6 +39,7 @@ public class titliSorat : MonoBehaviour
     [SerializeField] private TMP_Text timerTxt;
     private float remainingTime;
     private float requestStartTime;
+    private Coroutine takeRoutine;
     void Awake()
     {
         balanceTxt.text = gameData.playerCredit.ToString();
@@ -720,7 +721,7 @@ public class titliSorat : MonoBehaviour
 
         // The count-up animation and the claim request run in parallel. The server balance
         // overwrites the animated one on success.
-        StartCoroutine(AnimateTake(currentWinAmount, currentBalance, winAmount, targetBalance));
+        takeRoutine = StartCoroutine(AnimateTake(currentWinAmount, currentBalance, winAmount, targetBalance));
 
         StartCoroutine(sendTakeCallToServer());
     }
@@ -797,7 +798,7 @@ public class titliSorat : MonoBehaviour
                     gameData.historyWinNo[i] = numberDatas[i].AsInt;
                 }
                 JSONArray bonusDatas = parsedData["history_bonus"].AsArray;
-                gameData.historyBonus = new int[numberDatas.Count];
+                gameData.historyBonus = new int[bonusDatas.Count];
                 for (int i = 0; i < bonusDatas.Count; i++)
                 {
                     gameData.historyBonus[i] = bonusDatas[i].AsInt;
@@ -811,6 +812,7 @@ public class titliSorat : MonoBehaviour
                 float latency = Time.realtimeSinceStartup - requestStartTime;
                 TimeManager.Instance.SyncClock(parsedData["currentServerTimeStamp"].AsLong, parsedData["nextDrawTimeStamp"].AsLong, latency);
 
+                if (takeRoutine != null) StopCoroutine(takeRoutine);
                 ResetBetPosValues();
                 UpdateScoreBoard();
                 showHistory();

@@ -84,7 +84,7 @@ public class TitliSoratWinManager : MonoBehaviour
                 }
 
                 JSONArray historyBonus = data["history_bonus"].AsArray;
-                gameData.historyBonus = new int[history.Count];
+                gameData.historyBonus = new int[historyBonus.Count];
                 for (int i=0; i<historyBonus.Count; i++)
                 {
                     gameData.historyBonus[i] = historyBonus[i].AsInt;
@@ -143,8 +143,6 @@ public class TitliSoratWinManager : MonoBehaviour
 
     void RetryRequest()
     {
-        retryCount--;
-
         if (retryCount > 0)
         {
             Debug.Log("Request Failed. Retry Remaining : " + retryCount);
