@@ -81,7 +81,7 @@ namespace Tests
             Assert.DoesNotContain("valTxt", shown);
             Assert.Contains("balanceTxt: \"10000.00\"", shown);
             Assert.Contains("ClearButton: image ClearButton, not interactable", shown);
-            // A second pointer on a spot while it is held: the release ends both holds.
+            // A second pointer on a held spot takes over its hold, so the one release ends the repeat.
             int pressed = PressTwiceAndRelease(s, "Bet6", 1);
             Assert.InRange(pressed, 3, 8);
             s.Wait(1);

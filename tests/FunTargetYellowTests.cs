@@ -72,7 +72,7 @@ namespace Tests
             Assert.InRange(held, 30, 80);
             s.Do("click Chip0", "click Bet4");
             Assert.DoesNotContain("Bet4/valTxt", s.Show());
-            // A second pointer on a spot while it is held: the release ends both holds.
+            // A second pointer on a held spot takes over its hold, so the one release ends the repeat.
             s.Do("click Chip1");
             int pressed = PressTwiceAndRelease(s, "Bet8", 1);
             Assert.InRange(pressed, 3, 8);

@@ -76,7 +76,7 @@ namespace Tests
             Assert.Contains("balanceTxt: \"10000\"", shown);
             Assert.Contains("Chip2/glow", shown);
             Assert.Contains("ClearButton: image ClearButton, not interactable", shown);
-            // A second pointer on a spot while it is held: the release ends both holds.
+            // A second pointer on a held spot takes over its hold, so the one release ends the repeat.
             int pressed = PressTwiceAndRelease(s, "Bet6", 1);
             Assert.InRange(pressed, 6, 16);
             s.Wait(1);
