@@ -44,8 +44,8 @@ public class AmericanFunRltWinManager : MonoBehaviour
             else
             {
                 Debug.Log("Unknown Request Error");
-                // A network failure decrements here and again in RetryAfterDelay, so each one
-                // costs two. With 5, three requests are sent before the game closes.
+                // A network failure costs one retry, in RetryAfterDelay. With 5, five requests are
+                // sent before the game closes.
                 RetryRequest();
             }
         }
@@ -145,7 +145,6 @@ public class AmericanFunRltWinManager : MonoBehaviour
 
     void RetryRequest()
     {
-        retryCount--;
         if (retryCount > 0)
         {
             Debug.Log("Request Failed. Retry Remaining : " + retryCount);

@@ -134,13 +134,11 @@ public class TplFunWinManager : MonoBehaviour
     }
 
     /// <summary>
-    /// A failed request spends one attempt here and RetryAfterDelay spends another. With
-    /// maxRetryCount 5, the third failure in a row closes the game.
+    /// A failed request spends its attempt in RetryAfterDelay. With maxRetryCount 5, the fifth
+    /// failure in a row closes the game.
     /// </summary>
     void RetryRequest()
     {
-        retryCount--;
-
         if (retryCount > 0)
         {
             Debug.Log("Request Failed. Retry Remaining : " + retryCount);

@@ -19,9 +19,8 @@ public class funrouletteEuWinManager : MonoBehaviour
     public funrouletteEu funrouletteEuClass;
 
     /// <summary>
-    /// The retry budget is reset every round. A network failure spends two counts, one in
-    /// RetryRequest and one in RetryAfterDelay. A pending reply spends one. With 5, that allows
-    /// four re-polls for pending replies but only two after failures.
+    /// The retry budget is reset every round. A network failure and a pending reply each spend one
+    /// count, in RetryAfterDelay. With 5, that allows four re-polls.
     /// </summary>
     public void AccessWinValue()
     {
@@ -147,12 +146,10 @@ public class funrouletteEuWinManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs on network failure. It spends one retry here and another in RetryAfterDelay.
+    /// Runs on network failure. The retry is spent in RetryAfterDelay.
     /// </summary>
     void RetryRequest()
     {
-        retryCount--;
-
         if (retryCount > 0)
         {
             Debug.Log("Request Failed. Retry Remaining : " + retryCount);

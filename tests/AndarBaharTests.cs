@@ -2,8 +2,6 @@
 // A round: 20 s of betting up to the draw, the deal, the next round 12 s after the draw.
 using GameHost;
 using StandInServer;
-using UnityEngine.EventSystems;
-using UnityEngine.StandIn;
 using Xunit;
 
 namespace Tests
@@ -17,21 +15,6 @@ namespace Tests
             s.Do("click Btn_andarBahar");
             s.WaitFor("Canvas/Bet0: image Bet0\n");
             return s;
-        }
-
-        // Two pointers go down on one spot before the first comes up, then both are released (the host's Press, with a second down).
-        static void HoldWithTwoPointers(Session s, string name, double seconds)
-        {
-            var target = Player.Find(name);
-            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
-            Runtime.OnMainThread(() => { foreach (var h in target.GetComponents<IPointerDownHandler>()) { h.OnPointerDown(data); h.OnPointerDown(data); } });
-            s.Wait(seconds);
-            Runtime.OnMainThread(() =>
-            {
-                foreach (var h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
-                foreach (var h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
-            });
-            Player.Frame();
         }
 
         [Fact]
@@ -63,8 +46,8 @@ namespace Tests
             Assert.Contains("ClearButton: image ClearButton, not interactable", shown);
 
             // A second pointer down on a held spot leaves no repeat going after the release.
-            HoldWithTwoPointers(s, "Bet5", 1);
-            string total = Player.Find("totalBetTxt").GetComponent<TMPro.TMP_Text>().text;
+            s.HoldWithASecondPointer(1, "Bet5");
+            string total = Session.Text("totalBetTxt");
             Assert.NotEqual("0.00", total);
             s.Wait(0.5);
             Assert.Contains($"totalBetTxt: \"{total}\"", s.Show());

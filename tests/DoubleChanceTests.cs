@@ -2,8 +2,6 @@
 // Seeded servers draw known rounds: round 1 starts with the server.
 using GameHost;
 using StandInServer;
-using UnityEngine.EventSystems;
-using UnityEngine.StandIn;
 using Xunit;
 
 namespace Tests
@@ -16,21 +14,6 @@ namespace Tests
             s.LogIn(player, "pass" + player[^1]);
             Open(s);
             return s;
-        }
-
-        // Two pointers go down on one spot before the first comes up, then both are released (the host's Press, with a second down).
-        static void HoldWithTwoPointers(Session s, string name, double seconds)
-        {
-            var target = Player.Find(name);
-            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
-            Runtime.OnMainThread(() => { foreach (var h in target.GetComponents<IPointerDownHandler>()) { h.OnPointerDown(data); h.OnPointerDown(data); } });
-            s.Wait(seconds);
-            Runtime.OnMainThread(() =>
-            {
-                foreach (var h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
-                foreach (var h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
-            });
-            Player.Frame();
         }
 
         // The lobby's button, then until the clock counts the round (Awake shows "00").
@@ -135,9 +118,9 @@ namespace Tests
             Assert.Contains("Double99/valTxt: \"2\"", shown);
             Assert.Contains("balance1Txt: \"10432.00\"", shown);
             // A second pointer down on a held box or row leaves no repeat going after the release.
-            HoldWithTwoPointers(s, "Andar5", 1);
-            HoldWithTwoPointers(s, "Row3", 1);
-            string total = Player.Find("totalBet1Txt").GetComponent<TMPro.TMP_Text>().text;
+            s.HoldWithASecondPointer(1, "Andar5");
+            s.HoldWithASecondPointer(1, "Row3");
+            string total = Session.Text("totalBet1Txt");
             s.Wait(0.5);
             Assert.Contains($"totalBet1Txt: \"{total}\"", s.Show());
             s.Do("click ClearButton", "click Andar3");

@@ -117,6 +117,8 @@ namespace Tests
             Assert.Contains("Bet3/valTxt: \"10\"", again);
             Assert.Contains("balanceTxt: \"9980.00\"", again);
             Assert.Contains("BetButton: image BetButton", again);
+            s.WaitFor("msgTxt: \"Bet Accepted\"", 25);
+            Assert.Equal(5, s.FailedWinRequestsWithoutTheServer()); // maxRetryCount tries, a second apart
         }
     }
 }

@@ -121,6 +121,8 @@ namespace Tests
             var again = s.Show();
             Assert.Contains("Bet3/valTxt: \"10\"", again);
             Assert.Contains("balanceTxt: \"9980.00\"", again);
+            s.WaitFor("msgTxt: \"Bet Accepted\"", 25);
+            Assert.Equal(5, s.FailedWinRequestsWithoutTheServer()); // maxRetryCount tries, a second apart
         }
     }
 }

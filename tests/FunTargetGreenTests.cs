@@ -2,8 +2,6 @@
 // Seeded servers draw known rounds: round 1 is the round running when the server starts.
 using GameHost;
 using StandInServer;
-using UnityEngine.EventSystems;
-using UnityEngine.StandIn;
 using Xunit;
 
 namespace Tests
@@ -17,37 +15,6 @@ namespace Tests
             s.Do("click Btn_funtargetGreen");
             s.WaitFor("msgTxt: \"Minimum Bet Is 1\"");
             return s;
-        }
-
-        // Two pointers down on one spot (a second finger or the other mouse button) before one release, through
-        // the handlers host/Player.cs Press calls; returns the spot's amount at the release.
-        static int PressTwiceAndRelease(Session s, string spot, double seconds)
-        {
-            var target = Player.Find(spot);
-            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
-            Runtime.OnMainThread(() =>
-            {
-                foreach (var h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
-                foreach (var h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
-            });
-            s.Wait(seconds);
-            Runtime.OnMainThread(() =>
-            {
-                foreach (var h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
-                foreach (var h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
-            });
-            Player.Frame();
-            return int.Parse(Player.Find(spot + "/valTxt").GetComponent<TMPro.TMP_Text>().text);
-        }
-
-        // The win request fails at the network level from the start of its polls: it is sent maxRetryCount (5)
-        // times, a second apart, before the game gives up and goes to the lobby.
-        static void TheWinRequestIsTriedFiveTimesWithoutTheServer(Session s)
-        {
-            s.StopServer();
-            int from = s.Errors.Length;
-            s.WaitFor("scene Lobby", 20);
-            Assert.Equal(5, System.Text.RegularExpressions.Regex.Matches(s.Errors[from..], "Unknown Request Error").Count);
         }
 
         static void BetOnEverySpot(Session s)
@@ -82,7 +49,8 @@ namespace Tests
             Assert.Contains("balanceTxt: \"10000.00\"", shown);
             Assert.Contains("ClearButton: image ClearButton, not interactable", shown);
             // A second pointer on a held spot takes over its hold, so the one release ends the repeat.
-            int pressed = PressTwiceAndRelease(s, "Bet6", 1);
+            s.HoldWithASecondPointer(1, "Bet6");
+            int pressed = int.Parse(Session.Text("Bet6/valTxt"));
             Assert.InRange(pressed, 3, 8);
             s.Wait(1);
             Assert.Contains($"Bet6/valTxt: \"{pressed}\"", s.Show());
@@ -118,6 +86,7 @@ namespace Tests
 
             s.Do("click TakeButton");
             s.WaitFor("balanceTxt: \"10260.00\"");
+            s.WaitFor("msgTxt: \"Minimum Bet Is 1\""); // the claim's reply has come: betting reopens
             s.Do("click PrevButton");
             Assert.Contains("Bet9/valTxt: \"10\"", s.Show());
             s.Do("click BetButton");
@@ -157,7 +126,7 @@ namespace Tests
             Assert.Contains("Bet3/valTxt: \"10\"", again);
             Assert.Contains("balanceTxt: \"9980.00\"", again);
             s.WaitFor("msgTxt: \"Bet Accepted\"", 25);
-            TheWinRequestIsTriedFiveTimesWithoutTheServer(s);
+            Assert.Equal(5, s.FailedWinRequestsWithoutTheServer()); // maxRetryCount tries, a second apart
         }
 
         [Fact]

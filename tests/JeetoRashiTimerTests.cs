@@ -2,8 +2,6 @@
 // Round 1 starts with the server; a seeded server draws known rounds.
 using GameHost;
 using StandInServer;
-using UnityEngine.EventSystems;
-using UnityEngine.StandIn;
 using Xunit;
 
 namespace Tests
@@ -45,19 +43,8 @@ namespace Tests
 
             // A second finger presses the held spot; the one release ends the repeat.
             s.Do("click Chip10");
-            var spot = Player.Find("Bet6");
-            var finger = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
-            void Down() => Runtime.OnMainThread(() => { foreach (var h in spot.GetComponents<IPointerDownHandler>()) h.OnPointerDown(finger); });
-            Down();
-            s.Wait(0.2);
-            Down();
-            s.Wait(0.8);
-            Runtime.OnMainThread(() =>
-            {
-                foreach (var h in spot.GetComponents<IPointerUpHandler>()) h.OnPointerUp(finger);
-                foreach (var h in spot.GetComponents<IPointerClickHandler>()) h.OnPointerClick(finger);
-            });
-            int Stake() => int.Parse(Player.Find("Bet6/valTxt").GetComponent<TMPro.TMP_Text>().text);
+            s.HoldWithASecondPointer(0.8, "Bet6");
+            int Stake() => int.Parse(Session.Text("Bet6/valTxt"));
             int released = Stake();
             s.Wait(0.5);
             Assert.Equal(released, Stake());

@@ -2,8 +2,6 @@
 // Seeded servers draw known spins, in the order they are bought.
 using GameHost;
 using StandInServer;
-using UnityEngine.EventSystems;
-using UnityEngine.StandIn;
 using Xunit;
 
 namespace Tests
@@ -20,25 +18,8 @@ namespace Tests
         }
 
         static float Rotation(string name) => Player.Find(name).transform.localEulerAngles.z;
-        static int Value(string spot) => int.Parse(Player.Find(spot + "/valTxt").GetComponent<TMPro.TMP_Text>().text);
+        static int Value(string spot) => int.Parse(Session.Text(spot + "/valTxt"));
 
-        // A second button pressed on the spot while the first is held, then the release.
-        static void PressTwice(string name, double seconds)
-        {
-            var target = Player.Find(name);
-            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
-            Runtime.OnMainThread(() =>
-            {
-                foreach (var h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
-                foreach (var h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
-            });
-            Player.Wait(seconds);
-            Runtime.OnMainThread(() =>
-            {
-                foreach (var h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
-                foreach (var h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
-            });
-        }
 
         [Fact]
         public void TableAndRacetrackBetsRulesAndAWonSpinWithMarkerBallSideWheelBonusAndRepeat()
@@ -74,7 +55,7 @@ namespace Tests
             Assert.Contains("balanceTxt: \"10000.00\"", shown);
             Assert.Contains("Chip2/glow", shown);
             // Two presses on a racetrack spot: the one release ends the repeat.
-            PressTwice("Neighbour0", 1);
+            s.HoldWithASecondPointer(1, "Neighbour0");
             int repeated = Value("Bet0");
             Assert.InRange(repeated, 6, 40);
             s.Wait(0.5);

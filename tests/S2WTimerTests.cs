@@ -83,11 +83,11 @@ namespace Tests
             Assert.Contains("Bet9/valTxt: \"10\"", shown);
             Assert.Contains("balanceTxt: \"10160.00\"", shown);
             // A second pointer while the first is held: one hold's bets, none after the release.
-            TripleFunTests.HoldWithASecondPointer(s, 1, "Bet5");
-            Assert.InRange(int.Parse(TripleFunTests.Text("Bet5/valTxt")) - 10, 30, 80);
-            string total = TripleFunTests.Text("totalBetTxt");
+            s.HoldWithASecondPointer(1, "Bet5");
+            Assert.InRange(int.Parse(Session.Text("Bet5/valTxt")) - 10, 30, 80);
+            string total = Session.Text("totalBetTxt");
             s.Wait(0.5);
-            Assert.Equal(total, TripleFunTests.Text("totalBetTxt"));
+            Assert.Equal(total, Session.Text("totalBetTxt"));
             s.Do("click ClearButton", "click Bet3");
             s.Post("/player_out", gameData.gameKey);
             var lost = s.WaitFor("History0/txtWinNo: \"5\"", 40);

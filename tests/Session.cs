@@ -10,6 +10,7 @@ using GameHost;
 using Microsoft.AspNetCore.Builder;
 using StandInServer;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
@@ -92,6 +93,42 @@ namespace Tests
             Runtime.OnMainThread(b.onClick.Invoke);
             Player.Frame();
         }
+
+        /// <summary>A hold with a second pointer (another finger or mouse button): each object gets two pointer downs, then
+        /// one release after `seconds`, through the handlers that `click` and `hold` call.</summary>
+        public void HoldWithASecondPointer(double seconds, params string[] names)
+        {
+            var targets = names.Select(Player.Find).ToArray();
+            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+            Runtime.OnMainThread(() =>
+            {
+                foreach (var t in targets)
+                    foreach (var h in t.GetComponents<IPointerDownHandler>()) { h.OnPointerDown(data); h.OnPointerDown(data); }
+            });
+            Wait(seconds);
+            Runtime.OnMainThread(() =>
+            {
+                foreach (var t in targets)
+                {
+                    foreach (var h in t.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+                    foreach (var h in t.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+                }
+            });
+            Player.Frame();
+        }
+
+        /// <summary>The server goes away before the round's win is asked for: how often the win request fails before the
+        /// game gives up and goes to the lobby.</summary>
+        public int FailedWinRequestsWithoutTheServer()
+        {
+            StopServer();
+            int from = Errors.Length;
+            WaitFor("scene Lobby", 20);
+            return System.Text.RegularExpressions.Regex.Matches(Errors[from..], "Unknown Request Error").Count;
+        }
+
+        /// <summary>The text of the label NAME.</summary>
+        public static string Text(string name) => Player.Find(name).GetComponent<TMPro.TMP_Text>().text;
 
         /// <summary>A request to the server stand-in as the program makes it, with the given key.</summary>
         public string Post(string path, string key)

@@ -35,11 +35,11 @@ namespace Tests
             int held = int.Parse(Player.Find("Bet4/valTxt").GetComponent<TMPro.TMP_Text>().text);
             Assert.InRange(held, 30, 80);
             // A second pointer while the first is held: one hold's bets, none after the release.
-            TripleFunTests.HoldWithASecondPointer(s, 1, "Bet5");
-            Assert.InRange(int.Parse(TripleFunTests.Text("Bet5/valTxt")), 30, 80);
-            string total = TripleFunTests.Text("totalBetTxt");
+            s.HoldWithASecondPointer(1, "Bet5");
+            Assert.InRange(int.Parse(Session.Text("Bet5/valTxt")), 30, 80);
+            string total = Session.Text("totalBetTxt");
             s.Wait(0.5);
-            Assert.Equal(total, TripleFunTests.Text("totalBetTxt"));
+            Assert.Equal(total, Session.Text("totalBetTxt"));
             s.Do("click OddButton", "click EvenButton", "click DoubleButton");
             shown = s.Show();
             Assert.Contains("Bet3/valTxt: \"40\"", shown);

@@ -2,8 +2,6 @@
 // through the lobby button that lobby.cs's list hides. Seed 2: round 1 draws 1 with bonus 4, round 2 draws 1.
 using GameHost;
 using StandInServer;
-using UnityEngine.EventSystems;
-using UnityEngine.StandIn;
 using Xunit;
 
 namespace Tests
@@ -17,37 +15,6 @@ namespace Tests
             s.OpenHidden("Btn_titlisorat");
             s.WaitFor("msgTxt: \"MINIMUM BET IS 2\"");
             return s;
-        }
-
-        // Two pointers down on one spot (a second finger or the other mouse button) before one release, through
-        // the handlers host/Player.cs Press calls; returns the spot's amount at the release.
-        static int PressTwiceAndRelease(Session s, string spot, double seconds)
-        {
-            var target = Player.Find(spot);
-            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
-            Runtime.OnMainThread(() =>
-            {
-                foreach (var h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
-                foreach (var h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
-            });
-            s.Wait(seconds);
-            Runtime.OnMainThread(() =>
-            {
-                foreach (var h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
-                foreach (var h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
-            });
-            Player.Frame();
-            return int.Parse(Player.Find(spot + "/valTxt").GetComponent<TMPro.TMP_Text>().text);
-        }
-
-        // The win request fails at the network level from the start of its polls: it is sent maxRetryCount (5)
-        // times, a second apart, before the game gives up and goes to the lobby.
-        static void TheWinRequestIsTriedFiveTimesWithoutTheServer(Session s)
-        {
-            s.StopServer();
-            int from = s.Errors.Length;
-            s.WaitFor("scene Lobby", 20);
-            Assert.Equal(5, System.Text.RegularExpressions.Regex.Matches(s.Errors[from..], "Unknown Request Error").Count);
         }
 
         [Fact]
@@ -77,7 +44,8 @@ namespace Tests
             Assert.Contains("Chip2/glow", shown);
             Assert.Contains("ClearButton: image ClearButton, not interactable", shown);
             // A second pointer on a held spot takes over its hold, so the one release ends the repeat.
-            int pressed = PressTwiceAndRelease(s, "Bet6", 1);
+            s.HoldWithASecondPointer(1, "Bet6");
+            int pressed = int.Parse(Session.Text("Bet6/valTxt"));
             Assert.InRange(pressed, 6, 16);
             s.Wait(1);
             Assert.Contains($"Bet6/valTxt: \"{pressed}\"", s.Show());
@@ -140,7 +108,7 @@ namespace Tests
             Assert.Contains("Bet3/valTxt: \"10\"", again);
             Assert.Contains("balanceTxt: \"10240\"", again);
             s.WaitFor("msgTxt: \"BET ACCEPTED\"", 25);
-            TheWinRequestIsTriedFiveTimesWithoutTheServer(s);
+            Assert.Equal(5, s.FailedWinRequestsWithoutTheServer()); // maxRetryCount tries, a second apart
         }
     }
 }

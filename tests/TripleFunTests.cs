@@ -4,8 +4,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using GameHost;
 using StandInServer;
-using UnityEngine.EventSystems;
-using UnityEngine.StandIn;
 using Xunit;
 
 namespace Tests
@@ -22,29 +20,6 @@ namespace Tests
         }
 
         static int Count(string text, string part) => Regex.Matches(text, Regex.Escape(part)).Count;
-
-        internal static string Text(string name) => Player.Find(name).GetComponent<TMPro.TMP_Text>().text;
-
-        /// <summary>Each object gets two presses (a second pointer, e.g. both mouse buttons), then one release after `seconds`.</summary>
-        internal static void HoldWithASecondPointer(Session s, double seconds, params string[] names)
-        {
-            var targets = names.Select(Player.Find).ToArray();
-            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
-            Runtime.OnMainThread(() =>
-            {
-                foreach (var t in targets)
-                    foreach (var h in t.GetComponents<IPointerDownHandler>()) { h.OnPointerDown(data); h.OnPointerDown(data); }
-            });
-            s.Wait(seconds);
-            Runtime.OnMainThread(() =>
-            {
-                foreach (var t in targets)
-                {
-                    foreach (var h in t.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
-                    foreach (var h in t.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
-                }
-            });
-        }
 
         [Fact]
         public void ZoomChipsSpotsRowsTabsCancelClearAndHoldFollowTheBoardRulesAndAnExpiredKeyGoesToLogin()
@@ -91,11 +66,11 @@ namespace Tests
             int held = int.Parse(Player.Find("singlePanel/Bet8/valTxt").GetComponent<TMPro.TMP_Text>().text);
             Assert.InRange(held, 15, 40);
             // A second pointer on a spot and on a row while the first is held: one hold's bets, none after the release.
-            HoldWithASecondPointer(s, 1, "singlePanel/Bet2", "doublePanel/Row3");
-            Assert.InRange(int.Parse(Text("singlePanel/Bet2/valTxt")), 15, 40);
-            string total = Text("totalBetTxt");
+            s.HoldWithASecondPointer(1, "singlePanel/Bet2", "doublePanel/Row3");
+            Assert.InRange(int.Parse(Session.Text("singlePanel/Bet2/valTxt")), 15, 40);
+            string total = Session.Text("totalBetTxt");
             s.Wait(0.5);
-            Assert.Equal(total, Text("totalBetTxt"));
+            Assert.Equal(total, Session.Text("totalBetTxt"));
             s.Do("click ClearButton");
             shown = s.Show();
             Assert.DoesNotContain("valTxt", shown);
@@ -181,6 +156,8 @@ namespace Tests
             var again = s.Show();
             Assert.Contains("singlePanel/Bet3/valTxt: \"5\"", again);
             Assert.Contains("balanceTxt: \"9990.00\"", again);
+            s.WaitFor("msgTxt: \"Bet Accepted\"", 25);
+            Assert.Equal(5, s.FailedWinRequestsWithoutTheServer()); // maxRetryCount tries, a second apart
         }
 
         [Fact]
