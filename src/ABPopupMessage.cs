@@ -13,7 +13,7 @@ public class ABPopupMessage : MonoBehaviour
 
     /// <summary>
     /// Every key except "wait" hides itself 1.5 s later, restarting any earlier timer. "wait" stays
-    /// until hideMessage runs, though a timer left by an earlier message still hides it. Unknown
+    /// until hideMessage runs, and cancels a timer left by an earlier message. Unknown
     /// keys show the last sprite.
     /// </summary>
     public void showMessage(string msg)
@@ -38,6 +38,7 @@ public class ABPopupMessage : MonoBehaviour
                 break;
             case "wait":
                 message.GetComponent<UnityEngine.UI.Image>().sprite = images[3];
+                CancelInvoke("removeAfterDelay");
                 break;
             case "topup":
                 message.GetComponent<UnityEngine.UI.Image>().sprite = images[4];

@@ -53,8 +53,9 @@ public class DCPopupMessage : MonoBehaviour
         }
         else if (msg == "wait")
         {
-            // "wait" sets no timer of its own and does not cancel a pending one.
+            // "wait" sets no timer of its own and cancels a pending one.
             msgTxt.text = "Please wait to complete last game";
+            CancelInvoke("removeAfterDelay");
         }
     }
 
