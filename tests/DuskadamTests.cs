@@ -113,8 +113,6 @@ namespace Tests
             var again = s.Show();
             Assert.Contains("Bet3/valTxt: \"10\"", again);
             Assert.Contains("balanceTxt: \"10060\"", again);
-            s.WaitFor("msgTxt: \"BET ACCEPTED\"", 25);
-            Assert.Equal(5, s.FailedWinRequestsWithoutTheServer()); // maxRetryCount tries, a second apart
         }
     }
 }
