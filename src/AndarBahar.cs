@@ -42,7 +42,7 @@ public class AndarBahar : MonoBehaviour
 
     void Awake()
     {
-        balanceTxt.text = ((float)gameData.playerCredit).ToString();
+        balanceTxt.text = gameData.playerCredit.ToString();
         timerTxt.text = "";
         networkErrorMsg.SetActive(false);
         gameData.coinValue = 5;
@@ -171,7 +171,7 @@ public class AndarBahar : MonoBehaviour
                 return;
             }
 
-            string message = (string)response["messsage"];
+            string message = response["messsage"];
 
             switch (message)
             {

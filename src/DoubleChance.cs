@@ -697,7 +697,7 @@ public class DoubleChance : MonoBehaviour
 
             if (gameData.historyWinNo[k] != -1)
             {
-                int num = (int)gameData.historyWinNo[k];
+                int num = gameData.historyWinNo[k];
                 int bahar = (num / 10) % 10;
                 int andar = num % 10;
 
