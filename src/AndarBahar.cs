@@ -766,7 +766,7 @@ public class AndarBahar : MonoBehaviour
 
     void storeRebetDatas()
     {
-        for (int i = 0; i < 24; i++)
+        for (int i = 0; i < gameData.betArray.Length; i++)
         {
             ABBetPos betpos = BetPosButtons[i].GetComponent<ABBetPos>();
             gameData.betArray[i] = betpos.BetVal;

@@ -342,7 +342,7 @@ public class DoubleChance : MonoBehaviour
         if (arr == null)
             return;
 
-        int count = Mathf.Min(arr.Count, 7);
+        int count = Mathf.Min(arr.Count, gameData.historyWinNo.Length);
 
         for (int i = 0; i < count; i++)
             gameData.historyWinNo[i] = arr[i].AsInt;
