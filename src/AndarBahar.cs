@@ -495,7 +495,7 @@ public class AndarBahar : MonoBehaviour
         }
     }
 
-    #region Progress_0
+    #region Game Logic
 
     void ABInitialScene()
     {
