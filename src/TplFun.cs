@@ -275,13 +275,13 @@ public class TplFun : MonoBehaviour
     /// </summary>
     void setInitialWheelsPos(int winNo)
     {
-        int ten = (winNo / 100) % 10;
-        int tenth = (winNo / 10) % 10;
-        int single = winNo % 10;
+        int hundreds = (winNo / 100) % 10;
+        int tens = (winNo / 10) % 10;
+        int units = winNo % 10;
 
-        wheel1.setWheelPosition(ten);
-        wheel2.setWheelPosition(tenth);
-        wheel3.setWheelPosition(single);
+        wheel1.setWheelPosition(hundreds);
+        wheel2.setWheelPosition(tens);
+        wheel3.setWheelPosition(units);
     }
 
     /// <summary>
@@ -1304,13 +1304,13 @@ public class TplFun : MonoBehaviour
         Wheelcompleted = 0;
 
         int winNumber = gameData.winNumber;
-        int tens = (winNumber / 100) % 10;
-        int singleTens = (winNumber / 10) % 10;
-        int singles = winNumber % 10;
+        int hundreds = (winNumber / 100) % 10;
+        int tens = (winNumber / 10) % 10;
+        int units = winNumber % 10;
 
-        wheel1.SpinTo(tens);
-        wheel2.SpinTo(singleTens);
-        wheel3.SpinTo(singles);
+        wheel1.SpinTo(hundreds);
+        wheel2.SpinTo(tens);
+        wheel3.SpinTo(units);
         centerAnim.SetActive(true);
     }
     /// <summary>
@@ -1322,14 +1322,14 @@ public class TplFun : MonoBehaviour
         needleBlink.SetActive(true);
 
         int winNumber = gameData.winNumber;
-        int tens = (winNumber / 100) % 10;
-        int singleTens = (winNumber / 10) % 10;
-        int singles = winNumber % 10;
+        int hundreds = (winNumber / 100) % 10;
+        int tens = (winNumber / 10) % 10;
+        int units = winNumber % 10;
 
 
-        needleTplTxt.text = tens.ToString();
-        needleDblTxt.text = singleTens.ToString();
-        needleSnglTxt.text = singles.ToString();
+        needleTplTxt.text = hundreds.ToString();
+        needleDblTxt.text = tens.ToString();
+        needleSnglTxt.text = units.ToString();
         needleFullWinNoTxt.text = winNumber.ToString("D3");
     }
 
