@@ -158,8 +158,7 @@ public class S2WProWheelSpinner : MonoBehaviour
             // Quartic ease-out: halfway through the time, 1 - 0.5^4 = 93.75% of the distance is
             // already covered.
             normalizedTimeStamp = 1f - Mathf.Pow(1f - normalizedTimeStamp, 4f);
-            float currentAngle = Mathf.Lerp(startAngle, finalAngle, normalizedTimeStamp);
-            angle = currentAngle;
+            angle = Mathf.Lerp(startAngle, finalAngle, normalizedTimeStamp);
             transform.localRotation = Quaternion.Euler(0, 0, -angle);
             yield return null;
         }

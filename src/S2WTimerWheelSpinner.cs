@@ -153,8 +153,7 @@ public class S2WTimerWheelSpinner : MonoBehaviour
             float eased = 1f - Mathf.Pow(1f - normalized, 4);   // ease-out curve
 
             // Smoothly decelerate clockwise to stop at target
-            float newAngle = Mathf.Lerp(startAngle, finalAngle, eased);
-            angle = newAngle;
+            angle = Mathf.Lerp(startAngle, finalAngle, eased);
             transform.localRotation = Quaternion.Euler(0, 0, -angle);
             yield return null;
         }
