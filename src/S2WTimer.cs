@@ -1026,7 +1026,7 @@ public class S2WTimer : MonoBehaviour
             {
                 gameData.playerCredit = parsedJson["balance"].AsFloat;
                 // gameCount is sent as uniqid with the next bet and is used as the summary id.
-                gameData.gameCount = (int)parsedJson["play_count"];
+                gameData.gameCount = parsedJson["play_count"];
             }
             else
             {
