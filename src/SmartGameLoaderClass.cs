@@ -72,7 +72,7 @@ public class SmartGameLoaderClass : MonoBehaviour
                 {
                     case "G-13":
                         gameData.playerCredit = smartGameResponse["balance"].AsFloat;
-                        gameData.gameCount = (int)smartGameResponse["play_count"];
+                        gameData.gameCount = smartGameResponse["play_count"];
                         // G-13 and G-25 copy the win-number and bonus histories into gameData
                         // before loading, so the scene can read them on start.
                         historyArray = smartGameResponse["history_number"].AsArray;
@@ -92,27 +92,27 @@ public class SmartGameLoaderClass : MonoBehaviour
                         break;
                     case "G-14":
                         gameData.playerCredit = smartGameResponse["balance"].AsFloat;
-                        gameData.gameCount = (int)smartGameResponse["play_count"];
+                        gameData.gameCount = smartGameResponse["play_count"];
                         SceneManager.LoadScene("AndarBahar");
                         break;
                     case "G-15":
                         gameData.playerCredit = smartGameResponse["balance"].AsFloat;
-                        gameData.gameCount = (int)smartGameResponse["play_count"];
+                        gameData.gameCount = smartGameResponse["play_count"];
                         SceneManager.LoadScene("GreenRoulette");
                         break;
                     case "G-16":
                         gameData.playerCredit = smartGameResponse["balance"].AsFloat;
-                        gameData.gameCount = (int)smartGameResponse["play_count"];
+                        gameData.gameCount = smartGameResponse["play_count"];
                         SceneManager.LoadScene("BlueRoulette");
                         break;
                     case "G-23":
                         gameData.playerCredit = smartGameResponse["balance"].AsFloat;
-                        gameData.gameCount = (int)smartGameResponse["play_count"];
+                        gameData.gameCount = smartGameResponse["play_count"];
                         SceneManager.LoadScene("DoubleChance");
                         break;
                     case "G-24":
                         gameData.playerCredit = smartGameResponse["balance"].AsFloat;
-                        gameData.gameCount = (int)smartGameResponse["play_count"];
+                        gameData.gameCount = smartGameResponse["play_count"];
 
                         // G-24 is shared by four scenes and gameName chooses among them. Any other
                         // name loads nothing.
@@ -135,7 +135,7 @@ public class SmartGameLoaderClass : MonoBehaviour
                         break;
                     case "G-25":
                         gameData.playerCredit = smartGameResponse["balance"].AsFloat;
-                        gameData.gameCount = (int)smartGameResponse["play_count"];
+                        gameData.gameCount = smartGameResponse["play_count"];
                         historyArray = smartGameResponse["history_number"].AsArray;
                         gameData.historyWinNo = new int[historyArray.Count];
                         for (int i = 0; i < historyArray.Count; i++)

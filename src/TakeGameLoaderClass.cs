@@ -107,10 +107,10 @@ public class TakeGameLoaderClass : MonoBehaviour
                     case "G-9":
 
                         // balance, win_amount and the timestamps are read as numbers. total_play,
-                        // last_bonus, play_count and last_win_number are cast to int.
+                        // last_bonus, play_count and last_win_number are converted to int.
                         gameData.playerCredit = jsonResponse["balance"].AsFloat;
-                        gameData.totalBet = (int)jsonResponse["total_play"];
-                        gameData.bonus = (int)jsonResponse["last_bonus"];
+                        gameData.totalBet = jsonResponse["total_play"];
+                        gameData.bonus = jsonResponse["last_bonus"];
 
                         // A positive total_play marks the current bet as both sent and accepted.
                         // Zero or less clears both flags.
@@ -125,12 +125,12 @@ public class TakeGameLoaderClass : MonoBehaviour
                             gameData.betSend = false;
                         }
 
-                        gameData.gameCount = (int)jsonResponse["play_count"];
+                        gameData.gameCount = jsonResponse["play_count"];
                         // The previous bet starts out equal to the restored total.
                         gameData.previousBetAmount = gameData.totalBet;
                         gameData.winAmount = jsonResponse["win_amount"].AsFloat;
 
-                        gameData.winNumber = (int)jsonResponse["last_win_number"];
+                        gameData.winNumber = jsonResponse["last_win_number"];
 
                         // Each array is rebuilt at the length the server sends, so an empty list
                         // gives a zero-length array.
@@ -174,8 +174,8 @@ public class TakeGameLoaderClass : MonoBehaviour
                     // Same fields as G-9; opens TitliSorat.
                     case "G-10":
                         gameData.playerCredit = jsonResponse["balance"].AsFloat;
-                        gameData.totalBet = (int)jsonResponse["total_play"];
-                        gameData.bonus = (int)jsonResponse["last_bonus"];
+                        gameData.totalBet = jsonResponse["total_play"];
+                        gameData.bonus = jsonResponse["last_bonus"];
 
                         if (gameData.totalBet > 0)
                         {
@@ -188,11 +188,11 @@ public class TakeGameLoaderClass : MonoBehaviour
                             gameData.betSend = false;
                         }
 
-                        gameData.gameCount = (int)jsonResponse["play_count"];
+                        gameData.gameCount = jsonResponse["play_count"];
                         gameData.previousBetAmount = gameData.totalBet;
                         gameData.winAmount = jsonResponse["win_amount"].AsFloat;
 
-                        gameData.winNumber = (int)jsonResponse["last_win_number"];
+                        gameData.winNumber = jsonResponse["last_win_number"];
 
                         historyArray = jsonResponse["history_number"].AsArray;
                         gameData.historyWinNo = new int[historyArray.Count];
@@ -229,8 +229,8 @@ public class TakeGameLoaderClass : MonoBehaviour
                     // Same fields as G-9; opens YellowFuntarget.
                     case "G-18":
                         gameData.playerCredit = jsonResponse["balance"].AsFloat;
-                        gameData.totalBet = (int)jsonResponse["total_play"];
-                        gameData.bonus = (int)jsonResponse["last_bonus"];
+                        gameData.totalBet = jsonResponse["total_play"];
+                        gameData.bonus = jsonResponse["last_bonus"];
 
                         if (gameData.totalBet > 0)
                         {
@@ -243,11 +243,11 @@ public class TakeGameLoaderClass : MonoBehaviour
                             gameData.betSend = false;
                         }
 
-                        gameData.gameCount = (int)jsonResponse["play_count"];
+                        gameData.gameCount = jsonResponse["play_count"];
                         gameData.previousBetAmount = gameData.totalBet;
                         gameData.winAmount = jsonResponse["win_amount"].AsFloat;
 
-                        gameData.winNumber = (int)jsonResponse["last_win_number"];
+                        gameData.winNumber = jsonResponse["last_win_number"];
 
                         historyArray = jsonResponse["history_number"].AsArray;
                         gameData.historyWinNo = new int[historyArray.Count];
@@ -283,8 +283,8 @@ public class TakeGameLoaderClass : MonoBehaviour
                     // Same fields as G-9; opens AmericanFunRlt.
                     case "G-19":
                         gameData.playerCredit = jsonResponse["balance"].AsFloat;
-                        gameData.totalBet = (int)jsonResponse["total_play"];
-                        gameData.bonus = (int)jsonResponse["last_bonus"];
+                        gameData.totalBet = jsonResponse["total_play"];
+                        gameData.bonus = jsonResponse["last_bonus"];
 
                         if (gameData.totalBet > 0)
                         {
@@ -297,11 +297,11 @@ public class TakeGameLoaderClass : MonoBehaviour
                             gameData.betSend = false;
                         }
 
-                        gameData.gameCount = (int)jsonResponse["play_count"];
+                        gameData.gameCount = jsonResponse["play_count"];
                         gameData.previousBetAmount = gameData.totalBet;
                         gameData.winAmount = jsonResponse["win_amount"].AsFloat;
 
-                        gameData.winNumber = (int)jsonResponse["last_win_number"];
+                        gameData.winNumber = jsonResponse["last_win_number"];
 
                         historyArray = jsonResponse["history_number"].AsArray;
                         gameData.historyWinNo = new int[historyArray.Count];
@@ -337,8 +337,8 @@ public class TakeGameLoaderClass : MonoBehaviour
                     // Same fields as G-9; opens FunRouletteEuropean.
                     case "G-20":
                         gameData.playerCredit = jsonResponse["balance"].AsFloat;
-                        gameData.totalBet = (int)jsonResponse["total_play"];
-                        gameData.bonus = (int)jsonResponse["last_bonus"];
+                        gameData.totalBet = jsonResponse["total_play"];
+                        gameData.bonus = jsonResponse["last_bonus"];
 
                         if (gameData.totalBet > 0)
                         {
@@ -351,11 +351,11 @@ public class TakeGameLoaderClass : MonoBehaviour
                             gameData.betSend = false;
                         }
 
-                        gameData.gameCount = (int)jsonResponse["play_count"];
+                        gameData.gameCount = jsonResponse["play_count"];
                         gameData.previousBetAmount = gameData.totalBet;
                         gameData.winAmount = jsonResponse["win_amount"].AsFloat;
 
-                        gameData.winNumber = (int)jsonResponse["last_win_number"];
+                        gameData.winNumber = jsonResponse["last_win_number"];
 
                         historyArray = jsonResponse["history_number"].AsArray;
                         gameData.historyWinNo = new int[historyArray.Count];
@@ -391,8 +391,8 @@ public class TakeGameLoaderClass : MonoBehaviour
                     // Same fields as G-9; opens GreenFuntarget.
                     case "G-21":
                         gameData.playerCredit = jsonResponse["balance"].AsFloat;
-                        gameData.totalBet = (int)jsonResponse["total_play"];
-                        gameData.bonus = (int)jsonResponse["last_bonus"];
+                        gameData.totalBet = jsonResponse["total_play"];
+                        gameData.bonus = jsonResponse["last_bonus"];
 
                         if (gameData.totalBet > 0)
                         {
@@ -405,11 +405,11 @@ public class TakeGameLoaderClass : MonoBehaviour
                             gameData.betSend = false;
                         }
 
-                        gameData.gameCount = (int)jsonResponse["play_count"];
+                        gameData.gameCount = jsonResponse["play_count"];
                         gameData.previousBetAmount = gameData.totalBet;
                         gameData.winAmount = jsonResponse["win_amount"].AsFloat;
 
-                        gameData.winNumber = (int)jsonResponse["last_win_number"];
+                        gameData.winNumber = jsonResponse["last_win_number"];
 
                         historyArray = jsonResponse["history_number"].AsArray;
                         gameData.historyWinNo = new int[historyArray.Count];
@@ -446,8 +446,8 @@ public class TakeGameLoaderClass : MonoBehaviour
                     // arrays; opens TripleFun.
                     case "G-22":
                         gameData.playerCredit = jsonResponse["balance"].AsFloat;
-                        gameData.totalBet = (int)jsonResponse["total_play"];
-                        gameData.bonus = (int)jsonResponse["last_bonus"];
+                        gameData.totalBet = jsonResponse["total_play"];
+                        gameData.bonus = jsonResponse["last_bonus"];
 
                         if (gameData.totalBet > 0)
                         {
@@ -460,11 +460,11 @@ public class TakeGameLoaderClass : MonoBehaviour
                             gameData.betSend = false;
                         }
 
-                        gameData.gameCount = (int)jsonResponse["play_count"];
+                        gameData.gameCount = jsonResponse["play_count"];
                         gameData.previousBetAmount = gameData.totalBet;
                         gameData.winAmount = jsonResponse["win_amount"].AsFloat;
 
-                        gameData.winNumber = (int)jsonResponse["last_win_number"];
+                        gameData.winNumber = jsonResponse["last_win_number"];
 
                         historyArray = jsonResponse["history_number"].AsArray;
                         gameData.historyWinNo = new int[historyArray.Count];
@@ -517,7 +517,7 @@ public class TakeGameLoaderClass : MonoBehaviour
             else {
                 // Shows the server's message and re-enables the lobby buttons so the player can
                 // try again.
-                responseTxt.text = (string)jsonResponse["message"];
+                responseTxt.text = jsonResponse["message"];
                 lobbyClass.EnableGameButtonsEvents();
                 // An "expired" message clears the text just shown and returns to Login instead.
                 if (jsonResponse["message"] == "expired") {

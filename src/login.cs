@@ -183,8 +183,8 @@ public class login : MonoBehaviour
         {
             JSONNode jsonData = JSON.Parse(json);
             int gameType = jsonData["game_type"].AsInt;
-            string name = (string)jsonData["username"];
-            string token = (string)jsonData["token"];
+            string name = jsonData["username"];
+            string token = jsonData["token"];
             if (jsonData["success"].AsBool)
             {
 
@@ -200,7 +200,7 @@ public class login : MonoBehaviour
                 if (gameData.gameVersion == gameVersion)
                 {
                     gameData.playerCredit = jsonData["data"]["balance"].AsFloat;
-                    gameData.gameKey = (string)jsonData["data"]["entry_key"];
+                    gameData.gameKey = jsonData["data"]["entry_key"];
                     StartCoroutine(PlayerAliveSignal());
                     Debug.Log("Login Success Balance: " + gameData.playerCredit);
                     AudioManager.Instance.Play_WelcomeSound();
@@ -217,7 +217,7 @@ public class login : MonoBehaviour
                 loginBtn.enabled = true;
                 if (jsonData["message"] == "Please Contact Office!")
                 {
-                    msgText.text = (string)jsonData["message"];
+                    msgText.text = jsonData["message"];
                     if (rememberToggleBtn.isOn)
                     {
                         SavePlayerData(playerNameInput.text, passwordInput.text);
@@ -229,11 +229,11 @@ public class login : MonoBehaviour
                 }
                 else if (jsonData["message"] == "Already Logged In")
                 {
-                    msgText.text = (string)jsonData["message"];
+                    msgText.text = jsonData["message"];
                 }
                 else
                 {
-                    msgText.text = (string)jsonData["message"];
+                    msgText.text = jsonData["message"];
                     ClearPlayerData();
                 }
             }
