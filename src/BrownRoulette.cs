@@ -554,9 +554,7 @@ public class BrownRoulette : MonoBehaviour
 
          // A parse or read failure lands in the catch and returns to the lobby. A "success" of
          // false goes to Login when the message is "expired", and to the lobby otherwise.
-         bool betSending = responseNode["success"].AsBool;
-
-         if(betSending)
+         if(responseNode["success"].AsBool)
          {
              gameData.betAccepted = true;
              gameData.betSend = true;

@@ -1009,8 +1009,7 @@ void storeRebetDatas()
         try
         {
             JSONNode response = JSON.Parse(json);
-            bool status = response["success"].AsBool;
-            if (status == true)
+            if (response["success"].AsBool == true)
             {
                 gameData.playerCredit = response["balance"].AsFloat;
                 gameData.gameCount = (int)response["play_count"];
