@@ -85,7 +85,7 @@ public class JeetoRashiTimer : MonoBehaviour
 
     async void Start()
     {
-        KheloRashiInitialScene();
+        JeetoRashiInitialScene();
         CloseButton.interactable = true;
 
         await SocketConnect();
@@ -514,7 +514,7 @@ public class JeetoRashiTimer : MonoBehaviour
         }
     }
 
-    void KheloRashiInitialScene()
+    void JeetoRashiInitialScene()
     {
         jeetoRashiLoadingBg.SetActive(true);
         wheelSpinner.setWheelPosition(0);

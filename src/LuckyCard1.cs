@@ -75,7 +75,7 @@ public class LuckyCard1 : MonoBehaviour
 
     private async void Start()
     {
-        KheloRashiInitialScene();
+        LuckyCardInitialScene();
         
         // Game can be closed anytime before NoMoreBet exposed. But after that can't be closed
         CloseButton.interactable = true;
@@ -160,7 +160,7 @@ public class LuckyCard1 : MonoBehaviour
     private void SocketOnConnect()
     {
         Debug.Log("WebSocket Connected");
-        // The loading screen shown in KheloRashiInitialScene stays up until the connection opens.
+        // The loading screen shown in LuckyCardInitialScene stays up until the connection opens.
         LuckyCardLoadingBg.SetActive(false);
         // initial_start is sent only once the socket is open.
         SendInitialStart();
@@ -535,7 +535,7 @@ public class LuckyCard1 : MonoBehaviour
 
     #region OTHERS
 
-    private void KheloRashiInitialScene()
+    private void LuckyCardInitialScene()
     {
         LuckyCardLoadingBg.SetActive(true);
         wheelSpinner.setWheelPosition(0);
