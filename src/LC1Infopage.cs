@@ -42,8 +42,8 @@ public class LC1Infopage : MonoBehaviour
         for (int n = 0; n < gameData.gameSummaryId.Count; ++n)
         {
             GameObject obj = Instantiate(historyPrefab, HistoryContent);
-            LC1InfoHistoryItem ls = obj.GetComponent<LC1InfoHistoryItem>();
-            ls.setValues(n + 1, gameData.gameSummaryId[n], gameData.gameSummaryBet[n], gameData.gameSummaryWon[n], gameData.gameSummaryWinNo[n], gameData.gameSummaryBonus[n]);
+            LC1InfoHistoryItem historyItem = obj.GetComponent<LC1InfoHistoryItem>();
+            historyItem.setValues(n + 1, gameData.gameSummaryId[n], gameData.gameSummaryBet[n], gameData.gameSummaryWon[n], gameData.gameSummaryWinNo[n], gameData.gameSummaryBonus[n]);
             totalbet += gameData.gameSummaryBet[n];
             totalwin += gameData.gameSummaryWon[n];
         }
@@ -54,9 +54,9 @@ public class LC1Infopage : MonoBehaviour
 
     public void RemoveAllHistoryItems()
     {
-        foreach (Transform f in HistoryContent)
+        foreach (Transform child in HistoryContent)
         {
-            Destroy(f.gameObject);
+            Destroy(child.gameObject);
         }
     }
 }
