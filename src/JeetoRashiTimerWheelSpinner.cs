@@ -160,8 +160,7 @@ public void setWheelPosition(int winNumber)
             // the time it has covered 93.75% of the distance.
             normalizedTime = 1f - Mathf.Pow(1f - normalizedTime, 4f);
 
-            float easedAngle = Mathf.Lerp(startAngle, finalAngle, normalizedTime);
-            angle = easedAngle;
+            angle = Mathf.Lerp(startAngle, finalAngle, normalizedTime);
             transform.localRotation = Quaternion.Euler(0f, 0f, -angle);
             yield return null;
         }

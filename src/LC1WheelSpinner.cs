@@ -137,8 +137,7 @@ public class LC1WheelSpinner : MonoBehaviour
             float progress = Mathf.Clamp01(t / remainingTime);
             // Quartic ease-out: fastest at the start, slowing to zero at the target.
             float smoothProgress = 1f - Mathf.Pow(1f - progress, 4f);
-            float a = Mathf.Lerp(startAngle, finalAngle, smoothProgress);
-            angle = a;
+            angle = Mathf.Lerp(startAngle, finalAngle, smoothProgress);
             transform.localRotation = Quaternion.Euler(0f, 0f, -angle);
             yield return null;
         }
