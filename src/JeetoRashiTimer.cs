@@ -334,7 +334,7 @@ public class JeetoRashiTimer : MonoBehaviour
         JSONNode bonusArray = response["bonusHistory"];
 
         if (historyArray == null) return;
-        int count = Mathf.Min(historyArray.Count, 10);
+        int count = Mathf.Min(historyArray.Count, gameData.historyWinNo.Length);
 
         for (int i = 0; i < count; i++)
         {

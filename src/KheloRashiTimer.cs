@@ -302,7 +302,7 @@ public class KheloRashiTimer : MonoBehaviour
 
         if (history == null) return;
 
-        int count = Mathf.Min(history.Count, 10);
+        int count = Mathf.Min(history.Count, gameData.historyWinNo.Length);
 
         for (int i = 0; i < count; i++)
         {

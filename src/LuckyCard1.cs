@@ -338,7 +338,7 @@ public class LuckyCard1 : MonoBehaviour
 
         // The count is capped at 10 to fit the arrays made in Awake. bonusHistory is read at the
         // same indices as history.
-        int count = Mathf.Min(historyArr.Count,10);
+        int count = Mathf.Min(historyArr.Count,gameData.historyWinNo.Length);
 
         for (int i = 0; i < count; i++)
         {
