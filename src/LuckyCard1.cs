@@ -75,7 +75,7 @@ public class LuckyCard1 : MonoBehaviour
 
     private async void Start()
     {
-        KheloRashiInitialScene();
+        LuckyCardInitialScene();
         
         // Game can be closed anytime before NoMoreBet exposed. But after that can't be closed
         CloseButton.interactable = true;
@@ -160,7 +160,7 @@ public class LuckyCard1 : MonoBehaviour
     private void SocketOnConnect()
     {
         Debug.Log("WebSocket Connected");
-        // The loading screen shown in KheloRashiInitialScene stays up until the connection opens.
+        // The loading screen shown in LuckyCardInitialScene stays up until the connection opens.
         LuckyCardLoadingBg.SetActive(false);
         // initial_start is sent only once the socket is open.
         SendInitialStart();
@@ -338,7 +338,7 @@ public class LuckyCard1 : MonoBehaviour
 
         // The count is capped at 10 to fit the arrays made in Awake. bonusHistory is read at the
         // same indices as history.
-        int count = Mathf.Min(historyArr.Count,10);
+        int count = Mathf.Min(historyArr.Count,gameData.historyWinNo.Length);
 
         for (int i = 0; i < count; i++)
         {
@@ -535,7 +535,7 @@ public class LuckyCard1 : MonoBehaviour
 
     #region OTHERS
 
-    private void KheloRashiInitialScene()
+    private void LuckyCardInitialScene()
     {
         LuckyCardLoadingBg.SetActive(true);
         wheelSpinner.setWheelPosition(0);
