@@ -781,10 +781,10 @@ public class funtargetGreen : MonoBehaviour
         // The animation changes only the texts. onTakeAmountSuccess later replaces credit with the
         // server balance.
         AudioManager.Instance.FunGreen_PlayTake();
-        float animateFromCurntWinAmt = (float)(gameData.winAmount);
+        float animateFromCurntWinAmt = gameData.winAmount;
         float animateFromCurntBalance = gameData.playerCredit;
-        float animateFromWinAmount = (float)(gameData.winAmount); ;
-        float animateToBalance = gameData.playerCredit + (float)(gameData.winAmount);
+        float animateFromWinAmount = gameData.winAmount; ;
+        float animateToBalance = gameData.playerCredit + gameData.winAmount;
         // Call animation first, then backend
         takeRoutine = StartCoroutine(AnimateTake(animateFromCurntWinAmt, animateFromCurntBalance, animateFromWinAmount, animateToBalance));
         StartCoroutine(sendTakeCallToServer());
