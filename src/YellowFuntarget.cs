@@ -821,7 +821,7 @@ public class YellowFuntarget : MonoBehaviour
             if (jsonData["success"].AsBool == true)
             {
                 gameData.playerCredit = jsonData["balance"].AsFloat;
-                gameData.gameCount = (int)jsonData["play_count"];
+                gameData.gameCount = jsonData["play_count"];
 
                 // Clears every round flag so the next stake can be sent and accepted.
                 gameData.winAmount = 0;
@@ -846,8 +846,8 @@ public class YellowFuntarget : MonoBehaviour
                     gameData.historyBonus[i] = historyBonus[i].AsInt;
                 }
 
-                gameData.winNumber = (int)jsonData["last_win_number"];
-                gameData.bonus = (int)jsonData["last_bonus"];
+                gameData.winNumber = jsonData["last_win_number"];
+                gameData.bonus = jsonData["last_bonus"];
                 wheelSpinner.setWheelPosition(gameData.winNumber);
                 yellowFunBonusAnimClass.showLastBonus(gameData.bonus);
 

@@ -830,7 +830,7 @@ public class duskadam : MonoBehaviour
             {
                 //update amounts
                 gameData.playerCredit = node["balance"].AsFloat;
-                gameData.gameCount = (int)node["play_count"];
+                gameData.gameCount = node["play_count"];
                 // Clears every round flag so the next round starts from an empty board.
                 gameData.winAmount = 0f;
                 gameData.totalBet = 0;
@@ -853,8 +853,8 @@ public class duskadam : MonoBehaviour
                     gameData.historyBonus[i] = historybonus[i].AsInt;
                 }
 
-                gameData.winNumber = (int)node["last_win_number"];
-                gameData.bonus = (int)node["last_bonus"];
+                gameData.winNumber = node["last_win_number"];
+                gameData.bonus = node["last_bonus"];
                 duskadamBonusAnimClass.showLastBonus(gameData.bonus);
 
                 gameData.gameCounter = node["game_counter"].AsInt;

@@ -781,7 +781,7 @@ public class titliSorat : MonoBehaviour
             if (success)
             {
                 gameData.playerCredit = parsedData["balance"].AsFloat;
-                gameData.gameCount = (int)parsedData["play_count"];
+                gameData.gameCount = parsedData["play_count"];
                 // Clears every round flag, which lets the next round's bet, send and spin start
                 // fresh.
                 gameData.winAmount = 0;
@@ -803,8 +803,8 @@ public class titliSorat : MonoBehaviour
                 {
                     gameData.historyBonus[i] = bonusDatas[i].AsInt;
                 }
-                gameData.winNumber = (int)parsedData["last_win_number"];
-                gameData.bonus = (int)parsedData["last_bonus"];
+                gameData.winNumber = parsedData["last_win_number"];
+                gameData.bonus = parsedData["last_bonus"];
                 titliSoratBonusAnimClass.showLastBonus(gameData.bonus);
                 gameData.gameCounter = parsedData["game_counter"].AsInt;
 
