@@ -636,8 +636,7 @@ public class YellowFuntarget : MonoBehaviour
         // Always reads ten positions, so BetPosButtons needs at least ten entries.
         for (int i = 0; i < 10; i++)
         {
-            YellowFunBetPos temp = BetPosButtons[i].GetComponent<YellowFunBetPos>();
-            betValues.Add(temp.BetVal);
+            betValues.Add(BetPosButtons[i].GetComponent<YellowFunBetPos>().BetVal);
         }
 
         while (retries > 0)
@@ -940,8 +939,7 @@ public class YellowFuntarget : MonoBehaviour
     {
         for (int i = 0; i < 10; i++)
         {
-            YellowFunBetPos temp = BetPosButtons[i].GetComponent<YellowFunBetPos>();
-            gameData.betArray[i] = temp.BetVal;
+            gameData.betArray[i] = BetPosButtons[i].GetComponent<YellowFunBetPos>().BetVal;
         }
         gameData.previousBetAmount = gameData.totalBet;
     }
@@ -985,8 +983,7 @@ public class YellowFuntarget : MonoBehaviour
     void HighLightWinningPos()
     {
         // winNumber indexes BetPosButtons, so it must lie in 0 to 9.
-        YellowFunBetPos temp = BetPosButtons[gameData.winNumber].GetComponent<YellowFunBetPos>();
-        temp.showHighLight();
+        BetPosButtons[gameData.winNumber].GetComponent<YellowFunBetPos>().showHighLight();
     }
 
     /// <summary>

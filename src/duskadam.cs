@@ -634,8 +634,7 @@ public class duskadam : MonoBehaviour
         JSONArray betValues = new JSONArray();
         for (int i = 0; i < 12; i++)
         {
-            duskadamBetPos CurBet = BetPosButtons[i].GetComponent<duskadamBetPos>();
-            betValues.Add(CurBet.BetVal);
+            betValues.Add(BetPosButtons[i].GetComponent<duskadamBetPos>().BetVal);
         }
 
         // Up to three attempts, 1 second apart. After the third failure the game closes to the
@@ -951,8 +950,7 @@ public class duskadam : MonoBehaviour
     {
         for (int i = 0; i < 12; i++)
         {
-            duskadamBetPos CurBet = BetPosButtons[i].GetComponent<duskadamBetPos>();
-            gameData.betArray[i] = CurBet.BetVal;
+            gameData.betArray[i] = BetPosButtons[i].GetComponent<duskadamBetPos>().BetVal;
         }
         gameData.previousBetAmount = gameData.totalBet;
     }

@@ -654,8 +654,7 @@ public class funtargetGreen : MonoBehaviour
         // Exactly 10 positions are sent, so BetPosButtons must hold at least 10.
         for (int i = 0; i < 10; i++)
         {
-            funGreenBetPosNo BetPos = BetPosButtons[i].GetComponent<funGreenBetPosNo>();
-            betValues.Add(BetPos.BetVal);
+            betValues.Add(BetPosButtons[i].GetComponent<funGreenBetPosNo>().BetVal);
         }
 
         // Up to 3 attempts, one second apart. After the last failure the game returns to the
@@ -958,8 +957,7 @@ public class funtargetGreen : MonoBehaviour
         // Stores exactly 10 positions. betArray must hold at least 10.
         for (int i = 0; i < 10; i++)
         {
-            funGreenBetPosNo _BetPos = BetPosButtons[i].GetComponent<funGreenBetPosNo>();
-            gameData.betArray[i] = _BetPos.BetVal;
+            gameData.betArray[i] = BetPosButtons[i].GetComponent<funGreenBetPosNo>().BetVal;
         }
         // previousBetAmount equals the sum of the stored positions, which PrevButtonClick charges
         // in one step.

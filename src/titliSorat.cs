@@ -587,8 +587,7 @@ public class titliSorat : MonoBehaviour
         // Expects at least 10 bet positions, one value each, in BetPosButtons order.
         for (int i = 0; i < 10; i++)
         {
-            titliSoratBetPos x = BetPosButtons[i].GetComponent<titliSoratBetPos>();
-            betValues.Add(x.BetVal);
+            betValues.Add(BetPosButtons[i].GetComponent<titliSoratBetPos>().BetVal);
         }
         while (retries > 0)
         {
@@ -889,8 +888,7 @@ public class titliSorat : MonoBehaviour
     {
         for (int i = 0; i < 10; i++)
         {
-            titliSoratBetPos x = BetPosButtons[i].GetComponent<titliSoratBetPos>();
-            gameData.betArray[i] = x.BetVal;
+            gameData.betArray[i] = BetPosButtons[i].GetComponent<titliSoratBetPos>().BetVal;
         }
         gameData.previousBetAmount = gameData.totalBet;
     }
@@ -904,8 +902,7 @@ public class titliSorat : MonoBehaviour
                 AudioManager.Instance.FunGreen_PlayButtonClick();
                 for (int i = 0; i < BetPosButtons.Length; i++)
                 {
-                    titliSoratBetPos x = BetPosButtons[i].GetComponent<titliSoratBetPos>();
-                    x.setValuesTo(gameData.betArray[i]);
+                    BetPosButtons[i].GetComponent<titliSoratBetPos>().setValuesTo(gameData.betArray[i]);
                 }
 
                 // Takes the whole earlier bet from credit in one step, which credit was checked to
