@@ -957,13 +957,13 @@ public class YellowFuntarget : MonoBehaviour
 
             for (int i = 0; i < BetPosButtons.Length; i++)
             {
-                YellowFunBetPos temp = BetPosButtons[i].GetComponent<YellowFunBetPos>();
-                temp.setValuesTo(gameData.betArray[i]);
+                YellowFunBetPos betPos = BetPosButtons[i].GetComponent<YellowFunBetPos>();
+                betPos.setValuesTo(gameData.betArray[i]);
 
                 if (gameData.betArray[i] > 0)
                 {
                     // Remembers a staked position so cancel-specific has a target after a repeat.
-                    lastBetedPos = temp;
+                    lastBetedPos = betPos;
                 }
             }
             gameData.playerCredit -= gameData.previousBetAmount;
