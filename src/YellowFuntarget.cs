@@ -82,7 +82,7 @@ public class YellowFuntarget : MonoBehaviour
 
     void Start()
     {
-        GreenFunInitialScene();
+        YellowFunInitialScene();
     }
 
     void OnDestroy()
@@ -209,7 +209,7 @@ public class YellowFuntarget : MonoBehaviour
     /// Rebuilds the screen for a player joining at any point of the round, using the state kept in
     /// gameData.
     /// </summary>
-    void GreenFunInitialScene()
+    void YellowFunInitialScene()
     {
         wheelSpinner.setWheelPosition(gameData.winNumber);
         yellowFunBonusAnimClass.showLastBonus(gameData.bonus);
