@@ -82,7 +82,7 @@ public class YellowFuntarget : MonoBehaviour
 
     void Start()
     {
-        GreenFunInitialScene();
+        YellowFunInitialScene();
     }
 
     void OnDestroy()
@@ -209,7 +209,7 @@ public class YellowFuntarget : MonoBehaviour
     /// Rebuilds the screen for a player joining at any point of the round, using the state kept in
     /// gameData.
     /// </summary>
-    void GreenFunInitialScene()
+    void YellowFunInitialScene()
     {
         wheelSpinner.setWheelPosition(gameData.winNumber);
         yellowFunBonusAnimClass.showLastBonus(gameData.bonus);
@@ -636,8 +636,7 @@ public class YellowFuntarget : MonoBehaviour
         // Always reads ten positions, so BetPosButtons needs at least ten entries.
         for (int i = 0; i < 10; i++)
         {
-            YellowFunBetPos temp = BetPosButtons[i].GetComponent<YellowFunBetPos>();
-            betValues.Add(temp.BetVal);
+            betValues.Add(BetPosButtons[i].GetComponent<YellowFunBetPos>().BetVal);
         }
 
         while (retries > 0)
@@ -821,7 +820,7 @@ public class YellowFuntarget : MonoBehaviour
             if (jsonData["success"].AsBool == true)
             {
                 gameData.playerCredit = jsonData["balance"].AsFloat;
-                gameData.gameCount = (int)jsonData["play_count"];
+                gameData.gameCount = jsonData["play_count"];
 
                 // Clears every round flag so the next stake can be sent and accepted.
                 gameData.winAmount = 0;
@@ -846,8 +845,8 @@ public class YellowFuntarget : MonoBehaviour
                     gameData.historyBonus[i] = historyBonus[i].AsInt;
                 }
 
-                gameData.winNumber = (int)jsonData["last_win_number"];
-                gameData.bonus = (int)jsonData["last_bonus"];
+                gameData.winNumber = jsonData["last_win_number"];
+                gameData.bonus = jsonData["last_bonus"];
                 wheelSpinner.setWheelPosition(gameData.winNumber);
                 yellowFunBonusAnimClass.showLastBonus(gameData.bonus);
 
@@ -940,8 +939,7 @@ public class YellowFuntarget : MonoBehaviour
     {
         for (int i = 0; i < 10; i++)
         {
-            YellowFunBetPos temp = BetPosButtons[i].GetComponent<YellowFunBetPos>();
-            gameData.betArray[i] = temp.BetVal;
+            gameData.betArray[i] = BetPosButtons[i].GetComponent<YellowFunBetPos>().BetVal;
         }
         gameData.previousBetAmount = gameData.totalBet;
     }
@@ -959,13 +957,13 @@ public class YellowFuntarget : MonoBehaviour
 
             for (int i = 0; i < BetPosButtons.Length; i++)
             {
-                YellowFunBetPos temp = BetPosButtons[i].GetComponent<YellowFunBetPos>();
-                temp.setValuesTo(gameData.betArray[i]);
+                YellowFunBetPos betPos = BetPosButtons[i].GetComponent<YellowFunBetPos>();
+                betPos.setValuesTo(gameData.betArray[i]);
 
                 if (gameData.betArray[i] > 0)
                 {
                     // Remembers a staked position so cancel-specific has a target after a repeat.
-                    lastBetedPos = temp;
+                    lastBetedPos = betPos;
                 }
             }
             gameData.playerCredit -= gameData.previousBetAmount;
@@ -985,8 +983,7 @@ public class YellowFuntarget : MonoBehaviour
     void HighLightWinningPos()
     {
         // winNumber indexes BetPosButtons, so it must lie in 0 to 9.
-        YellowFunBetPos temp = BetPosButtons[gameData.winNumber].GetComponent<YellowFunBetPos>();
-        temp.showHighLight();
+        BetPosButtons[gameData.winNumber].GetComponent<YellowFunBetPos>().showHighLight();
     }
 
     /// <summary>

@@ -634,8 +634,7 @@ public class duskadam : MonoBehaviour
         JSONArray betValues = new JSONArray();
         for (int i = 0; i < 12; i++)
         {
-            duskadamBetPos CurBet = BetPosButtons[i].GetComponent<duskadamBetPos>();
-            betValues.Add(CurBet.BetVal);
+            betValues.Add(BetPosButtons[i].GetComponent<duskadamBetPos>().BetVal);
         }
 
         // Up to three attempts, 1 second apart. After the third failure the game closes to the
@@ -830,7 +829,7 @@ public class duskadam : MonoBehaviour
             {
                 //update amounts
                 gameData.playerCredit = node["balance"].AsFloat;
-                gameData.gameCount = (int)node["play_count"];
+                gameData.gameCount = node["play_count"];
                 // Clears every round flag so the next round starts from an empty board.
                 gameData.winAmount = 0f;
                 gameData.totalBet = 0;
@@ -853,8 +852,8 @@ public class duskadam : MonoBehaviour
                     gameData.historyBonus[i] = historybonus[i].AsInt;
                 }
 
-                gameData.winNumber = (int)node["last_win_number"];
-                gameData.bonus = (int)node["last_bonus"];
+                gameData.winNumber = node["last_win_number"];
+                gameData.bonus = node["last_bonus"];
                 duskadamBonusAnimClass.showLastBonus(gameData.bonus);
 
                 gameData.gameCounter = node["game_counter"].AsInt;
@@ -951,8 +950,7 @@ public class duskadam : MonoBehaviour
     {
         for (int i = 0; i < 12; i++)
         {
-            duskadamBetPos CurBet = BetPosButtons[i].GetComponent<duskadamBetPos>();
-            gameData.betArray[i] = CurBet.BetVal;
+            gameData.betArray[i] = BetPosButtons[i].GetComponent<duskadamBetPos>().BetVal;
         }
         gameData.previousBetAmount = gameData.totalBet;
     }

@@ -654,8 +654,7 @@ public class funtargetGreen : MonoBehaviour
         // Exactly 10 positions are sent, so BetPosButtons must hold at least 10.
         for (int i = 0; i < 10; i++)
         {
-            funGreenBetPosNo BetPos = BetPosButtons[i].GetComponent<funGreenBetPosNo>();
-            betValues.Add(BetPos.BetVal);
+            betValues.Add(BetPosButtons[i].GetComponent<funGreenBetPosNo>().BetVal);
         }
 
         // Up to 3 attempts, one second apart. After the last failure the game returns to the
@@ -781,10 +780,10 @@ public class funtargetGreen : MonoBehaviour
         // The animation changes only the texts. onTakeAmountSuccess later replaces credit with the
         // server balance.
         AudioManager.Instance.FunGreen_PlayTake();
-        float animateFromCurntWinAmt = (float)(gameData.winAmount);
+        float animateFromCurntWinAmt = gameData.winAmount;
         float animateFromCurntBalance = gameData.playerCredit;
-        float animateFromWinAmount = (float)(gameData.winAmount); ;
-        float animateToBalance = gameData.playerCredit + (float)(gameData.winAmount);
+        float animateFromWinAmount = gameData.winAmount; ;
+        float animateToBalance = gameData.playerCredit + gameData.winAmount;
         // Call animation first, then backend
         takeRoutine = StartCoroutine(AnimateTake(animateFromCurntWinAmt, animateFromCurntBalance, animateFromWinAmount, animateToBalance));
         StartCoroutine(sendTakeCallToServer());
@@ -958,8 +957,7 @@ public class funtargetGreen : MonoBehaviour
         // Stores exactly 10 positions. betArray must hold at least 10.
         for (int i = 0; i < 10; i++)
         {
-            funGreenBetPosNo _BetPos = BetPosButtons[i].GetComponent<funGreenBetPosNo>();
-            gameData.betArray[i] = _BetPos.BetVal;
+            gameData.betArray[i] = BetPosButtons[i].GetComponent<funGreenBetPosNo>().BetVal;
         }
         // previousBetAmount equals the sum of the stored positions, which PrevButtonClick charges
         // in one step.
