@@ -791,7 +791,7 @@ public class AmericanFunRlt : MonoBehaviour
             {
                 // The server balance replaces the locally computed one.
                 gameData.playerCredit = parsedResponse["balance"].AsFloat;
-                gameData.gameCount = (int)parsedResponse["play_count"];
+                gameData.gameCount = parsedResponse["play_count"];
                 // These round flags are cleared so the next round's bet can be sent and its result
                 // awaited.
                 gameData.winAmount = 0;
@@ -816,8 +816,8 @@ public class AmericanFunRlt : MonoBehaviour
                 {
                     gameData.historyBonus[i] = bonusValue[i].AsInt;
                 }
-                gameData.winNumber = (int)parsedResponse["last_win_number"];
-                gameData.bonus = (int)parsedResponse["last_bonus"];
+                gameData.winNumber = parsedResponse["last_win_number"];
+                gameData.bonus = parsedResponse["last_bonus"];
                 wheelSpinner.SetWheelPosition(gameData.winNumber);
                 gameData.gameCounter = parsedResponse["game_counter"].AsInt;
 

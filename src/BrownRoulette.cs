@@ -562,7 +562,7 @@ public class BrownRoulette : MonoBehaviour
              // The balance is stored but not displayed here. The scoreboard refreshes only after
              // the spin, so the outcome is not revealed early.
              gameData.playerCredit = responseNode["balance"].AsFloat;
-             gameData.gameCount = (int)responseNode["play_count"];
+             gameData.gameCount = responseNode["play_count"];
              gameData.winNumber = responseNode["win_number"].AsInt;
              gameData.bonus = responseNode ["bonus"].AsInt;
              gameData.winAmount = (int)responseNode ["total_coupon_amount"];

@@ -768,7 +768,7 @@ public class funrouletteEu : MonoBehaviour
             if (response["success"].AsBool)
             {
                 gameData.playerCredit = response["balance"].AsFloat;
-                gameData.gameCount = (int)response["play_count"];
+                gameData.gameCount = response["play_count"];
                 gameData.winAmount = 0;
                 gameData.totalBet = 0;
                 gameData.betAccepted = false;
@@ -788,8 +788,8 @@ public class funrouletteEu : MonoBehaviour
                 {
                     gameData.historyBonus[i] = his_b[i].AsInt;
                 }
-                gameData.winNumber = (int)response["last_win_number"];
-                gameData.bonus = (int)response["last_bonus"];
+                gameData.winNumber = response["last_win_number"];
+                gameData.bonus = response["last_bonus"];
                 wheelSpinner.SetWheelPosition(gameData.winNumber);
                 gameData.gameCounter = response["game_counter"].AsInt;
                 float latency = Time.realtimeSinceStartup - requestStartTime;

@@ -1012,7 +1012,7 @@ void storeRebetDatas()
             if (response["success"].AsBool == true)
             {
                 gameData.playerCredit = response["balance"].AsFloat;
-                gameData.gameCount = (int)response["play_count"];
+                gameData.gameCount = response["play_count"];
             }
             else
             {
