@@ -909,7 +909,7 @@ public class AndarBahar : MonoBehaviour
             if (response["success"].AsBool)
             {
                 gameData.playerCredit = response["balance"].AsFloat;
-                gameData.gameCount = (int)response["play_count"];
+                gameData.gameCount = response["play_count"];
             }
             else
             {

@@ -1103,7 +1103,7 @@ public class DoubleChance : MonoBehaviour
             if (item["success"].AsBool == true)
             {
                 gameData.playerCredit = item["balance"].AsFloat;
-                gameData.gameCount = (int)item["play_count"];
+                gameData.gameCount = item["play_count"];
             }
             else
             {
