@@ -963,7 +963,7 @@ public class JeetoRashiTimer : MonoBehaviour
             if (response["success"].AsBool)
             {
                 gameData.playerCredit = response["balance"].AsFloat;
-                gameData.gameCount = (int)response["play_count"];
+                gameData.gameCount = response["play_count"];
             }
             else
             {

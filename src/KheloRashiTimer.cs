@@ -902,7 +902,7 @@ public class KheloRashiTimer : MonoBehaviour
             if (isSuccess)
             {
                 gameData.playerCredit = response["balance"].AsFloat;
-                gameData.gameCount = (int)response["play_count"];
+                gameData.gameCount = response["play_count"];
             }
             else if (response["message"] == "expired")
             {

@@ -911,7 +911,7 @@ public class LuckyCard1 : MonoBehaviour
                 // The server balance replaces the local credit, including the win added in
                 // WheelRotationCompleted.
                 gameData.playerCredit = jsData["balance"].AsFloat;
-                gameData.gameCount = (int)jsData["play_count"];
+                gameData.gameCount = jsData["play_count"];
             }
             else if (jsData["message"] == "expired")
             {
