@@ -92,7 +92,7 @@ public class S2WTimer : MonoBehaviour
 
     async void Start()
     {
-        S2WProInitialScene();
+        S2WTimerInitialScene();
         CloseButton.interactable = true;
         await SocketConnect();
     }
@@ -530,7 +530,7 @@ public class S2WTimer : MonoBehaviour
 
     //-----------------------------------------           INITIAL UPDATER    -----------------------------------------
 
-    void S2WProInitialScene()
+    void S2WTimerInitialScene()
     {
         s2wloadingBg.SetActive(true);
         wheelSpinner.setWheelPosition(0);
