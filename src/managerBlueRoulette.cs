@@ -91,7 +91,7 @@ public class managerBlueRoulette : MonoBehaviour
 
     async void Start()
     {
-        SpinRouletteInitialScene();
+        BlueRouletteInitialScene();
         CloseButton.interactable = true;
         await SocketConnect();
     }
@@ -504,7 +504,7 @@ public class managerBlueRoulette : MonoBehaviour
         }
     }
 
-    void SpinRouletteInitialScene()
+    void BlueRouletteInitialScene()
     {
         Rules.SetActive(false);
 
