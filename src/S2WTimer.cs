@@ -329,7 +329,7 @@ public class S2WTimer : MonoBehaviour
 
         // At most 10 entries are copied. With fewer, the later slots keep their earlier values.
         // bonusHistory is read at the same indexes as history.
-        int count = Mathf.Min(history.Count, 10);
+        int count = Mathf.Min(history.Count, gameData.historyWinNo.Length);
 
         for (int i = 0; i < count; i++)
         {
