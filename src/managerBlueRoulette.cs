@@ -332,7 +332,7 @@ public class managerBlueRoulette : MonoBehaviour
         JSONNode history = response["history"];
         if (history == null) return;
 
-        int count = Mathf.Min(history.Count, 12);
+        int count = Mathf.Min(history.Count, gameData.historyWinNo.Length);
 
         for (int i = 0; i < count; i++)
             gameData.historyWinNo[i] = history[i].AsInt;
